@@ -1,0 +1,24 @@
+using GarviRo.B2B.Delegates.Model;
+using GarviRo.Helpers;
+using System;
+
+namespace GarviRo.B2B.Delegates
+{
+    static class ApiCalls
+    {
+        public static TabModel GetTabbedDetails(long EventId)
+        {
+            var Url = string.Format("Delegate/GetDelegateTabDetail?EventId={0}", EventId);
+            // Blocking call; the result may be null if NewClient returns nothing.
+            var Data = NewClient.GetData<TabModel>(Url, null);
+            return Data;
+        }
+
+        public static DelegatesListModel GetDelegatesListModel(ApiParamaterModel apiParamater)
+        {
+            // Posts the whole parameter object, including the fixed PageSize of 10.
+            var Data = NewClient.PostData<ApiParamaterModel, DelegatesListModel>(apiParamater, "B2BDelegate/GetB2BDelegateList", null);
+            return Data;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace GarviRo.Delegates.Views
+{
+    public partial class DelegatesPage : ContentPage
+    {
+    }
+}

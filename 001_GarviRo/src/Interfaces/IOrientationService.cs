@@ -1,0 +1,11 @@
+namespace GarviRo.Interfaces
+{
+    public interface IOrientationService
+    {
+        /// <summary>
+        /// Forces orientation through the platform.
+        /// </summary>
+        void Landscape();
+        void Portrait();
+    }
+}

@@ -1,0 +1,12 @@
+namespace GarviRo.Models
+{
+    /// <summary>
+    /// A generic item with an id, text and description.
+    /// </summary>
+    public class Item
+    {
+        public string Id { get; set; }
+        public string Text { get; set; }
+        public string Description { get; set; }
+    }
+}

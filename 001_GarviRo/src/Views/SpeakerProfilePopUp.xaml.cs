@@ -1,0 +1,44 @@
+using GarviRo.Models;
+using Rg.Plugins.Popup.Extensions;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GarviRo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SpeakerProfilePopUp : Rg.Plugins.Popup.Pages.PopupPage
+    {
+        private HtmlWebViewSource html;
+
+        public SpeakerProfilePopUp(Speaker obj)
+        {
+            InitializeComponent();
+
+            // Binding only MainGrid lets the XAML bindings resolve against the speaker.
+            MainGrid.BindingContext = obj;
+
+            if(Device.RuntimePlatform == "iOS" && obj.Description != null)
+            {
+                // Mutates the bound Speaker itself, so the enlarged size persists on the model;
+                // only the exact text "font-size:14px" is matched, other spacings or sizes stay
+                // unchanged.
+                obj.Description = obj.Description.ToString().Replace("font-size:14px", "font-size:45px");
+            }
+
+            html = new HtmlWebViewSource
+            {
+                Html = obj.Description
+            };
+            // The WebView takes HTML as a source, not a binding, so it is set in code.
+            Description.Source = html;
+        }
+
+
+        async void Button_Clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PopPopupAsync();
+        }
+
+    }
+}
