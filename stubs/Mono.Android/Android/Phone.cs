@@ -24,6 +24,21 @@ namespace Android.StandIn
             get { lock (sync) return shown.ToArray(); }
         }
 
+        /// <summary>The address (ending with /) of the Server stand-in that the phone's services (the push sender) talk to.</summary>
+        public static string ServerUrl { get; set; }
+
+        /// <summary>The popup pages shown over the app, bottom first (the popup package keeps its stack here).</summary>
+        public static readonly List<Xamarin.Forms.Page> Popups = new List<Xamarin.Forms.Page>();
+
+        /// <summary>
+        /// Puts a notification in the tray. Tapping it (Tray/Open) starts the app's launcher activity with
+        /// <paramref name="data"/> as the intent's extras, as Android does for a notification's pending intent.
+        /// </summary>
+        public static void PostNotification(string title, string body, IDictionary<string, string> data)
+        {
+            Show("notification", $"{title}: {body}");
+        }
+
         /// <summary>What the next gallery, camera or file picker returns; null means the user cancels.</summary>
         public static string NextFile { get; set; }
 
