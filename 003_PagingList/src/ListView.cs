@@ -61,6 +61,14 @@ namespace PagingList
 
         public Task StartLoadingDataAsync() => LoadData();
 
+        /// <summary>
+        /// Starts loading the next page without waiting for it.
+        /// </summary>
+        public void StartLoadingData()
+        {
+            LoadData();
+        }
+
         public int PageIndex = 1;
 
         public IndexedListView()
@@ -77,6 +85,27 @@ namespace PagingList
             PageIndex = 1;
             TotalItems = 0;
             IndexedItemsSource?.Clear();
+        }
+
+        /// <summary>
+        /// A non-null Items becomes the list and counts as already loaded up to PageIndex; null
+        /// clears the list and fetches again from page 1.
+        /// </summary>
+        public void RelaodList(ObservableCollection<IIndexedItemsSource> Items, int PageIndex)
+        {
+            this.PageIndex = PageIndex;
+            if (Items != null)
+            {
+                LoadingChanged?.Invoke(null, true);
+                IndexedItemsSource = Items;
+                TotalItems = IndexedItemsSource.Count;
+                LoadingChanged?.Invoke(null, false);
+            }
+            else
+            {
+                ResetList();
+                StartLoadingData();
+            }
         }
 
         private static void IndexedItemsSourceChanged(BindableObject bindable, object oldvalue, object newvalue)
@@ -173,5 +202,17 @@ namespace PagingList
     public interface IIndexedItemsSource
     {
         int Index { get; set; }
+    }
+}
+
+namespace PagingList.Core
+{
+    /// <summary>
+    /// An observable collection for paged results whose items are compared by Equals, which
+    /// subclasses override to say when two copies stand for the same item.
+    /// </summary>
+    public class ObservablePagingCollection<T> : ObservableCollection<T>
+    {
+        protected virtual bool Equals(T x, T y) => EqualityComparer<T>.Default.Equals(x, y);
     }
 }

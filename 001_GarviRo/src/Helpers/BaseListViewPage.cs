@@ -47,7 +47,7 @@ namespace GarviRo.Helpers
                 ee.TrackError();
             }
         }
-        protected abstract Func<int, CancellationTokenSource, IEnumerable<IIndexedItemsSource>> ItemSourceFunc { get; }
-        protected abstract IndexedListView BaseMainListView { get; }
+        protected abstract Func<int, CancellationTokenSource, IEnumerable<PagingList.IIndexedItemsSource>> ItemSourceFunc { get; }
+        protected abstract PagingList.IndexedListView BaseMainListView { get; }
     }
 }

@@ -12,10 +12,7 @@ using static GarviRo.CommonUtilities.CommonData;
 using System.Collections.Generic;
 using GarviRo.Interfaces;
 using GarviRo.Models;
-using GarviRo.GlobalResources;
 using FFImageLoading.Forms;
-using GarviRo.Models.Volatile;
-using GarviRo.Services.ExhibitorServices;
 
 namespace GarviRo.Helpers
 {
@@ -85,7 +82,7 @@ namespace GarviRo.Helpers
             
                 // Any platform other than Android is reported as "IOS". The post is not awaited,
                 // so failures are not seen here.
-                NewClient.PostDataAsync<object, object>(model: new { DevicePlatform = Device.RuntimePlatform == Device.Android ? "Android" : "IOS", Token = Token, Uuid = UUID }, subUrl: "PushNotification/Register");
+                NewClient.PostDataAsync<object, object>(sender: new { DevicePlatform = Device.RuntimePlatform == Device.Android ? "Android" : "IOS", Token = Token, Uuid = UUID }, Url: "PushNotification/Register");
         }
 
         public void InsertDeviceDetail()

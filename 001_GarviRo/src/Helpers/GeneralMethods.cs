@@ -206,7 +206,7 @@ namespace GarviRo.Helpers
         #endregion
 
         #region DownloadFileMethods
-        public static async Task DownloadFileUsingNatve(string link, string fileName = null)
+        public static async Task DownloadFileUsingNatve(this string link, string fileName = null)
         {
             if (!Uri.TryCreate(link, UriKind.RelativeOrAbsolute, out Uri uri))
             {
@@ -783,7 +783,7 @@ namespace GarviRo.Helpers
         {
             if (string.IsNullOrEmpty(mailId))
                 return;
-            Email.ComposeAsync(new EmailMessage
+            Xamarin.Essentials.Email.ComposeAsync(new EmailMessage
             {
                 To = new List<string>() { mailId }
             });

@@ -3,10 +3,11 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Internals;
+using CachedImage = FFImageLoading.Forms.CachedImage;
 
 namespace GarviRo.LiveWall
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetailPage : ContentPage
     {
         /// <summary>
@@ -195,6 +196,12 @@ namespace GarviRo.LiveWall
 
             frameMenu.Content = menuGrid;
             grid.Children.Add(frameMenu);
+
+            // The row gets its own name scope holding frameMenu, so EditCommentCommand finds this
+            // row's menu with FindByName.
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(grid, nameScope);
+            ((INameScope)nameScope).RegisterName("frameMenu", frameMenu);
 
             cell.View = grid;
             return cell;

@@ -39,6 +39,7 @@ namespace GarviRo.LiveWall
         public DetailPage(int WallId, int CommentId = -1)
         {
             InitializeComponent();
+            MainListView.ItemTemplate = new DataTemplate(CreateCommentCell);
             KeyBoardHelper.SetKeyBoardHelper(this, EditorGird);
             this.WallId = WallId;
             EditCommand = new Command(async (item) =>

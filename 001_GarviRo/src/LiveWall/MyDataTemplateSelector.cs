@@ -30,9 +30,9 @@ namespace GarviRo.LiveWall
             
             switch (vm.Post_Type)
             {
-                case PostDataModel.PostType.Image:
+                case PostDataModel.PostType.ImagePost:
                     return imageCell;
-                case PostDataModel.PostType.Text:
+                case PostDataModel.PostType.TextPost:
                     return textCell;
                 case PostDataModel.PostType.ImageAndText:
                     return imageAndtextCell;

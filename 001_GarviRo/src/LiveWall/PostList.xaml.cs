@@ -19,15 +19,15 @@ namespace GarviRo.LiveWall
         private View LastOpend;
         public Command EditCommand { get; set; }
         public Command DeleteCommand { get; set; }
-        public ObservableCollection<PostListModel> Postlist { get; set; }
-        public ObservableCollection<PostListModel> SearchPostlist { get; set; }
+        public ObservableCollection<PagingList.IIndexedItemsSource> Postlist { get; set; }
+        public ObservableCollection<PagingList.IIndexedItemsSource> SearchPostlist { get; set; }
         private bool FirstTime = true;
         public PostList(Action<int> ActionOnDeletePost)
         {
             InitializeComponent();
 
             AnyAction = ActionOnDeletePost;
-            Postlist = listview.IndexedItemsSource = new ObservableCollection<PostListModel>();
+            Postlist = listview.IndexedItemsSource = new ObservableCollection<PagingList.IIndexedItemsSource>();
             StartUp();
             
             ToolbarItems.Add(new ToolbarItem("Search", "search.png" ,async()=> 
@@ -40,7 +40,7 @@ namespace GarviRo.LiveWall
         /// Search-mode page: starts from a copy of the caller's loaded posts and page position, so
         /// the search screen opens without refetching.
         /// </summary>
-        private PostList(ObservableCollection<PostListModel> Postlist, int PageIndex, Action<int> ActionOnDeletePost)
+        private PostList(ObservableCollection<PagingList.IIndexedItemsSource> Postlist, int PageIndex, Action<int> ActionOnDeletePost)
         {
             {
                 InitializeComponent();
@@ -48,8 +48,8 @@ namespace GarviRo.LiveWall
                     MainGrid.Margin = new Thickness(0, 20, 0, 0);
                 AnyAction = ActionOnDeletePost;
                 StartUp();
-                this.Postlist = listview.IndexedItemsSource = new ObservableCollection<PostListModel>(Postlist);
-                SearchPostlist = new ObservableCollection<PostListModel>();
+                this.Postlist = listview.IndexedItemsSource = new ObservableCollection<PagingList.IIndexedItemsSource>(Postlist);
+                SearchPostlist = new ObservableCollection<PagingList.IIndexedItemsSource>();
                 NavigationPage.SetHasNavigationBar(this, false);
                 CustomRenderers.SearchBar bar = new CustomRenderers.SearchBar(Postlist, SearchPostlist, listview,
                    (searchText, ResetData) =>
@@ -101,8 +101,8 @@ namespace GarviRo.LiveWall
             DeleteCommand = new Command(DeletePost);
             // Blocks on the API call with .Result; an exception here surfaces through the list's
             // loader rather than being awaited.
-            listview.ItemSourceFunc = (pageIndex) => ApiCalls.GetPostList(pageIndex, SearchText).Result.PostLst;
-            listview.LoadingChanged += (e) =>
+            listview.ItemSourceFunc = (pageIndex, token) => ApiCalls.GetPostList(pageIndex, SearchText).Result.PostLst;
+            listview.LoadingChanged += (s, e) =>
             {
                 // The pull-to-refresh spinner mirrors loading state; the no-record view is applied
                 // only once loading ends.

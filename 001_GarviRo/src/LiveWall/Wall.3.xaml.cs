@@ -1,25 +1,16 @@
 using GarviRo.Helpers;
-using GarviRo.LiveWall.Interface;
 using GarviRo.LiveWall.Model;
-using GarviRo.LiveWall.ViewModel;
 using FFImageLoading.Forms;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GarviRo.LiveWall.Design;
 using Xamarin.Essentials;
 using Microsoft.AppCenter.Crashes;
 
 namespace GarviRo.LiveWall
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Wall : BaseContentPage
     {
-        public Wall()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the ViewCell for one wall post; every binding path is taken from PostDataModel by
         /// nameof, so renaming a property there breaks the build here instead of failing silently

@@ -14,6 +14,7 @@ using FFImageLoading.Forms;
 using FFImageLoading.Cache;
 using GarviRo.Helpers;
 using GarviRo;
+using GarviRo.LiveCast.Views;
 namespace GarviRo.LiveWall
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -27,6 +28,8 @@ namespace GarviRo.LiveWall
         readonly List<Task> CurrentTask;
         public Wall()
         {
+            // The page's item template binds its like, comment, edit and menu commands to this
+            // page through x:Reference.
             InitializeComponent();
             CurrentTask = new List<Task>();
             BindingContext = this;
@@ -239,13 +242,13 @@ namespace GarviRo.LiveWall
                 ObservableCollection<PostDataModel> TempPosts = string.IsNullOrEmpty(SearchEntry.Text) ? Posts : SearchResultPosts;
                 int CommentCount = 5;
                 int PostId = -1;
-                // For Bottom, the first post's id is sent as the paging cursor. An empty
-                // collection keeps -1.
+                // For Bottom, the last post's id is sent as the paging cursor, so the next older
+                // page is fetched. An empty collection keeps -1.
                 if (Direction == WallSearch.DirectionEnum.Bottom)
                 {
                     if (TempPosts != null && TempPosts.Count != 0)
                     {
-                        PostId = TempPosts[0].PostId;
+                        PostId = TempPosts[TempPosts.Count - 1].PostId;
                     }
                 }
                 else
@@ -272,9 +275,9 @@ namespace GarviRo.LiveWall
 
                 if (pageResult != null)
                 {
-                    // Bottom results go through the insert path. Top results are appended, because
-                    // RefreshData has just emptied the collection.
-                    this.AddOrInsertInCollection(TempPosts, pageResult, Direction == WallSearch.DirectionEnum.Bottom);
+                    // Both are appended: Bottom results are the older posts below the last one, and
+                    // Top results fill the collection that RefreshData has just emptied.
+                    this.AddOrInsertInCollection(TempPosts, pageResult, false);
                 }
             }
             catch (Exception ex)

@@ -67,6 +67,9 @@ namespace GarviRo.Views
                         var updatepwd = await ApiCalls.ChangePassword(confirm.Text, oldpass.Text);
                         if (updatepwd)
                         {
+                            // The stored password follows the change, so the next start still
+                            // signs in by itself.
+                            await LoginHelper.SaveValue(LoginHelper.UserValues.Password, confirm.Text);
                             await DisplayAlert("", "Password changed succsesfully.", "OK");
                             await DrawerPage.SetMainPageAsLandingPage(false);
                         }

@@ -45,7 +45,7 @@ namespace GarviRo.Views
 
         private void TapGestureRecognizer_Tapped_3(object sender, EventArgs e)
         {
-            GeneralMethods.OpenLink(contactUsDetails.Email);
+            GeneralMethods.OpenMailToSend(contactUsDetails.Email);
         }
 
         private void TapGestureRecognizer_Tapped_4(object sender, EventArgs e)

@@ -11,7 +11,6 @@ using GarviRo.CommonUtilities;
 using GarviRo.BusinessLogic;
 using GarviRo.Chat.Views;
 using GarviRo.LiveCast.Views;
-using GarviRo.Views.Feedback;
 using GarviRo.Delegates.Views;
 using GarviRo.B2B.Views;
 using GarviRo.LiveWall;
@@ -46,7 +45,7 @@ namespace GarviRo.Views
         {MenuItemType.Partners, typeof(CommingSoonPage)},
         {MenuItemType.SocialFeed, typeof(Wall)},                                           /*SocialFeed now shows the Wall */
         {MenuItemType.Notifications, typeof(NotificationPage)},
-        {MenuItemType.FocusSector, typeof(FocusSector)},
+        {MenuItemType.FocusSector, typeof(FocusSector.FocusSector)},
         {MenuItemType.Feedback, typeof(feedback)},
         {MenuItemType.Retrospective, typeof(DownloadPdfListPage)},
         {MenuItemType.Speaker, typeof(SpeakersTabbedPage)},
@@ -190,14 +189,16 @@ namespace GarviRo.Views
             try
             {
                 // Shows sign-in for the LogIn item, or for a section needing login while signed
-                // out. With no AfterLogin action, a successful login rebuilds the landing page
-                // with a forced refresh.
+                // out. With no AfterLogin action, a successful login rebuilds the drawer with a
+                // forced refresh: on the landing page for the LogIn item, else on the section.
                 if (menuItem.Id == MenuItemType.LogIn || (menuItem.LoginRequired && !LoginHelper.IsUserLoggedIn))
                 {
                     Action action = AfterLogin;
                     if (AfterLogin == null)
                     {
                         action = () => SetMainPageAsLandingPage(true);
+                        if (menuItem.Id != MenuItemType.LogIn)
+                            action = () => InitDrawerPageAsync(GetSectionDetails, menuItem, true);
                     }
                     page = new NavigationPage(new LogIn(action));
                 }

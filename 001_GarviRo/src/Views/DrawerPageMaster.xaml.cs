@@ -90,7 +90,7 @@ namespace GarviRo.Views
             try
             {
                 await DrawerPage.SetDetailPageAsync(DrawerPage.GetPageAsync(new HomeMenuItem
-                    { LoginRequired = true, Id = MenuItemType.Profile }).ConfigureAwait(false));
+                    { LoginRequired = true, Id = MenuItemType.Profile })).ConfigureAwait(false);
             }
             catch (Exception ex)
             {

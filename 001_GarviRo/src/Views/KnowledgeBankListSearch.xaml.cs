@@ -2,7 +2,6 @@ using GarviRo.BusinessLogic;
 using GarviRo.CustomRenderers.CustomCheckBox;
 using GarviRo.Helpers;
 using GarviRo.Models;
-using GarviRo.Service.Constant;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -308,13 +307,13 @@ namespace GarviRo.Views
             switch (changeWhich)
             {
                 case ChangeWhich.Both:
-                    sectorLabel.Text = SelectedSectorList?.Select(x => x.SectorName).
-                        OrderBy(x => x).StringJoin();
+                    sectorLabel.Text = GeneralMethods.StringJoin(SelectedSectorList?.Select(x => x.SectorName).
+                        OrderBy(x => x));
                     Type_label.Text = SelectedResourceType?.KMResourceType;
                     break;
                 case ChangeWhich.First:
-                    sectorLabel.Text = SelectedSectorList?.Select(x => x.SectorName).
-                         OrderBy(x => x).StringJoin();
+                    sectorLabel.Text = GeneralMethods.StringJoin(SelectedSectorList?.Select(x => x.SectorName).
+                         OrderBy(x => x));
                     break;
                 case ChangeWhich.Second:
                     Type_label.Text = SelectedResourceType?.KMResourceType;
@@ -451,8 +450,8 @@ namespace GarviRo.Views
                 {
 
                     var datastring = paramater.Split(',');
-                    var Label = FindByName<View>(datastring[0]);
-                    var Entry = FindByName<View>(datastring[1]) as Entry;
+                    var Label = this.FindByName<View>(datastring[0]);
+                    var Entry = this.FindByName<View>(datastring[1]) as Entry;
 
                     var method = GetSearchAction(datastring[0]);
                    

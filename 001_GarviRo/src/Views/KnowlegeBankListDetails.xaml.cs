@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;
 using GarviRo.CustomRenderers;
 using GarviRo.BusinessLogic;
-using GarviRo.Services;
 using System.IO;
 
 namespace GarviRo.Views

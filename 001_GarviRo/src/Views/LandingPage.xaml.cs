@@ -4,8 +4,6 @@ using GarviRo.CustomRenderers;
 using GarviRo.Helpers;
 using GarviRo.Interfaces;
 using GarviRo.Models;
-using GarviRo.Resources;
-using GarviRo.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

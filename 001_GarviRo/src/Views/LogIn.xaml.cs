@@ -179,11 +179,13 @@ namespace GarviRo.Views
         }
 
         /// <summary>
-        /// Returning true swallows every hardware back press on this page. The press only closes
-        /// the popup and never leaves the page.
+        /// While the forgot-password popup is open, back only closes it; otherwise back behaves as
+        /// on every other page.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
+            if (!PopUp.IsVisible)
+                return base.OnBackButtonPressed();
             PopUp.IsVisible = false;
             return true;
         }

@@ -1,7 +1,8 @@
 using System;
+using System.Threading.Tasks;
+using GarviRo.BusinessLogic;
 using GarviRo.Helpers;
 using GarviRo.Models;
-using GarviRo.Services;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -228,6 +229,30 @@ namespace GarviRo.Views
             contentLabel.VerticalOptions = LayoutOptions.FillAndExpand;
             sectionFrame.Content = contentLabel;
             container.Children.Add(sectionFrame);
+        }
+
+        /// <summary>
+        /// The signed-in user's profile; the page binds to it.
+        /// </summary>
+        protected override async Task LoadDataAsync()
+        {
+            try
+            {
+                Indicator.IsVisible = true;
+                var profileDetails = await ApiCalls.GetProfileDetails();
+                if (profileDetails != null)
+                {
+                    BindingContext = profileDetails;
+                }
+            }
+            catch (Exception e)
+            {
+                e.TrackError();
+            }
+            finally
+            {
+                Indicator.IsVisible = false;
+            }
         }
 
         private object FindResource(string key)

@@ -1,5 +1,4 @@
 using GarviRo.BusinessLogic;
-using GarviRo.Handler;
 using GarviRo.Helpers;
 using GarviRo.Models;
 using FFImageLoading.Forms;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using GarviRo.Helpers;
 using GarviRo.Models;
-using GarviRo.UIHelpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -25,9 +25,10 @@ namespace GarviRo.Views
         {
             try
             {
-                // Logged-in users never see the email popup.
+                // Logged-in users never see the email popup; their own e-mail is used.
                 if (LoginHelper.IsUserLoggedIn)
                 {
+                    ResetEmail.Text = LoginHelper.LogInModel.Email;
                     await GetFeedBack();
                 }
                 else

@@ -16,6 +16,11 @@ namespace Android.OS
 
         public string GetString(string key) => values.TryGetValue(key, out var value) ? value?.ToString() : null;
 
+        public void PutLong(string key, long value) => values[key] = value;
+
+        public long GetLong(string key, long defaultValue) =>
+            values.TryGetValue(key, out var value) && value is long number ? number : defaultValue;
+
         public bool IsEmpty => values.Count == 0;
 
         private class Boxed : Java.Lang.Object

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GarviRo.MyProfile.Views;
 using Xamarin.Essentials;
 using GarviRo.CustomRenderers;
 using GarviRo.Models;
@@ -13,12 +12,9 @@ using GarviRo.B2B.Requests.Views;
 using GarviRo.B2B.MySchedule.Views;
 using GarviRo.B2B.Models;
 using GarviRo.Delegates.Views;
-using GarviRo.B2B.Speakers.Views;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using GarviRo.B2B.Speakers;
 using System.Threading.Tasks;
-using Xamarin.Forms.Extended;
 using GarviRo.ProjectProposals;
 
 namespace GarviRo.B2B.Views

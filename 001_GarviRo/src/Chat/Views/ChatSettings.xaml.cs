@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using GarviRo.Chat.Models;
 using GarviRo.Helpers;
+using FFImageLoading;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -25,7 +26,7 @@ namespace GarviRo.Chat.Views
             InitializeComponent();
             FontSizeValue = (double)Application.Current.Resources["DynamicChatFont"];
 
-            SizeSlider = new Slider(minimum: 10, maximum: 25, value: FontSizeValue)
+            SizeSlider = new Slider(min: 10, max: 25, val: FontSizeValue)
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
@@ -155,7 +156,7 @@ namespace GarviRo.Chat.Views
         {
             WallpaperOptions.TranslationY = 150;
             WallpaperOptions.IsVisible = true;
-            WallpaperOptions.TranslateTo(translationX: 0, translationY: 0, easing: Easing.SpringIn, length: 400);
+            WallpaperOptions.TranslateTo(x: 0, y: 0, easing: Easing.SpringIn, length: 400);
         }
 
         async void OpenGallery(object sender, System.EventArgs e)
@@ -245,7 +246,7 @@ namespace GarviRo.Chat.Views
             Indicator.IsVisible = false;
             // IsVisible is cleared only after the slide-out, so the animation stays visible. The
             // completion may run off the UI thread, which is why it marshals back.
-            WallpaperOptions.TranslateTo(translationX: 0, translationY: WallpaperOptions.Height, easing: Easing.SpringOut, length: 250).ContinueWith((t) =>
+            WallpaperOptions.TranslateTo(x: 0, y: WallpaperOptions.Height, easing: Easing.SpringOut, length: 250).ContinueWith((t) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -66,6 +66,12 @@ namespace GarviRo.Chat.Views
                 Command = SettingsCommand,
                 Icon = "SettingsWhite.png"
             });
+            this.ToolbarItems.Add(new ToolbarItem
+            {
+                Text = "New Group",
+                Order = ToolbarItemOrder.Secondary,
+                Command = CreateGroupCommand
+            });
             BindingContext = this;
         }
         /// <summary>
@@ -225,7 +231,7 @@ namespace GarviRo.Chat.Views
         }
         private async void GoToContatList(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new ContactListPage("Contacts", "", "", "", null));
+            await Navigation.PushAsync(new ContactTabbedPage(false));
 
         }
 
@@ -473,7 +479,7 @@ namespace GarviRo.Chat.Views
         private bool ClearSelection()
         {
             if (NavigationPage.GetHasNavigationBar(this)) return true;
-            SelectedUnPinConversations.ForEach(x => x.IsSelected = false);
+            SelectedPinConverastions.ForEach(x => x.IsSelected = false);
             SelectedPinConverastions.Clear();
             SelectedUnPinConversations.ForEach(x => x.IsSelected = false);
             SelectedUnPinConversations.Clear();

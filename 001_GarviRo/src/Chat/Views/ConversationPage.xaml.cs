@@ -7,7 +7,6 @@ namespace GarviRo.Chat.Views
     using GarviRo.Views;
     using FFImageLoading.Forms;
     using FFImageLoading.Transformations;
-    using PagingList.InfiniteScrolling;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -44,6 +43,7 @@ namespace GarviRo.Chat.Views
             MainList.ItemTemplate = new MessageTemplateSelector(IsGroup);
             this.PersonName = PersonName;
             ImageLink = PersonImageLink;
+            Info = new Banner { Line1 = PersonName, ImageUrl = PersonImageLink };
             ChatModel = new GetChatModel()
             {
                 PageIndex = 0,
@@ -94,6 +94,7 @@ namespace GarviRo.Chat.Views
             MainList.ItemAppearing += MainList_ItemAppearing;
 
             BindingContext = this;
+            TitleGrid.BindingContext = Info;
 
             AttachKeyboardHandler();
 
@@ -305,7 +306,7 @@ namespace GarviRo.Chat.Views
             if (data == null)
                 return;
             List<ChatDetail> messageList = data.ChatDetail;
-            TitleGrid.BindingContext = new { ImageLink = data.UserProfile, Name = PersonName };
+            Info.ImageUrl = data.UserProfile;
             EditorEnable(data.IsAvailable, isAvailableForChat);
             if (Direction == DirectionEnum.Top)
             {
@@ -525,8 +526,11 @@ namespace GarviRo.Chat.Views
             if (ChatModel.IsGroup)
             {
 
-                await Navigation.PushAsync(new GroupInfo(MediaIsEdit ? null : groupInfo, ChatModel.ToContactId, (IsMute) => GroupMute = IsMute, () =>
+                await Navigation.PushAsync(new GroupInfo(MediaIsEdit ? null : groupInfo, ChatModel.ToContactId, (IsMute) => GroupMute = IsMute, async () =>
                     {
+                        // GroupInfo may hold its own copy of the group, so the renamed or
+                        // re-pictured group is read again for the title.
+                        groupInfo = await ApiCalls.GetGroupDetail(ChatModel.ToContactId);
                         Info.Line1 = groupInfo.GroupName;
                         Info.ImageUrl = string.IsNullOrEmpty(groupInfo.GroupProfile) ? "GroupIcon.png" : groupInfo.GroupProfile;
                         OnPropertyChanged(nameof(Info));
@@ -534,8 +538,7 @@ namespace GarviRo.Chat.Views
             }
             else
             {
-                // Contact ids of people are expected to be numeric; a non-numeric id throws here.
-                await Navigation.PushAsync(new ProfilePage(Convert.ToInt32(ChatModel.ToContactId)));
+                await Navigation.PushAsync(new ProfilePage(await ApiCalls.GetProfileDetails(ChatModel.ToContactId), this));
             }
         }
 

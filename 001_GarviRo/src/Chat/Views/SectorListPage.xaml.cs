@@ -46,6 +46,8 @@ namespace GarviRo.Chat.Views
         {
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
+            // The copied rows are shown as they are; OnAppearing must not load them again.
+            IsFirstTime = false;
             base.Title = Title;
             BindedItems = Items;
             MainList.ItemsSource = BindedItems;

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace GarviRo.CustomRenderers.CustomRadioButtonSample
 {
-    public class CustomRadioButton : View
+    public class CustomRadioButton : ContentView
     {
         public static readonly BindableProperty CheckedProperty =
         BindableProperty.Create("Checked", typeof(bool), typeof(CustomRadioButton), default(bool),
@@ -48,7 +48,7 @@ namespace GarviRo.CustomRenderers.CustomRadioButtonSample
             get => this.GetValue<Color>(TextColorProperty);
             set => SetValue(TextColorProperty, value);
         }
-        public event System.EventHandler<EventArgs<bool>> CheckedChanged;
+        public event System.EventHandler<bool> CheckedChanged;
     }
 
 }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using GarviRo.Delegates.Models;
 using GarviRo.Helpers;
 using GarviRo.B2B.Views;
-using GarviRo.B2B.ViewModels;
 
 namespace GarviRo.Delegates.Views
 {

@@ -12,7 +12,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GarviRo.Authentication.Views;
 using GarviRo.CustomRenderers.CustomCheckBox;
 
 namespace GarviRo.Delegates.Views
@@ -29,19 +28,23 @@ namespace GarviRo.Delegates.Views
             InitializeComponent();
             // The bookmarked-only filter, the request flag and the field used on refresh all start
             // from the same constructor argument, so the page reopens in the mode it was created
-            // with.
-            BookmarkedCheckBox.Checked = ApiParamater.IsShortList = IsBookMask = _IsBookMask;
+            // with. The box is set without raising its handler, so only the load below starts.
+            BookmarkedCheckBox.ChangeCheckbox_wihtout_RaisingEvent(BookmarkedCheckBox_CheckedChanged, ApiParamater.IsShortList = IsBookMask = _IsBookMask);
             MainSearchBar.Text = ApiParamater.Name;
             SendMeetingRequestCommand = new Command<DelegatesModel>(async (id) => await SendMeetingRequest(id));
             MainListView.RefreshCommand = new Command(() =>
             {
                 // Refresh clears the search text, the select-all state and the filter back to the
-                // constructor's mode before reloading from the first page.
+                // constructor's mode before reloading from the first page. The box and the search
+                // bar are reset without raising their handlers, which would each start a load of
+                // their own.
                 MainListView.IsRefreshing = false;
                 IsSelectedForAll = false;
                 SearchFor = string.Empty;
-                BookmarkedCheckBox.Checked = IsBookMask;
+                BookmarkedCheckBox.ChangeCheckbox_wihtout_RaisingEvent(BookmarkedCheckBox_CheckedChanged, ApiParamater.IsShortList = IsBookMask);
+                MainSearchBar.TextChanged -= MainSearchBar_TextChanged;
                 MainSearchBar.Text = string.Empty;
+                MainSearchBar.TextChanged += MainSearchBar_TextChanged;
                 chkSelectAll.IsChecked = false;
                 MainListView.ResetList();
                 MainListView.StartLoadingData();
@@ -58,7 +61,7 @@ namespace GarviRo.Delegates.Views
                 Totle.Text = string.Format("Total Projects ({0})", TotleCount);
                 Totle.IsVisible = this.TotleCount != 0;
             };
-            this.MainListView.ItemSourceFunc += (x) => GetList(x);
+            this.MainListView.ItemSourceFunc += (x, token) => GetList(x);
             this.MainListView.StartLoadingData();
 
         }

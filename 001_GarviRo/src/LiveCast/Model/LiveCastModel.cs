@@ -1,4 +1,3 @@
-using GarviRo.SharedCode.Models;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

@@ -1,5 +1,6 @@
 using GarviRo.Helpers;
 using GarviRo.LiveWall.Model;
+using PagingList;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -23,6 +24,14 @@ namespace GarviRo.LiveWall.BusinessLogic
             return Task.Run(() =>
                             NewClient.PostDataAsync<WallSearch, List<PostDataModel>>(wall, GetWallUrl).Result
             );
+        }
+        /// <summary>
+        /// One page of the feed: Top gives the newest posts, Bottom the posts older than
+        /// search.PostId. Same request and response as GetWallData.
+        /// </summary>
+        public static Task<BasePagingList<PostDataModel>> GetWallPost(WallSearch search)
+        {
+            return NewClient.PostDataAsync<WallSearch, BasePagingList<PostDataModel>>(search, GetWallUrl);
         }
         public static Task<List<PostDataModel>> PostWallData(PostDataModel post)
         {

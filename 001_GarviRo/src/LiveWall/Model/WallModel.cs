@@ -387,7 +387,15 @@ namespace GarviRo.LiveWall.Model
         /// Sent as the enum name, "Top" or "Bottom"; the field itself is ignored so only this
         /// string reaches the JSON.
         /// </summary>
-        public string Direction { get { return direction.ToString(); } }
+        [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
+        public DirectionEnum Direction { get { return direction; } set { direction = value; } }
+        /// <summary>
+        /// The paging cursor: 0 for the first page, otherwise the id of the post the next page
+        /// follows.
+        /// </summary>
+        public int PostId { get; set; }
+        public int PageSize { get; set; }
+        public int CommCount { get; set; }
         public string RawPostedOn { get; set; }
         public string LastItemId { get; set; }
         public string SearchText { get; set; }
@@ -427,7 +435,7 @@ namespace GarviRo.LiveWall.Model
         public int CommentCount { get; set; }
     }
     
-    public class PostListModel
+    public class PostListModel : PagingList.IIndexedItemsSource
     {
         [JsonProperty("WallId")]
         public int WallId { get; set; }

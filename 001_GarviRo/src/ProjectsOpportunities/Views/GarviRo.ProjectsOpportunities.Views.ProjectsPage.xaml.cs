@@ -6,6 +6,8 @@ namespace GarviRo.ProjectsOpportunities.Views {
 
     public partial class ProjectsPage : GarviRo.Helpers.BaseContentPage {
         private sealed partial class bk {
+            internal ProjectsPage root;
+
             /// <summary>
             /// Builds one list cell as a seven-row, three-column grid. Column 0 holds header labels
             /// and columns 1-2 hold bound values, except rows 5 and 6, whose column 0 holds the
@@ -98,12 +100,12 @@ namespace GarviRo.ProjectsOpportunities.Views {
                 selectCheckBox.HorizontalOptions = LayoutOptions.End;
                 selectCheckBox.VerticalOptions = LayoutOptions.Center;
                 // The handler fires on every CheckedChanged, including changes pushed in by the
-                // one-way IsSelected binding when a cell is bound or recycled. It cannot assume
+                // IsSelected binding when a cell is bound or recycled. It cannot assume
                 // each call comes from a user tap.
                 selectCheckBox.CheckedChanged += root.SingleCheckChanged;
-                // Binding is one-way, so a tap never writes IsSelected back to the item. Selection
-                // state reaches the model only through SingleCheckChanged.
-                selectCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("IsSelected", BindingMode.OneWay));
+                // Two-way, so a tap writes IsSelected back to the item before SingleCheckChanged
+                // runs, and GetSelectedIds sees the tick.
+                selectCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("IsSelected", BindingMode.TwoWay));
                 indexLayout.Children.Add(selectCheckBox);
                 grid.Children.Add(indexLayout);
 

@@ -15,11 +15,11 @@ namespace GarviRo.ProjectsOpportunities.Views
 {
     public partial class ProjectsPage : BaseContentPage
     {
-        void CheckBox_CheckedChanged(System.Object sender, Xamarin.Forms.TappedEventArgs e)
+        void CheckBox_CheckedChanged(System.Object sender, Xamarin.Forms.CheckedChangedEventArgs e)
         {
             try
             {
-                if (Convert.ToBoolean(e.Parameter))
+                if (e.Value)
                 {
                     // The header box is checked only when every sector is selected. An empty list
                     // also counts, since 0 equals 0. Setting IsChecked here does raise the

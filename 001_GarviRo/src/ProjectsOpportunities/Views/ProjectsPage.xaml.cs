@@ -40,6 +40,10 @@ namespace GarviRo.ProjectsOpportunities.Views
         public ProjectsPage(TabDetail tab, bool _ShowContactDetail = false)
         {
             InitializeComponent();
+            // The rows of the project list and of the two filter pop-ups are built in code.
+            MainList.ItemTemplate = new DataTemplate(() => new bk { root = this }.LoadDataTemplate());
+            popuplist.ItemTemplate = new DataTemplate(() => new CountryItemTemplate { root = this }.LoadDataTemplate());
+            popuplists.ItemTemplate = new DataTemplate(() => new SectorItemTemplate { root = this }.LoadDataTemplate());
             // Static flag that makes the next OnAppearing call ResetList once. It is static, so
             // any code can set it to force a reload when the page is shown again.
             CallFirstTime = true;

@@ -18,6 +18,7 @@ using FFImageLoading;
 using Android.Graphics;
 using Xamarin.Essentials;
 using Microsoft.AppCenter.Distribute;
+using GarviRo.Helpers;
 
 namespace GarviRo.Droid
 {
@@ -114,7 +115,6 @@ namespace GarviRo.Droid
             FirebasePushNotificationManager.ProcessIntent(this, Intent, true);
             Xamarin.Essentials.Platform.Init(this, bundle);
             receiver = new MyDownloadReceiver();
-            RegisterReceiver(receiver, new IntentFilter(DownloadManager.ActionDownloadComplete));
         }
 
         protected override void OnResume()

@@ -1,5 +1,4 @@
 using GarviRo.B2B.Requests.Models;
-using GarviRo.Data;
 using GarviRo.Helpers;
 using PagingList;
 using System;
@@ -101,7 +100,7 @@ namespace GarviRo.B2B.Requests.Views
         /// </summary>
         protected override PagingList.IndexedListView BaseMainListView => MainListView;
 
-        protected override Func<int, CancellationTokenSource, IEnumerable<IIndexedItemsSource>> ItemSourceFunc { get; }
+        protected override Func<int, CancellationTokenSource, IEnumerable<PagingList.IIndexedItemsSource>> ItemSourceFunc { get; }
 
         protected override void OnAppearing()
         {

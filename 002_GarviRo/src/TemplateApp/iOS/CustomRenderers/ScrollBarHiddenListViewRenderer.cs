@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ListView), typeof(TemplateApp.iOS.CustomRenderers.ScrollBarHiddenListViewRenderer))]
+
 namespace TemplateApp.iOS.CustomRenderers
 {
     class ScrollBarHiddenListViewRenderer : ListViewRenderer

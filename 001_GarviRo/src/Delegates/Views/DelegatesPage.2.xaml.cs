@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace GarviRo.Delegates.Views
-{
-    public partial class DelegatesPage : ContentPage
-    {
-    }
-}
