@@ -16,7 +16,10 @@ namespace GarviRo.StandIn
             Console.WriteLine(session.Screen.Print());
             while (true)
             {
-                if (!Console.IsInputRedirected)
+                // The prompt; a script (or a test) that feeds the commands reads it as the end of each screen.
+                if (Console.IsInputRedirected)
+                    Console.WriteLine(">");
+                else
                     Console.Write("> ");
                 var line = Console.ReadLine();
                 if (line == null)

@@ -72,9 +72,11 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// Waits until the UI thread is idle, no request is under way and the process is (nearly) not using the CPU,
         /// continuously for <paramref name="quiet"/>, running <paramref name="sync"/> on the UI thread meanwhile
-        /// (the screen's renderer pass). Gives up after <paramref name="limit"/>.
+        /// (the screen's renderer pass), and at least <paramref name="minimum"/> in all (short delays the app starts
+        /// with a command, such as a drawer closing a moment after its page changed, run out meanwhile). Gives up after
+        /// <paramref name="limit"/>.
         /// </summary>
-        public static void Settle(Action sync, TimeSpan quiet, TimeSpan limit)
+        public static void Settle(Action sync, TimeSpan quiet, TimeSpan minimum, TimeSpan limit)
         {
             var process = Process.GetCurrentProcess();
             var wall = Stopwatch.StartNew();
@@ -82,14 +84,26 @@ namespace Xamarin.Forms.Platform.Android
             process.Refresh();
             var cpu = process.TotalProcessorTime;
             var sample = wall.Elapsed;
-            while (wall.Elapsed < limit)
+            for (int round = 0; wall.Elapsed < limit; round++)
             {
-                UiThread.Invoke(sync);
-                Thread.Sleep(20);
+                // The renderer pass runs every 100 ms; its own CPU time does not count as the app's work.
+                var syncTime = TimeSpan.Zero;
+                if (round % 4 == 0)
+                {
+                    var started = wall.Elapsed;
+                    if (!UiThread.TryInvoke(() =>
+                    {
+                        sync();
+                        return true;
+                    }, limit - wall.Elapsed, out _))
+                        return;
+                    syncTime = wall.Elapsed - started;
+                }
+                Thread.Sleep(25);
                 process.Refresh();
                 var cpuNow = process.TotalProcessorTime;
                 var now = wall.Elapsed;
-                double load = (cpuNow - cpu).TotalMilliseconds / Math.Max(1, (now - sample).TotalMilliseconds);
+                double load = ((cpuNow - cpu) - syncTime).TotalMilliseconds / Math.Max(1, (now - sample).TotalMilliseconds);
                 cpu = cpuNow;
                 sample = now;
                 bool busy = UiThread.IsBusy || PhoneTicker.Running || Requests > 0 || load > 0.35;
@@ -99,7 +113,7 @@ namespace Xamarin.Forms.Platform.Android
                     continue;
                 }
                 quietSince = quietSince ?? now;
-                if (now - quietSince.Value >= quiet)
+                if (now - quietSince.Value >= quiet && now >= minimum)
                     break;
             }
         }

@@ -110,7 +110,7 @@ namespace Xamarin.Forms.Platform.Android
         // ------------------------------------------------------------------ the commands
 
         /// <summary>Prints the screen (after the phone settles).</summary>
-        public string Show() => Act(() => { });
+        public string Show() => Act(() => { }, true, true);
 
         /// <summary>Taps line N as a finger would.</summary>
         public string Tap(int n) => Act(() => TapLine(LineAt(n)), false);
@@ -216,8 +216,56 @@ namespace Xamarin.Forms.Platform.Android
             var list = LineAt(n).Element as ListView ?? throw new ScreenException($"line {n} is not a list");
             var row = Rows(list).FirstOrDefault(r => !r.Header && r.Global == i) ?? throw new ScreenException($"the list has no row {i}");
             Reveal(list, i);
+            // A finger on the middle of the row: the view there takes the touch when it listens for taps.
+            if (row.Cell is ViewCell viewCell && viewCell.View != null)
+            {
+                var view = viewCell.View;
+                var hit = HitTest(view, view.Width / 2, view.Height / 2);
+                for (var element = hit; element != null && element != viewCell; element = element.Parent)
+                    if (TouchView(element))
+                        return;
+            }
             TapRow(list, row);
         }, false);
+
+        /// <summary>The innermost shown view under the point (relative to <paramref name="view"/>).</summary>
+        private static Element HitTest(VisualElement view, double x, double y)
+        {
+            foreach (var child in ((IElementController)view).LogicalChildren.OfType<VisualElement>().Reverse())
+            {
+                if (!child.IsVisible || child.InputTransparent || child.Opacity <= 0)
+                    continue;
+                var b = child.Bounds;
+                if (x >= b.X && x < b.X + b.Width && y >= b.Y && y < b.Y + b.Height)
+                    return HitTest(child, x - b.X, y - b.Y);
+            }
+            return view;
+        }
+
+        /// <summary>The element takes a touch itself (a native click, a tap gesture or a button): true when it did.</summary>
+        private bool TouchView(Element element)
+        {
+            if (element is VisualElement ve && Touch(ve))
+                return true;
+            if (element is View view)
+            {
+                var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1).ToList();
+                if (taps.Count > 0)
+                {
+                    if (IsEnabledUp(view))
+                        foreach (var tap in taps)
+                            tap.SendTapped(view);
+                    return true;
+                }
+            }
+            if (element is Button || element is ImageButton)
+            {
+                if (IsEnabledUp(element))
+                    ((IButtonController)element).SendClicked();
+                return true;
+            }
+            return false;
+        }
 
         /// <summary>Presses line N long (the native view's long click, where the app's renderer listens for it).</summary>
         public string LongPress(int n) => Act(() =>
@@ -238,10 +286,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             for (var element = LineAt(n).Element; element != null && !(element is Page); element = element.Parent)
             {
-                if (element is ListView list)
+                if (element is ListView list && list.IsPullToRefreshEnabled && list.RefreshAllowed)
                 {
-                    if (!list.IsPullToRefreshEnabled || !list.RefreshAllowed)
-                        throw new ScreenException("the list cannot be pulled to refresh");
                     ((IElementController)list).SetValueFromRenderer(ListView.IsRefreshingProperty, true);
                     ((IListViewController)list).SendRefreshing();
                     return;
@@ -346,7 +392,7 @@ namespace Xamarin.Forms.Platform.Android
             commandRunning = true;
             try
             {
-                UiThread.Invoke(() =>
+                bool answered = UiThread.TryInvoke(() =>
                 {
                     bool dialogOpen;
                     lock (sync)
@@ -355,8 +401,22 @@ namespace Xamarin.Forms.Platform.Android
                         throw new ScreenException("a dialog is open: answer it (or back)");
                     if (!phoneLevel && (App == null || appClosed || IsActivityClosed()))
                         throw new ScreenException("no app is on the screen");
-                    action();
-                });
+                    try
+                    {
+                        action();
+                    }
+                    catch (ScreenException)
+                    {
+                        throw;
+                    }
+                    catch (Exception e)
+                    {
+                        Crash(e);
+                    }
+                    return true;
+                }, SettleLimit, out _);
+                if (!answered)
+                    return Text = "(the app is not responding: its UI thread is stuck)\n";
                 return Print();
             }
             catch (ScreenException)
@@ -377,12 +437,12 @@ namespace Xamarin.Forms.Platform.Android
             commandRunning = true;
             try
             {
-                InFlight.Settle(SyncUi, QuietTime, SettleLimit);
-                Text = UiThread.Invoke(() =>
+                InFlight.Settle(SyncUi, QuietTime, MinimumWait, SettleLimit);
+                Text = UiThread.TryInvoke(() =>
                 {
                     SyncUi();
                     return Render();
-                });
+                }, SettleLimit, out var text) ? text : "(the app is not responding: its UI thread is stuck)\n";
                 return Text;
             }
             finally
@@ -486,23 +546,8 @@ namespace Xamarin.Forms.Platform.Android
             // or the list row the view is in).
             for (var element = line.Element; element != null && !(element is Page); element = element.Parent)
             {
-                if (element is VisualElement ve && Touch(ve))
+                if (TouchView(element))
                     return;
-                if (element is View view)
-                {
-                    var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1).ToList();
-                    if (taps.Count > 0)
-                    {
-                        foreach (var tap in taps)
-                            tap.SendTapped(view);
-                        return;
-                    }
-                }
-                if (element is Button || element is ImageButton)
-                {
-                    ((IButtonController)element).SendClicked();
-                    return;
-                }
                 if (element is Cell rowCell)
                 {
                     TapCell(rowCell);

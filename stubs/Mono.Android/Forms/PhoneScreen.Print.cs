@@ -335,7 +335,7 @@ namespace Xamarin.Forms.Platform.Android
         private static string Field(string placeholder, string text)
         {
             var label = OneLine(placeholder);
-            return (label.Length > 0 ? "[" + label + "] " : "") + OneLine(text);
+            return ((label.Length > 0 ? "[" + label + "] " : "") + OneLine(text)).TrimEnd();
         }
 
         private static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();

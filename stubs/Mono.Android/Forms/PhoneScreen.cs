@@ -5,14 +5,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
-using System.Windows.Input;
 using Android.StandIn;
 using Xamarin.Forms.Internals;
 
@@ -56,17 +51,24 @@ namespace Xamarin.Forms.Platform.Android
                 lock (sync)
                     news.Add($"[{kind}] {OneLine(text)}");
             };
-            UiThread.Crashed += e =>
-            {
-                var text = $"{e.GetType().Name}: {e.Message}";
-                lock (sync)
-                {
-                    crashes.Add(e.ToString());
-                    news.Add("[crash] " + OneLine(text));
-                }
-                Console.Error.WriteLine("crash on the UI thread: " + e);
-            };
+            UiThread.Crashed += Crash;
             Frame();
+        }
+
+        /// <summary>An exception escaped the app's code on the UI thread: on a phone the app would crash. It is shown and kept.</summary>
+        private void Crash(Exception e)
+        {
+            while (e is TargetInvocationException && e.InnerException != null)
+                e = e.InnerException;
+            var full = e.ToString();
+            lock (sync)
+            {
+                if (crashes.Count > 0 && crashes[crashes.Count - 1] == full)
+                    return;
+                crashes.Add(full);
+                news.Add("[crash] " + OneLine($"{e.GetType().Name}: {e.Message}"));
+            }
+            Console.Error.WriteLine("crash on the UI thread: " + full);
         }
 
         /// <summary>The phone's screen (made by Forms.Init).</summary>
@@ -74,6 +76,9 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>How long the phone must stay still before the screen is printed.</summary>
         public static TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(250);
+
+        /// <summary>The shortest time the screen waits after a command before it prints.</summary>
+        public static TimeSpan MinimumWait { get; set; } = TimeSpan.FromMilliseconds(500);
 
         /// <summary>The longest the screen waits for the phone to settle after a command.</summary>
         public static TimeSpan SettleLimit { get; set; } = TimeSpan.FromSeconds(30);
@@ -106,11 +111,20 @@ namespace Xamarin.Forms.Platform.Android
         {
             context = activity ?? context;
             appClosed = false;
-            if (App != null && App != app)
-                foreach (var page in appeared.AsEnumerable().Reverse().ToList())
-                    page.SendDisappearing();
+            if (App == app)
+                return;
+            foreach (var page in appeared.AsEnumerable().Reverse().ToList())
+                page.SendDisappearing();
             appeared.Clear();
+            lock (sync)
+                dialogs.Clear();
             App = app;
+            app.PropertyChanging += (s, e) =>
+            {
+                // Android lets only the UI thread change what the screen shows.
+                if (e.PropertyName == nameof(Application.MainPage) && !UiThread.IsCurrent)
+                    throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+            };
         }
 
         /// <summary>The app asked to end (Application.Quit / the platform's QuitApplication).</summary>
@@ -151,6 +165,18 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (App == null)
                 return;
+            try
+            {
+                SyncPages();
+            }
+            catch (Exception e)
+            {
+                Crash(e);
+            }
+        }
+
+        private void SyncPages()
+        {
             for (int pass = 0; pass < 5; pass++)
             {
                 var visible = VisiblePages();

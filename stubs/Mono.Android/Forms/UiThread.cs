@@ -89,6 +89,35 @@ namespace Xamarin.Forms.Platform.Android
             return done.Task.GetAwaiter().GetResult();
         }
 
+        /// <summary>As Invoke, but gives up waiting after <paramref name="timeout"/> (the UI thread is stuck): false then.</summary>
+        public static bool TryInvoke<T>(Func<T> func, TimeSpan timeout, out T result)
+        {
+            if (IsCurrent)
+            {
+                result = func();
+                return true;
+            }
+            var done = new TaskCompletionSource<T>();
+            Post(() =>
+            {
+                try
+                {
+                    done.SetResult(func());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            if (!((IAsyncResult)done.Task).AsyncWaitHandle.WaitOne(timeout))
+            {
+                result = default;
+                return false;
+            }
+            result = done.Task.GetAwaiter().GetResult();
+            return true;
+        }
+
         public static void Invoke(Action action) => Invoke(() =>
         {
             action();
