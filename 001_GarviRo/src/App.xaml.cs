@@ -36,6 +36,7 @@ namespace GarviRo
             NewClient.Init();
             InternetConnectivity.Init();
             AppCenterMethods.Init();
+            NotificationHandler.Init();
 
             GeneralAPIs.FuntionToCallWhenUserLoggedIn(() =>
             {

@@ -202,10 +202,10 @@ namespace GarviRo.Helpers
             }
             if (!LoginHelper.IsUserLoggedIn)
             {
-                Application.Current.MainPage = new LogIn(() =>
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage = new LogIn(() =>
                   {
                       InitDrawerPage();
-                  });
+                  }));
                 return;
             }
             InitDrawerPage();

@@ -34,8 +34,8 @@ namespace GarviRo.Views
         public SplashScreenPage((Task, Progress<string>) taskWithProgress, IDictionary<string, string> notificationParamaters)
         {
             InitializeComponent();
-            SetUpTask(taskWithProgress);
             _notificationParamaters = notificationParamaters;
+            SetUpTask(taskWithProgress);
         }
 
         void SetUpTask((Task, Progress<string>) taskWithProgress)

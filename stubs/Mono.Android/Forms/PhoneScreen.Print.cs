@@ -320,7 +320,7 @@ namespace Xamarin.Forms.Platform.Android
                 default:
                     if (element is View view && !(view is Layout) && ImageSourceOf(view) is ImageSource imageSource)
                     {
-                        p.Add("image", SourceText(imageSource), view, indent);
+                        p.Add("image", SourceText(imageSource) ?? "", view, indent);
                         break;
                     }
                     foreach (var child in Children(element))
