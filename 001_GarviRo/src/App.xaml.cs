@@ -37,15 +37,17 @@ namespace GarviRo
             InternetConnectivity.Init();
             AppCenterMethods.Init();
             NotificationHandler.Init();
+            new GeneralAPIs().SetDefaultFontSize();
 
             GeneralAPIs.FuntionToCallWhenUserLoggedIn(() =>
             {
-                // Device registration runs off the calling thread and is discarded, so a slow or
-                // failing InsertDeviceDetail never blocks sign-in.
+                // Device registration and the chat wallpaper lookup run off the calling thread and
+                // are discarded, so a slow or failing call never blocks sign-in.
                 _ = System.Threading.Tasks.Task.Run(() =>
                   {
                       GeneralAPIs api = new GeneralAPIs();
                       api.InsertDeviceDetail();
+                      api.GetDefaultImage();
                   });
                 return;
             }, GeneralAPIs.ActionType.Run);

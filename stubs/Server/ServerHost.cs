@@ -6,6 +6,9 @@ using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 
+// The tests set what a real backend's operators would (e.g. the published app version) in the store directly.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("GarviRo.Tests")]
+
 namespace GarviRo.Server
 {
     public sealed class ServerHost : IDisposable
@@ -55,7 +58,8 @@ namespace GarviRo.Server
         /// </summary>
         internal void Map(string verb, string path, char auth, Func<Call, object> handler)
         {
-            app.MapMethods("/" + path, new[] { verb }, async ctx =>
+            // A GET resource also answers HEAD (headers only), as web servers do: the app checks links with HEAD.
+            app.MapMethods("/" + path, verb == "GET" ? new[] { "GET", "HEAD" } : new[] { verb }, async ctx =>
             {
                 var text = "";
                 if (verb == "POST")

@@ -195,7 +195,9 @@ namespace GarviRo.Helpers
             {
                 try
                 {
-                    await _currentPage.Navigation.PushPopupAsync(insertPage);
+                    // The check can answer before the app has its first page; the page is then
+                    // looked up here, on the main thread, once the app has set it.
+                    await (_currentPage ?? DrawerPage.GetCurrentPage()).Navigation.PushPopupAsync(insertPage);
                 }
                 catch (Exception e)
                 {

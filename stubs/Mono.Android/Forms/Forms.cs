@@ -11,11 +11,16 @@ namespace Xamarin.Forms
     public static class Forms
     {
         private static string[] flags = new string[0];
+        private static bool flagsSet;
 
         public static bool IsInitialized { get; private set; }
 
         public static void SetFlags(params string[] flags)
         {
+            // An activity created again in the same process (after Back closed it) sets them again: kept as they are.
+            if (flagsSet)
+                return;
+            flagsSet = true;
             if (IsInitialized)
                 throw new InvalidOperationException("SetFlags must be called before Init");
             Forms.flags = flags ?? new string[0];

@@ -152,13 +152,20 @@ namespace Xamarin.Forms.Platform.Android
                 ((IEditorController)done).SendCompleted();
         });
 
-        /// <summary>Chooses <paramref name="item"/> in the picker, date picker (yyyy-MM-dd) or time picker (HH:mm) on line N.</summary>
+        /// <summary>Chooses <paramref name="item"/> in the picker, date picker (yyyy-MM-dd), time picker (HH:mm) or slider (a number) on line N.</summary>
         public string Pick(int n, string item) => Act(() =>
         {
             var line = LineAt(n);
             if (line.Element is VisualElement visual && !IsEnabledUp(visual))
                 throw new ScreenException($"line {n} is disabled");
-            switch (line.Element)
+            if (!Choose(line.Element, item))
+                throw new ScreenException($"line {n} is not a picker");
+        });
+
+        /// <summary>Sets what the user chose in a picker, date picker, time picker or slider; false for any other element.</summary>
+        private static bool Choose(Element element, string item)
+        {
+            switch (element)
             {
                 case Picker picker:
                     var items = picker.Items.ToList();
@@ -183,10 +190,17 @@ namespace Xamarin.Forms.Platform.Android
                         throw new ScreenException("a time is picked as HH:mm");
                     time.Time = clock;
                     break;
+                case Slider slider:
+                    // The finger drags the slider to the value (a number within its range).
+                    if (!double.TryParse(item, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) || value < slider.Minimum || value > slider.Maximum)
+                        throw new ScreenException($"the slider goes from {slider.Minimum.ToString(CultureInfo.InvariantCulture)} to {slider.Maximum.ToString(CultureInfo.InvariantCulture)}");
+                    slider.Value = value;
+                    break;
                 default:
-                    throw new ScreenException($"line {n} is not a picker");
+                    return false;
             }
-        });
+            return true;
+        }
 
         /// <summary>Flips the switch or check box on line N.</summary>
         public string Toggle(int n) => Act(() =>
@@ -340,7 +354,7 @@ namespace Xamarin.Forms.Platform.Android
             flyout.IsPresented = !flyout.IsPresented;
         });
 
-        /// <summary>Answers the open alert, action sheet or prompt with one of its buttons (or, for a prompt, the text).</summary>
+        /// <summary>Answers the open alert, action sheet, prompt or picker dialog with one of its buttons (or, for a prompt, the text; for a picker, the value chosen).</summary>
         public string Answer(string text) => Act(() =>
         {
             object dialog;
@@ -603,6 +617,12 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case PromptArguments prompt:
                     prompt.SetResult(answer == null || (prompt.Cancel != null && Same(prompt.Cancel, answer)) ? null : answer);
+                    break;
+                case PickerDialog picker:
+                    // OK sets the value, then (as on Cancel) the picker loses focus, as Android's picker dialogs do.
+                    if (answer != null && !Same(answer, "Cancel"))
+                        Choose(picker.Element, answer);
+                    picker.Element.SetValue(VisualElement.IsFocusedPropertyKey, false);
                     break;
             }
             lock (sync)

@@ -50,6 +50,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (label.FormattedText != null && label.FormattedText.Spans.Count > 0)
                 return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
+            // An HTML label shows its markup as formatted text: the user reads the text, not the tags.
+            if (label.TextType == TextType.Html)
+                return System.Net.WebUtility.HtmlDecode(Regex.Replace(label.Text ?? "", "<[^>]*>", " "));
             return label.Text ?? "";
         }
 
@@ -90,7 +93,10 @@ namespace Xamarin.Forms.Platform.Android
                     return url.Url;
                 case HtmlWebViewSource html:
                     var text = OneLine(Regex.Replace(html.Html ?? "", "<[^>]*>", " "));
-                    return "(html) " + (text.Length > 80 ? text.Substring(0, 80) + "..." : text);
+                    // What the page embeds (another page in an iframe, a picture) shows too: name it.
+                    var frames = Regex.Matches(html.Html ?? "", "<(iframe|img)[^>]*\\ssrc=[\"']([^\"',;]*)", RegexOptions.IgnoreCase)
+                        .Cast<Match>().Select(m => " [" + (m.Groups[1].Value.ToLowerInvariant() == "img" ? "image " : "frame ") + m.Groups[2].Value + "]");
+                    return "(html) " + (text.Length > 80 ? text.Substring(0, 80) + "..." : text) + string.Concat(frames);
                 default:
                     return source.ToString();
             }
@@ -451,6 +457,23 @@ namespace Xamarin.Forms.Platform.Android
                     if (!string.IsNullOrWhiteSpace(prompt.Message))
                         p.Raw("   " + OneLine(prompt.Message));
                     p.Raw("   answer: the text, or " + OneLine(prompt.Cancel) + (prompt.Placeholder != null ? "  [" + OneLine(prompt.Placeholder) + "]" : ""));
+                    break;
+                case PickerDialog dialog:
+                    switch (dialog.Element)
+                    {
+                        case DatePicker date:
+                            p.Raw("** date picker: " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+                            p.Raw("   answer: a date (yyyy-MM-dd) | Cancel");
+                            break;
+                        case TimePicker time:
+                            p.Raw("** time picker: " + DateTime.Today.Add(time.Time).ToString("HH:mm", CultureInfo.InvariantCulture));
+                            p.Raw("   answer: a time (HH:mm) | Cancel");
+                            break;
+                        case Picker picker:
+                            p.Raw("** picker: " + OneLine(picker.Title));
+                            p.Raw("   answer: " + string.Join(" | ", picker.Items.Select(OneLine).Concat(new[] { "Cancel" })));
+                            break;
+                    }
                     break;
             }
         }

@@ -36,6 +36,7 @@ namespace Xamarin.Forms.Platform.Android
         private readonly ConditionalWeakTable<Cell, object> cellsShown = new ConditionalWeakTable<Cell, object>();
         private readonly ConditionalWeakTable<ListView, ListState> lists = new ConditionalWeakTable<ListView, ListState>();
         private readonly ConditionalWeakTable<WebView, object> webLoaded = new ConditionalWeakTable<WebView, object>();
+        private readonly ConditionalWeakTable<VisualElement, object> focusHooked = new ConditionalWeakTable<VisualElement, object>();
         private List<Line> lines = new List<Line>();
         private global::Android.Content.Context context;
         private bool appClosed;
@@ -306,6 +307,11 @@ namespace Xamarin.Forms.Platform.Android
             }
             switch (element)
             {
+                case Picker _:
+                case DatePicker _:
+                case TimePicker _:
+                    HookPickerFocus((VisualElement)element);
+                    break;
                 case ListView list:
                     PrepareList(list);
                     return;
@@ -332,6 +338,31 @@ namespace Xamarin.Forms.Platform.Android
             var renderer = (IPhoneRenderer)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { context }, null);
             renderers.Add(element, renderer);
             renderer.Attach(element);
+        }
+
+        /// <summary>A picker's dialog, open while the user chooses (the picker was focused, e.g. by the app's Focus()).</summary>
+        private sealed class PickerDialog
+        {
+            public VisualElement Element;
+        }
+
+        /// <summary>
+        /// As Android's picker renderers do, a focus request on a picker, date picker or time picker (shown or hidden)
+        /// focuses it and opens its dialog; answering the dialog (or Back) unfocuses it.
+        /// </summary>
+        private void HookPickerFocus(VisualElement picker)
+        {
+            if (focusHooked.TryGetValue(picker, out _))
+                return;
+            focusHooked.Add(picker, null);
+            picker.FocusChangeRequested += (s, e) =>
+            {
+                if (!e.Focus)
+                    return;
+                e.Result = true;
+                picker.SetValue(VisualElement.IsFocusedPropertyKey, true);
+                AddDialog(new PickerDialog { Element = picker });
+            };
         }
 
         private IPhoneRenderer RendererOf(Element element) =>
@@ -438,8 +469,10 @@ namespace Xamarin.Forms.Platform.Android
                 double height = PrepareCell(list, row.Cell, width);
                 bool onScreen = y < viewport || (!row.Header && row.Global <= state.Revealed);
                 y += height;
-                // A row cell's Appearing also raises the list's ItemAppearing.
-                if (onScreen && !row.Header && !cellsShown.TryGetValue(row.Cell, out _))
+                // A row cell's Appearing also raises the list's ItemAppearing. The row appears in a frame drawn
+                // once the work already posted to the UI thread (such as the app's follow-up to adding the rows)
+                // has run; while some waits, it appears in the next frame.
+                if (onScreen && !row.Header && !UiThread.HasQueued && !cellsShown.TryGetValue(row.Cell, out _))
                 {
                     cellsShown.Add(row.Cell, null);
                     row.Cell.SendAppearing();

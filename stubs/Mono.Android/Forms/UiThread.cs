@@ -34,6 +34,16 @@ namespace Xamarin.Forms.Platform.Android
 
         public static bool IsCurrent => thread != null && Thread.CurrentThread == thread;
 
+        /// <summary>True while posted actions wait their turn (the one running does not count).</summary>
+        public static bool HasQueued
+        {
+            get
+            {
+                lock (sync)
+                    return queue.Count > 0;
+            }
+        }
+
         /// <summary>Starts the thread (once).</summary>
         public static void Start()
         {

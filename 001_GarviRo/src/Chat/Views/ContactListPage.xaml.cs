@@ -433,8 +433,9 @@ namespace GarviRo.Chat.Views
                 return;
             }
             // The shared selection and the row's own flag are toggled together. Tapping a selected
-            // contact removes it from the shared selection and hides its tick.
-            TabbedPage?.SelectedContacts.AddOrRemoveItem(item);
+            // contact removes it from the shared selection (found by its id, since another tab
+            // holds its own copy of the contact) and hides its tick.
+            TabbedPage?.SelectedContacts.AddOrRemoveItem(TabbedPage.SelectedContacts.FirstOrDefault(x => x.ContactId == item.ContactId) ?? item);
             item.IsSelected = !item.IsSelected;
             // Clearing the selection lets the same row be tapped again, which is needed to
             // deselect it.

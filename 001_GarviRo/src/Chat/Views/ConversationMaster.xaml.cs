@@ -691,10 +691,11 @@ namespace GarviRo.Chat.Views
             if (!e) return;
             if (!(sender is CustomRadio rb)) return;
             if (!(rb.BindingContext is MuteForDetail MuteFor)) return;
+            // The radio raises CheckedChanged before it stores its value, so the tapped option
+            // is selected here as well.
             MuteForDetail.MuteForDetailList.ForEach(x =>
             {
-                if (MuteFor.Id != x.Id)
-                    x.IsSelected = false;
+                x.IsSelected = MuteFor.Id == x.Id;
             });
             // Setting ItemsSource to null first forces the list to rebind, since assigning the
             // same instance again would not change anything.

@@ -151,7 +151,7 @@ namespace GarviRo.ProgramSchedule.Views
             {
                 return true;
             }
-            if (!Uri.TryCreate(link, UriKind.RelativeOrAbsolute, out _))
+            if (!Uri.TryCreate(link, UriKind.Absolute, out _))
             {
                 AlertMessages.ShowAlertFromTask("Link is not valid.");
                 return true;

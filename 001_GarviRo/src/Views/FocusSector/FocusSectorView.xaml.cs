@@ -17,6 +17,9 @@ namespace GarviRo.Views.FocusSector
         {
             InitializeComponent();
             ViewData.BindingContext = Data;
+            // A binding does not turn IsBold's text into FontAttributes: the flag sets it here.
+            if (Data is FS fs && fs.IsTitleBold)
+                TitleLabel.FontAttributes = FontAttributes.Bold;
         }
 
         void TapGestureRecognizer_Tapped(object sender, EventArgs e)
