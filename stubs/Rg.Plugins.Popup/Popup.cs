@@ -30,6 +30,9 @@ namespace Rg.Plugins.Popup.Pages
         }
 
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+
+        /// <summary>The back key: false lets it close the popup (Popup.SendBackPressed); a page returns true to keep it open.</summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }
 

@@ -34,10 +34,11 @@ namespace GarviRo.Tests
 
         protected Phone Phone { get; private set; }
 
-        protected void Restart()
+        /// <summary>Closes the app and starts it again, with the phone's <paramref name="settings"/> (environment) if given.</summary>
+        protected void Restart(IDictionary<string, string> settings = null)
         {
             Phone.Dispose();
-            Phone = new Phone(Server.BaseUrl, Home);
+            Phone = new Phone(Server.BaseUrl, Home, settings);
         }
 
         /// <summary>Another person acting through the server's API with their token, as their own app would.</summary>
@@ -81,7 +82,7 @@ namespace GarviRo.Tests
         private readonly Process process;
         private readonly StringBuilder errors = new StringBuilder();
 
-        public Phone(string serviceUrl, string home)
+        public Phone(string serviceUrl, string home, IDictionary<string, string> settings = null)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "GarviRo.Device.dll") + "\"")
             {
@@ -94,6 +95,8 @@ namespace GarviRo.Tests
             start.Environment["HOME"] = home;
             start.Environment["XDG_DATA_HOME"] = Path.Combine(home, ".local", "share");
             start.Environment["GARVIRO_SERVICE_URL"] = serviceUrl;
+            foreach (var setting in settings ?? new Dictionary<string, string>())
+                start.Environment[setting.Key] = setting.Value;
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) =>
             {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -384,6 +385,46 @@ namespace GarviRo.Tests
             Phone.Run("back");
             Phone.WaitFor("list: (4 rows)");
             Assert.Equal(4, Api(null, "Cast/GetCastData", new { Status = "1" })["Table"].Count());
+        }
+
+        [Fact]
+        public void AnEditorAddsACastWithAYoutubeLinkAndUpdatesIt()
+        {
+            // The phone's proxy setting sends its web traffic to this machine, where the server answers for the
+            // video site's address (this machine reaches no other).
+            Restart(new Dictionary<string, string> { ["http_proxy"] = Server.BaseUrl });
+            SignInToWall();
+            Phone.Run("menu");
+            Phone.Tap("Live Cast");
+            Phone.WaitFor("list: (4 rows)");
+            Phone.Tap("asset/Add.png");
+            Phone.WaitFor("Create Live Cast [CreateLiveCast]");
+            Phone.Run($"type {Line("editor")} Closing Ceremony");
+            Phone.Run($"type {Line("editor", 2)} http://www.youtube.com/files/closing-ceremony.html");
+            Phone.Run("wait 1500");
+            Assert.DoesNotContain("Link is not valid", Phone.Screen);
+            Phone.Tap("Cast Date");
+            Phone.Run("answer 2026-12-22");
+            Phone.Tap("Cast Start Time");
+            Phone.Run("answer 16:00");
+            Phone.Tap("Cast End Time");
+            Phone.Run("answer 17:30");
+            Phone.Tap("SAVE");
+            Phone.WaitFor("Record has been saved successfully.");
+            Phone.Run("answer Ok");
+            Phone.WaitFor("list: (5 rows)");
+            Assert.Contains("Closing Ceremony", Phone.Screen);
+
+            Phone.Run("tap " + LineIn(RowIndex("Closing Ceremony"), "asset/BlueEdit.png"));
+            Phone.WaitFor("Update Live Cast [CreateLiveCast]");
+            Phone.WaitFor("editor: Closing Ceremony");
+            Phone.Run($"type {Line("editor")} Closing Ceremony and Awards");
+            Phone.Run("wait 1500");
+            Phone.Tap("UPDATE");
+            Phone.WaitFor("Record has been updated successfully.");
+            Phone.Run("answer Ok");
+            Phone.WaitFor("Closing Ceremony and Awards");
+            Assert.Equal(5, Api(null, "Cast/GetCastData", new { Status = "1" })["Table"].Count());
         }
 
         // ------------------------------------------------------------------ helpers

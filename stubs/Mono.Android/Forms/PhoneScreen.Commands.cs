@@ -17,7 +17,7 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The commands a user types, one a line (see Run).</summary>
         public const string Help =
             "show | tap N | tap TEXT | type N TEXT | pick N ITEM | toggle N | row N I | longpress N | refresh N | more N | " +
-            "back | menu | answer TEXT | file PATH | network on|off | open N | sleep | resume | wait MS | quit";
+            "back | menu | answer TEXT | file PATH | network on|off | permissions allow|deny | open N | sleep | resume | wait MS | quit";
 
         /// <summary>Runs one typed command line and returns what the screen shows then (or the problem, then the screen).</summary>
         public string Run(string commandLine)
@@ -67,6 +67,10 @@ namespace Xamarin.Forms.Platform.Android
                         if (rest != "on" && rest != "off")
                             throw new ScreenException("usage: network on|off");
                         return Network(rest == "on");
+                    case "permissions":
+                        if (rest != "allow" && rest != "deny")
+                            throw new ScreenException("usage: permissions allow|deny");
+                        return Permissions(rest == "allow");
                     case "open":
                         return Open(Number(rest));
                     case "sleep":
@@ -370,6 +374,9 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>Switches the phone's network on or off.</summary>
         public string Network(bool on) => Act(() => Phone.NetworkOn = on, true, true);
+
+        /// <summary>How the user answers the app's next permission prompts: allow or deny.</summary>
+        public string Permissions(bool allow) => Act(() => Phone.GrantPermissions = allow, true, true);
 
         /// <summary>Taps notification N (1 first, as printed) in the tray.</summary>
         public string Open(int n) => Act(() =>
