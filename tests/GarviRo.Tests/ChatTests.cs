@@ -321,7 +321,7 @@ namespace GarviRo.Tests
 
             Eventually(() => Messages(Asha, "102").All(m => (string)m["Message"] != "See you there."), "the messages hidden for Asha");
             Phone.Run("back");
-            screen = Phone.Tap("Ben Okafor");
+            Phone.Tap("Ben Okafor");
             screen = Phone.WaitFor("label: Yes, landing the evening before.");
             Assert.DoesNotContain("label: Shall we have dinner?", screen);
             Assert.Contains(Messages(Ben, "101"), m => (string)m["Message"] == "Shall we have dinner?");
@@ -421,7 +421,7 @@ namespace GarviRo.Tests
             screen = Phone.Run("answer Gallery");
             Assert.Contains("image: (picture)", screen);
 
-            screen = Phone.Tap("asset/RightBlue.png");
+            Phone.Tap("asset/RightBlue.png");
             screen = Phone.WaitFor("label: SOLAR BUYERS");
             Assert.Contains("[ConversationPage]", screen);
             Assert.Contains("label: Send a message to start a conversation.", screen);

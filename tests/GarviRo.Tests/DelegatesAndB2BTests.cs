@@ -50,6 +50,10 @@ namespace GarviRo.Tests
             Phone.WaitFor("list: (10 rows)");
             Assert.DoesNotContain("✓", Phone.Screen);
             Assert.DoesNotContain("No Records Found", Phone.Screen);
+
+            // The list is the root page here: Back returns to the landing page, not out of the app.
+            Phone.Run("back");
+            Phone.WaitFor("[LandingPage]");
         }
 
         [Fact]

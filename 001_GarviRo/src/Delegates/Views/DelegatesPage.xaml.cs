@@ -76,6 +76,18 @@ namespace GarviRo.Delegates.Views
             return Task.CompletedTask;
         }
 
+        protected override bool OnBackButtonPressed()
+        {
+            // As on Helpers.BaseContentPage: as the root page, back returns to the landing page
+            // instead of leaving the app.
+            if (Navigation.NavigationStack.Count < 2)
+            {
+                GarviRo.Views.DrawerPage.SetMainPageAsLandingPage();
+                return true;
+            }
+            return base.OnBackButtonPressed();
+        }
+
         private GarviRo.B2B.Delegates.Model.ApiParamaterModel _apiParamater;
         public GarviRo.B2B.Delegates.Model.ApiParamaterModel ApiParamater
         {
