@@ -13,6 +13,8 @@ namespace GarviRo.StandIn
             var session = PhoneSession.Start();
             Console.WriteLine("GarviRo on the phone stand-in (backend: " + session.ServiceUrl + ")");
             Console.WriteLine("commands: " + PhoneScreen.Help);
+            // The first frame (the splash at work), then the screen once the start-up has settled.
+            Console.WriteLine(session.Screen.Look());
             Console.WriteLine(session.Screen.Print());
             while (true)
             {

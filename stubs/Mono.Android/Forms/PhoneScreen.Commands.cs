@@ -451,6 +451,14 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>Prints the screen as it is this moment, without waiting for the phone to settle.</summary>
+        public string Look() =>
+            Text = UiThread.TryInvoke(() =>
+            {
+                SyncUi();
+                return Render();
+            }, SettleLimit, out var text) ? text : "(the app is not responding: its UI thread is stuck)\n";
+
         /// <summary>Waits for the phone to settle, then prints the screen.</summary>
         public string Print()
         {
