@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -24,16 +22,6 @@ namespace GarviRo.Tests
 
         // ------------------------------------------------------------------ helpers (reading the screen, waiting)
 
-        /// <summary>The number of the first line of the screen that contains <paramref name="text"/>.</summary>
-        private int Line(string text)
-        {
-            var match = Regex.Matches(Phone.Screen, @"^ *(\d+)  .*$", RegexOptions.Multiline).FirstOrDefault(m => m.Value.Contains(text));
-            Assert.True(match != null, $"no line reads '{text}':\n{Phone.Screen}");
-            return int.Parse(match.Groups[1].Value);
-        }
-
-        private string Type(string field, string text) => Phone.Run($"type {Line(field)} {text}");
-
         /// <summary>The rows of the first list on the screen, each as its printed lines.</summary>
         private static List<string> Rows(string screen)
         {
@@ -47,38 +35,6 @@ namespace GarviRo.Tests
 
         private static string RowOf(string screen, string name) => Rows(screen).First(r => r.Contains("label: " + name + "\n"));
 
-        /// <summary>Looks at the screen again until <paramref name="done"/> holds, as a user waits.</summary>
-        private string Until(Func<string, bool> done, string what)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done(Phone.Screen))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 30, $"the screen never showed {what}:\n{Phone.Screen}");
-                Phone.Run("show");
-            }
-            return Phone.Screen;
-        }
-
-        /// <summary>Waits until the server's state satisfies <paramref name="done"/> (the app's calls are not awaited).</summary>
-        private static void Eventually(Func<bool> done, string what)
-        {
-            var clock = Stopwatch.StartNew();
-            while (true)
-            {
-                try
-                {
-                    if (done())
-                        return;
-                }
-                catch (InvalidOperationException)
-                {
-                    // The server changed a list while it was read: look again.
-                }
-                Assert.True(clock.Elapsed.TotalSeconds < 30, "the server never had " + what);
-                Thread.Sleep(200);
-            }
-        }
-
         private string PictureFile()
         {
             var path = Path.Combine(Home, "site.png");
@@ -89,13 +45,7 @@ namespace GarviRo.Tests
         /// <summary>Signs in as Asha on the LogIn page and opens Messages from the menu.</summary>
         private string OpenMessages()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
-            Phone.WaitFor("entry: [E-mail]");
-            Type("entry: [E-mail]", "asha@garviro.example");
-            Type("entry: [Password]", "Asha@123");
-            Phone.Tap("LOGIN");
-            Phone.WaitFor("label: Welcome Asha Rao");
+            SignIn("asha@garviro.example", "Asha@123", "label: Welcome Asha Rao");
             Phone.Run("menu");
             Phone.Tap("Messages");
             return Phone.WaitFor("label: Buyers Circle");
@@ -190,7 +140,7 @@ namespace GarviRo.Tests
             Type("editor", "Our stand");
             Phone.Tap("SEND");
             // The bubble shows the picture with the loading image until the upload ends.
-            var screen = Until(s => s.Contains("[ConversationPage]") && Rows(s).Count == rows + 1 && !Rows(s).Last().Contains("loadingnew.gif"), "the sent photo");
+            var screen = Phone.WaitFor(s => s.Contains("[ConversationPage]") && Rows(s).Count == rows + 1 && !Rows(s).Last().Contains("loadingnew.gif"), "the sent photo");
             Assert.Contains("image: (picture)", Rows(screen).Last());
             Assert.Contains("label: Our stand", Rows(screen).Last());
 
@@ -210,7 +160,7 @@ namespace GarviRo.Tests
             Phone.Tap("asset/camera.png");
             Phone.WaitFor("[MediaDetailPage]");
             Phone.Tap("SEND");
-            Until(s => Rows(s).Count == rows + 2 && !Rows(s).Last().Contains("loadingnew.gif"), "the camera's photo");
+            Phone.WaitFor(s => Rows(s).Count == rows + 2 && !Rows(s).Last().Contains("loadingnew.gif"), "the camera's photo");
             Assert.Equal(2, Messages(Chen, "101").Count(m => (string)m["MessageType"] == "ReceiveMedia"));
 
             var document = Path.Combine(Home, "price-list.pdf");
@@ -254,7 +204,7 @@ namespace GarviRo.Tests
             Assert.Contains("image: asset/BackArrow.png", screen);
             Assert.Contains("image: asset/OutTick.png", RowOf(screen, "Chen Wei"));
             Phone.Tap("asset/Pin.png");
-            screen = Until(s => !s.Contains("asset/BackArrow.png") && RowOf(s, "Chen Wei").Contains("Pinned.png"), "Chen pinned");
+            screen = Phone.WaitFor(s => !s.Contains("asset/BackArrow.png") && RowOf(s, "Chen Wei").Contains("Pinned.png"), "Chen pinned");
             Assert.Equal(new[] { "Ben Okafor", "Chen Wei" }, RowNames(screen).Take(2).OrderBy(n => n));
             Assert.True((bool)Conversation(Asha, "Chen Wei")["IsPinned"]);
 
@@ -281,19 +231,19 @@ namespace GarviRo.Tests
             Assert.DoesNotContain("Mute notifications for...", screen);
             var group = Server.Store.Groups.Single(g => g.Name == "Solar Team").Id;
             Eventually(() => State(101, group).MuteUntil > DateTime.Now.AddDays(6.9) && State(101, group).MuteUntil < DateTime.Now.AddDays(7.1), "a mute of one week");
-            Until(s => RowOf(s, "Solar Team").Contains("soundUnmute.png") && !s.Contains("asset/BackArrow.png"), "Solar Team muted");
+            Phone.WaitFor(s => RowOf(s, "Solar Team").Contains("soundUnmute.png") && !s.Contains("asset/BackArrow.png"), "Solar Team muted");
 
             // Unmute, at once.
             Phone.Run("longpress " + Line("label: Buyers Circle"));
             Phone.Tap("asset/soundWhite.png");
             Eventually(() => !(State(101, "G1").MuteUntil > DateTime.Now), "Buyers Circle unmuted");
-            Until(s => !RowOf(s, "Buyers Circle").Contains("soundUnmute.png") && !s.Contains("asset/BackArrow.png"), "Buyers Circle unmuted");
+            Phone.WaitFor(s => !RowOf(s, "Buyers Circle").Contains("soundUnmute.png") && !s.Contains("asset/BackArrow.png"), "Buyers Circle unmuted");
 
             // Unpin both pinned conversations.
             Phone.Run("longpress " + Line("label: Ben Okafor"));
             Phone.Tap("Chen Wei");
             Phone.Tap("asset/Unpin.png");
-            Until(s => !s.Contains("Pinned.png") && !s.Contains("asset/BackArrow.png"), "no pinned conversation");
+            Phone.WaitFor(s => !s.Contains("Pinned.png") && !s.Contains("asset/BackArrow.png"), "no pinned conversation");
             Assert.DoesNotContain(Api(Asha, "Chat/GetChatData", new { PageIndex = 1 }), c => (bool)c["IsPinned"]);
         }
 
@@ -340,7 +290,7 @@ namespace GarviRo.Tests
             Type("entry: [Search]", "be");
             var found = everyone.Where(n => n.IndexOf("be", StringComparison.OrdinalIgnoreCase) >= 0).ToList();
             Assert.True(found.Count > 1 && found.Count < everyone.Count);
-            Until(s => RowNames(s).SequenceEqual(found), string.Join(", ", found));
+            Phone.WaitFor(s => RowNames(s).SequenceEqual(found), string.Join(", ", found));
             Phone.Run("back");
 
             Phone.Tap("Sectors");

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -21,7 +20,7 @@ namespace GarviRo.Tests
         [Fact]
         public void DelegateListPagesSearchesFiltersAndRefreshes()
         {
-            SignIn();
+            SignInAsAsha();
             Phone.Tap("DELEGATES");
             Phone.WaitFor("list: (10 rows)");
             Assert.DoesNotContain("Maria Costa", Phone.Screen);
@@ -59,15 +58,15 @@ namespace GarviRo.Tests
         [Fact]
         public void BookmarkIconsFlipTheBookmarkTheServerKeeps()
         {
-            SignIn();
+            SignInAsAsha();
             Phone.Tap("DELEGATES");
             Phone.WaitFor("Ben Okafor");
 
             TapIn(0, "bookmark2.png");
-            Assert.True(Line("bookmark3.png", 0) > 0);
+            Assert.True(FindInRow(0, "bookmark3.png") > 0);
             Assert.True((bool)Profile(Asha, 102)["IsBookmarked"]);
             TapIn(3, "bookmark3.png");
-            Assert.True(Line("bookmark2.png", 3) > 0);
+            Assert.True(FindInRow(3, "bookmark2.png") > 0);
             Assert.False((bool)Profile(Asha, 105)["IsBookmarked"]);
 
             Phone.Run($"row {Line("list:")} 2");
@@ -85,7 +84,7 @@ namespace GarviRo.Tests
         [Fact]
         public void ProfileShowsItsFilledSectionsAndSendOpensTheRequestWhenAllowed()
         {
-            SignIn();
+            SignInAsAsha();
             Phone.Tap("DELEGATES");
             Phone.WaitFor("Ben Okafor");
             Phone.Run($"row {Line("list:")} 0");
@@ -110,7 +109,7 @@ namespace GarviRo.Tests
         [Fact]
         public void SendMeetingRequestGoesDateSlotVenueAgendaAndAwaitsTheOtherParty()
         {
-            SignIn();
+            SignInAsAsha();
             OpenRequestTo(2, "Dana Fischer");
             Assert.Contains("button: SEND (disabled)", Phone.Screen);
 
@@ -294,7 +293,7 @@ namespace GarviRo.Tests
             Assert.True((bool)sent["ReturnStatus"], (string)sent["Message"]);
             Assert.True((bool)Api(Dana, "B2B/SaveMeetingStatus", new { EventId = 1, MeetingReqId = (int)Assert.Single(Meetings(Dana, "Pending"))["Meeting_req_id"], Status = "Confirm", Reason = "" }));
 
-            SignIn();
+            SignInAsAsha();
             Phone.Run("menu");
             Phone.Tap("My Schedule");
             Phone.WaitFor("Ben Okafor");
@@ -359,7 +358,7 @@ namespace GarviRo.Tests
         [Fact]
         public void RequestFormRelocksOnANewDateAndStaysOpenWhenTheServerRefuses()
         {
-            SignIn();
+            SignInAsAsha();
             Phone.Tap("DELEGATES");
             Phone.WaitFor("Ben Okafor");
             TapIn(0, "Mail1.png");
@@ -394,8 +393,8 @@ namespace GarviRo.Tests
             OpenDashboard();
             OpenStatus("Awaiting your approval");
             var imran = RowOf("Imran Khan");
-            Assert.Equal(0, Line("acceptTick.png", imran));
-            Assert.True(Line("The selected venue is no longer available for this slot. Please reschedule.", imran) > 0);
+            Assert.Equal(0, FindInRow(imran, "acceptTick.png"));
+            Assert.True(FindInRow(imran, "The selected venue is no longer available for this slot. Please reschedule.") > 0);
             Phone.Run($"row {Line("list:")} {imran}");
             Phone.WaitFor("[ReceivedRequestDetailPage]");
             Assert.Contains("The selected venue is no longer available for this slot. Please reschedule.", Phone.Screen);
@@ -423,8 +422,8 @@ namespace GarviRo.Tests
             Phone.Tap("Bookmarked");
             Phone.WaitFor("list: (10 rows)");
             var chen = RowOf("Chen Wei");
-            Assert.Equal(0, Line("Mail", chen));
-            Assert.True(Line("Mail", RowOf("Ben Okafor")) > 0);
+            Assert.Equal(0, FindInRow(chen, "Mail"));
+            Assert.True(FindInRow(RowOf("Ben Okafor"), "Mail") > 0);
 
             Phone.Run($"refresh {Line("list:")}");
             Phone.WaitFor("list: (2 rows)");
@@ -434,20 +433,11 @@ namespace GarviRo.Tests
 
         // ---- helpers ----
 
-        private void SignIn(string email = "asha@garviro.example", string password = "Asha@123")
-        {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
-            Phone.WaitFor("[LogIn]");
-            Type("[E-mail]", email);
-            Type("[Password]", password);
-            Phone.Tap("LOGIN");
-            Phone.WaitFor("[LandingPage]");
-        }
+        private void SignInAsAsha() => SignIn("asha@garviro.example", "Asha@123");
 
         private void OpenDashboard()
         {
-            SignIn();
+            SignInAsAsha();
             Phone.Tap("B2B MEETINGS");
             Phone.WaitFor("Meeting Status");
         }
@@ -469,48 +459,22 @@ namespace GarviRo.Tests
             Phone.WaitFor($"Request to {name}");
         }
 
-        private void Type(string field, string text) => Phone.Run($"type {Line(field)} {text}");
-
         private void Pick(string picker, string item) => Phone.Run($"pick {Line("[" + picker + "]")} {item}");
 
         private void TapIn(int row, string text)
         {
-            var line = Line(text, row);
+            var line = FindInRow(row, text);
             Assert.True(line > 0, $"row {row} shows no '{text}':\n{Phone.Screen}");
             Phone.Run($"tap {line}");
         }
 
-        /// <summary>The screen's numbered lines: number, text and the list row they stand in (-1 outside rows).</summary>
-        private List<(int No, string Text, int Row)> Lines()
-        {
-            var result = new List<(int, string, int)>();
-            var row = -1;
-            foreach (var line in Phone.Screen.Split('\n'))
-            {
-                var header = Regex.Match(line, @"^\s+row (\d+):$");
-                if (header.Success)
-                {
-                    row = int.Parse(header.Groups[1].Value);
-                    continue;
-                }
-                var m = Regex.Match(line, @"^\s*(\d+)( +)(.*)$");
-                if (!m.Success)
-                    continue;
-                if (m.Groups[2].Value.Length <= 2)
-                    row = -1;
-                result.Add((int.Parse(m.Groups[1].Value), m.Groups[3].Value, row));
-            }
-            return result;
-        }
-
-        /// <summary>Number of the first line showing <paramref name="text"/> (within list row <paramref name="row"/> when given), 0 if none.</summary>
-        private int Line(string text, int row = -1) =>
-            Lines().FirstOrDefault(l => l.Text.Contains(text) && (row < 0 || l.Row == row)).No;
+        /// <summary>Number of the first line of list row <paramref name="row"/> showing <paramref name="text"/>, 0 if none.</summary>
+        private int FindInRow(int row, string text) => Lines().FirstOrDefault(l => l.Text.Contains(text) && l.Row == row).Number;
 
         private int RowOf(string text)
         {
             var line = Lines().FirstOrDefault(l => l.Text.Contains(text) && l.Row >= 0);
-            Assert.True(line.No > 0, $"no row shows '{text}':\n{Phone.Screen}");
+            Assert.True(line.Number > 0, $"no row shows '{text}':\n{Phone.Screen}");
             return line.Row;
         }
 

@@ -1,10 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace GarviRo.Tests
@@ -20,38 +17,11 @@ namespace GarviRo.Tests
 
         // ------------------------------------------------------------------ helpers
 
-        private int Line(string text)
-        {
-            var match = Regex.Matches(Phone.Screen, @"^ *(\d+)  .*$", RegexOptions.Multiline).FirstOrDefault(m => m.Value.Contains(text));
-            Assert.True(match != null, $"no line reads '{text}':\n{Phone.Screen}");
-            return int.Parse(match.Groups[1].Value);
-        }
-
-        private void Type(string field, string text) => Phone.Run($"type {Line(field)} {text}");
-
-        private void LogIn()
-        {
-            Phone.WaitFor("entry: [E-mail]");
-            Type("entry: [E-mail]", "ben@garviro.example");
-            Type("entry: [Password]", "Ben@123");
-            Phone.Tap("LOGIN");
-        }
-
         /// <summary>Ben signs in; the phone waits until the server holds its push token for him.</summary>
         private void SignInAsBen()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
-            LogIn();
-            Phone.WaitFor("label: Welcome Ben Okafor");
+            SignIn("ben@garviro.example", "Ben@123", "label: Welcome Ben Okafor");
             Eventually(() => Server.Store.DeviceTokens.ContainsValue(102), "Ben's push token");
-        }
-
-        private void Guest()
-        {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
-            Phone.WaitFor("label: CONTACT US");
         }
 
         /// <summary>Back until the app is closed (its process and the tray stay), answering Yes to the landing page's question.</summary>
@@ -91,25 +61,6 @@ namespace GarviRo.Tests
                 ["Data"] = new JsonObject { ["Type"] = type, ["Id"] = id, ["GroupId"] = groupId, ["Title"] = title, ["JsonMainBody"] = "" },
                 ["Notification"] = body == null ? null : new JsonObject { ["Title"] = title, ["Body"] = body },
             });
-        }
-
-        private static void Eventually(Func<bool> done, string what)
-        {
-            var clock = Stopwatch.StartNew();
-            while (true)
-            {
-                try
-                {
-                    if (done())
-                        return;
-                }
-                catch (InvalidOperationException)
-                {
-                    // The server changed a collection while it was read: look again.
-                }
-                Assert.True(clock.Elapsed.TotalSeconds < 30, "never: " + what);
-                Thread.Sleep(200);
-            }
         }
 
         // ------------------------------------------------------------------ 1. cold start from a tapped notification
@@ -183,7 +134,7 @@ namespace GarviRo.Tests
             screen = Phone.WaitFor("[LogIn]");
             Assert.DoesNotContain("Coffee at ten?", screen);
 
-            LogIn();
+            LogIn("ben@garviro.example", "Ben@123");
             screen = Phone.WaitFor("label: Coffee at ten?");
             Assert.Contains("[ConversationPage]", screen);
             Assert.Contains("label: CHEN WEI", screen);

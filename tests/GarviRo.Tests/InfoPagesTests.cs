@@ -7,24 +7,6 @@ namespace GarviRo.Tests
     /// <summary>The event's information pages (issue 7), opened as a guest from the landing tiles or the drawer.</summary>
     public sealed class InfoPagesTests : PhoneTest
     {
-        /// <summary>The number of the first (or last) screen line that contains <paramref name="text"/>.</summary>
-        private int LineOf(string text, bool last = false)
-        {
-            var lines = Regex.Matches(Phone.Screen, @"^ *(\d+)  .*$", RegexOptions.Multiline).Where(m => m.Value.Contains(text));
-            var match = last ? lines.LastOrDefault() : lines.FirstOrDefault();
-            Assert.True(match != null, $"no line reads '{text}':\n{Phone.Screen}");
-            return int.Parse(match.Groups[1].Value);
-        }
-
-        private string Type(string field, string text) => Phone.Run($"type {LineOf(field)} {text}");
-
-        private void Guest()
-        {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
-            Phone.WaitFor("label: CONTACT US");
-        }
-
         /// <summary>Opens a landing tile (signed out) and waits for what the page shows once loaded.</summary>
         private string Tile(string tile, string loaded)
         {
@@ -54,7 +36,7 @@ namespace GarviRo.Tests
             Assert.Contains("label: Please carry a photo ID to the venue.", screen);
             Assert.Contains("label: Hotel shuttle timings are on the Venue page.", screen);
 
-            screen = Phone.Run($"row {LineOf("list:")} 1");
+            screen = Phone.Run($"row {Line("list:")} 1");
             Assert.Contains("label: Message", screen);
             Assert.Equal(2, Regex.Matches(screen, "label: Hotel shuttle timings are on the Venue page.").Count);
             screen = Phone.Tap("OK");
@@ -70,7 +52,7 @@ namespace GarviRo.Tests
             Assert.DoesNotContain("No Records Found", screen);
             Type("search: [Search]", "shuttle");
             Phone.WaitFor("list: (1 row)");
-            Phone.Run($"refresh {LineOf("list:")}");
+            Phone.Run($"refresh {Line("list:")}");
             Phone.WaitFor("list: (12 rows)");
         }
 
@@ -86,7 +68,7 @@ namespace GarviRo.Tests
             Assert.Contains("phone: [dialer] +91 79 2325 0000", Phone.Tap("+91 79 2325 0000"));
             Assert.Contains("phone: [dialer] +91 98250 00000", Phone.Tap("+91 98250 00000"));
             Assert.Contains("phone: [mail] to info@garviro.example", Phone.Tap("info@garviro.example"));
-            Assert.Contains($"phone: [browser] {Server.BaseUrl}files/linkedin.html", Phone.Run($"tap {LineOf("/files/linkedin.html")}"));
+            Assert.Contains($"phone: [browser] {Server.BaseUrl}files/linkedin.html", Phone.Run($"tap {Line("/files/linkedin.html")}"));
 
             // A member's card opens the popup with that member's mobile and e-mail.
             screen = Phone.Tap("Priya Shah");
@@ -94,7 +76,7 @@ namespace GarviRo.Tests
             Assert.Contains("phone: [dialer] +91 98250 11111", Phone.Tap("+91 98250 11111"));
             Assert.DoesNotContain("label: Close", Phone.Screen);
             Phone.Tap("Rahul Desai");
-            Assert.Contains("phone: [mail] to media@garviro.example", Phone.Run($"tap {LineOf("label: media@garviro.example", last: true)}"));
+            Assert.Contains("phone: [mail] to media@garviro.example", Phone.Run($"tap {Line("label: media@garviro.example", -1)}"));
             Phone.Tap("Rahul Desai");
             Assert.DoesNotContain("label: Close", Phone.Tap("Close"));
         }
@@ -104,7 +86,7 @@ namespace GarviRo.Tests
         {
             Guest();
             var screen = Menu("Feedback", "entry: [Type your Email]");
-            int submit = LineOf("label: SUBMIT");
+            int submit = Line("label: SUBMIT");
             Assert.Contains("Please enter email.", Phone.Run($"tap {submit}"));
             Phone.Run("answer OK");
             Type("entry: [Type your Email]", "dana@garviro");
@@ -127,7 +109,7 @@ namespace GarviRo.Tests
             // A new e-mail: who they are is asked for, and feedback is required.
             Menu("Feedback", "entry: [Type your Email]");
             Type("entry: [Type your Email]", "nia@mail.com");
-            Phone.Run($"tap {LineOf("label: SUBMIT")}");
+            Phone.Run($"tap {Line("label: SUBMIT")}");
             screen = Phone.WaitFor("entry: [Email] nia@mail.com");
             Assert.Contains("entry: [Name]", screen);
             Assert.Contains("editor: [Write your review.]\n", screen + "\n");
@@ -147,7 +129,7 @@ namespace GarviRo.Tests
             // The address is known now, with its feedback.
             Menu("Feedback", "entry: [Type your Email]");
             Type("entry: [Type your Email]", "nia@mail.com");
-            Phone.Run($"tap {LineOf("label: SUBMIT")}");
+            Phone.Run($"tap {Line("label: SUBMIT")}");
             screen = Phone.WaitFor("editor: [Write your review.] More coffee breaks please.");
             Assert.DoesNotContain("entry: [Name]", screen);
         }
@@ -155,13 +137,7 @@ namespace GarviRo.Tests
         [Fact]
         public void FeedbackSignedInUsesThePersonsOwnEmail()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
-            Phone.WaitFor("entry: [E-mail]");
-            Type("entry: [E-mail]", "ben@garviro.example");
-            Type("entry: [Password]", "Ben@123");
-            Phone.Tap("LOGIN");
-            Phone.WaitFor("label: Welcome Ben Okafor");
+            SignIn("ben@garviro.example", "Ben@123", "label: Welcome Ben Okafor");
 
             var screen = Menu("Feedback", "editor: [Write your review.] Great app, the B2B scheduler saved me hours.");
             Assert.DoesNotContain("entry: [Type your Email]", screen);
@@ -189,7 +165,7 @@ namespace GarviRo.Tests
             Assert.Contains("/files/venue-map.png", screen);
             Assert.Contains("phone: [map] 23.2156, 72.6369", Phone.Tap("Garvi Convention Centre Sector 17"));
             Assert.Contains("phone: [dialer] +91 79 2325 0000", Phone.Tap("+91 79 2325 0000"));
-            Assert.Contains("phone: [map] 23.2156, 72.6369", Phone.Run($"tap {LineOf("/files/venue-map.png")}"));
+            Assert.Contains("phone: [map] 23.2156, 72.6369", Phone.Run($"tap {Line("/files/venue-map.png")}"));
 
             Phone.Tap("Home1.png");
             screen = Tile("SPONSORS", "label: Gold Partners");
@@ -209,7 +185,7 @@ namespace GarviRo.Tests
             Assert.Contains("list: (3 rows)", screen);
             Assert.Contains("image: asset/Exhibitor.png", screen);
 
-            screen = Phone.Run($"row {LineOf("list:")} 1");
+            screen = Phone.Run($"row {Line("list:")} 1");
             Assert.Contains("== Hall 2 - Energy [ExhibitorCornerPage]", screen);
             Assert.Contains("/files/exhibitor-2.html]", screen);
             Assert.Contains("[ExhibitPage]", Phone.Run("back"));
@@ -251,17 +227,17 @@ namespace GarviRo.Tests
             var screen = Tile("PHOTO GALLERY", "list: (10 rows)");
             Assert.Contains("/files/photo-01-thumb.jpg", screen);
             Assert.DoesNotContain("/files/photo-11-thumb.jpg", screen);
-            Phone.Run($"more {LineOf("list:")}");
+            Phone.Run($"more {Line("list:")}");
             Assert.Contains("/files/photo-12-thumb.jpg", Phone.WaitFor("list: (12 rows)"));
 
             Phone.Tap("Home1.png");
             screen = Tile("SOCIAL MEDIA", "list: (10 rows)");
             Assert.Contains("label: Countdown begins", screen);
             Assert.Contains("label: One week to the summit!", screen);
-            Phone.Run($"more {LineOf("list:")}");
+            Phone.Run($"more {Line("list:")}");
             Phone.WaitFor("list: (12 rows)");
             Assert.Contains("/files/social-7.html", Phone.Tap("Exhibitor list"));
-            Phone.Run($"refresh {LineOf("list:")}");
+            Phone.Run($"refresh {Line("list:")}");
             Phone.WaitFor("list: (10 rows)");
         }
 
@@ -274,7 +250,7 @@ namespace GarviRo.Tests
             Assert.Matches(@"row 0:\n +\d+ +label: Opening Plenary\n", screen);
             Assert.Matches(@"row 4:\n +\d+ +label: Renewable Energy Forum\n", screen);
             Assert.Single(Regex.Matches(screen, "label: Opening Plenary"));
-            Phone.Run($"more {LineOf("list:")}");
+            Phone.Run($"more {Line("list:")}");
             screen = Phone.WaitFor("list: (12 rows)");
             Assert.Contains("label: Paulo Lima", screen);
             Assert.Single(Regex.Matches(screen, "label: Textiles and Apparel Session"));
@@ -310,8 +286,7 @@ namespace GarviRo.Tests
         [Fact]
         public void LogInsSignUpOpensTheRegisterPageWhoseButtonsComeFromTheServer()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
+            OpenLogIn();
             Phone.WaitFor("button: REGISTER");
             Phone.Tap("REGISTER");
             var screen = Phone.WaitFor("button: REGISTER AS VISITOR");

@@ -14,17 +14,15 @@ namespace GarviRo.Tests
     /// </summary>
     public sealed class ProgrammeAndProjectsTests : PhoneTest
     {
-        private static readonly Regex NumberedLine = new Regex(@"^\s*(\d+)\s+(.*)$");
-
         [Fact]
         public void ProgrammeShowsTheDaysTheirSessionsAndDescriptionsAndRefreshesADay()
         {
             OpenProgramme();
             Assert.DoesNotContain("Renewable Energy Forum", Phone.Screen);
 
-            Phone.Run($"row {LineOf("list: (4 rows)")} 0");
+            Phone.Run($"row {Line("list: (4 rows)")} 0");
             Assert.Contains("label: Welcome address and keynote on global trade.", Phone.Screen);
-            Phone.Run($"row {LineOf("list: (4 rows)")} 0");
+            Phone.Run($"row {Line("list: (4 rows)")} 0");
             Assert.DoesNotContain("Welcome address and keynote", Phone.Screen);
 
             // The strip reads weekday, date for each day: the third label is the second day.
@@ -36,7 +34,7 @@ namespace GarviRo.Tests
             // The organisers move a session of the second day; pulling that day's list down shows it.
             var programme = (JsonArray)Store.GetType().GetField("Programme").GetValue(Store);
             programme.Single(d => (int)d["Day"] == 1)["Sessions"][0]["Title"] = "Renewable Energy Forum (Hall 5)";
-            Phone.Run($"refresh {LineOf("list: (4 rows)")}");
+            Phone.Run($"refresh {Line("list: (4 rows)")}");
             Phone.WaitFor("label: Renewable Energy Forum (Hall 5)");
             Assert.Contains("label: Textiles and Apparel Session", Phone.Screen);
         }
@@ -54,8 +52,7 @@ namespace GarviRo.Tests
         [Fact]
         public void FinalScheduleLinkOpensInTheBrowserInsteadOfTheProgramme()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
+            Guest();
             Phone.WaitFor("PROGRAMME");
 
             // A link that is no URL is reported, and the programme opens as usual.
@@ -83,7 +80,7 @@ namespace GarviRo.Tests
             Phone.WaitFor("label: Rural telemedicine hubs");
             Assert.Contains("list: (3 rows)", Phone.Screen);
 
-            Phone.Run($"row {LineOf("list: (3 rows)")} 1");
+            Phone.Run($"row {Line("list: (3 rows)")} 1");
             Phone.WaitFor("label: A common effluent treatment plant for a textile park.");
             Assert.Contains("label: Textiles & Apparel, Infrastructure", Phone.Screen);
             Assert.Contains("label: site-plan.png", Phone.Screen);
@@ -98,7 +95,7 @@ namespace GarviRo.Tests
         {
             OpenProjectOpportunities();
             Assert.Contains("tab: Sector Summary *", Phone.Screen);
-            Assert.Equal("label: 2", Line(InRow(1, "label: Healthcare") - 1));
+            Assert.Equal("label: 2", TextAt(InRow(1, "label: Healthcare") - 1));
 
             Phone.Run($"tap {InRow(1, "image: asset/Add.png")}");
             Assert.Contains("label: No. of Projects 2", Phone.Screen);
@@ -109,7 +106,7 @@ namespace GarviRo.Tests
             Phone.Tap("Healthcare");
             Phone.WaitFor("Total Projects (2)");
             Assert.Contains("tab: Projects *", Phone.Screen);
-            Assert.Equal("label: Healthcare", Line(LineOf("label: Select country") + 2));
+            Assert.Equal("label: Healthcare", TextAt(Line("label: Select country") + 2));
             Assert.Contains("label: Diagnostic imaging centre network.", Phone.Screen);
 
             // Once the project list has shown, a second sector still reloads it.
@@ -117,7 +114,7 @@ namespace GarviRo.Tests
             Phone.WaitFor("tab: Sector Summary *");
             Phone.Tap("Infrastructure");
             Phone.WaitFor("Total Projects (4)");
-            Assert.Equal("label: Infrastructure", Line(LineOf("label: Select country") + 2));
+            Assert.Equal("label: Infrastructure", TextAt(Line("label: Select country") + 2));
         }
 
         [Fact]
@@ -125,14 +122,14 @@ namespace GarviRo.Tests
         {
             OpenProjectList();
             Assert.Contains("list: (10 rows)", Phone.Screen);
-            Phone.Run($"more {LineOf("list: (10 rows)")}");
+            Phone.Run($"more {Line("list: (10 rows)")}");
             Phone.WaitFor("list: (16 rows)");
             // Grace Wanjiru (Kenya) is not available for meetings: her projects offer no request.
             Assert.Contains("label: Eco-lodge circuit in the Rift Valley.", Phone.Screen);
             Assert.Equal(0, FindInRow(11, "image: asset/Mail"));
 
             Phone.Tap("Select country");
-            var popup = LineOf("button: DOWNLOAD");
+            var popup = Line("button: DOWNLOAD");
             Phone.Run($"tap {LineOf("label: Search", popup)}");
             var search = LineOf("entry: [Search]", popup);
             Phone.Run($"type {search} xyz");
@@ -144,20 +141,20 @@ namespace GarviRo.Tests
             Assert.Contains("label: Factory automation software rollout.", Phone.Screen);
 
             Phone.Tap("Select sector");
-            Phone.Run($"toggle {BoxBefore("label: Information Technology", LineOf("button: DOWNLOAD"))}");
+            Phone.Run($"toggle {BoxBefore("label: Information Technology", Line("button: DOWNLOAD"))}");
             Phone.Tap("OK");
             Phone.WaitFor("Total Projects (1)");
             Assert.Contains("label: Factory automation software rollout.", Phone.Screen);
             Assert.DoesNotContain("Technical textiles weaving line.", Phone.Screen);
 
             // The country's cross clears that filter and keeps the sector.
-            Phone.Run($"tap {LineOf("image: asset/BlackCross.png")}");
+            Phone.Run($"tap {Line("image: asset/BlackCross.png")}");
             Phone.WaitFor("Total Projects (3)");
             Assert.Contains("label: Select country", Phone.Screen);
             Assert.Contains("label: Cloud platform for clinic chains.", Phone.Screen);
 
             // Pulling the list down clears every filter.
-            Phone.Run($"refresh {LineOf("list: (3 rows)")}");
+            Phone.Run($"refresh {Line("list: (3 rows)")}");
             Phone.WaitFor("Total Projects (16)");
             Assert.Contains("label: Select sector", Phone.Screen);
         }
@@ -173,13 +170,13 @@ namespace GarviRo.Tests
 
             // Select all under a country filter sends that country's projects only.
             Phone.Tap("Select country");
-            Phone.Run($"row {LineOf("list: (6 rows)", LineOf("button: DOWNLOAD"))} 1");
+            Phone.Run($"row {LineOf("list: (6 rows)", Line("button: DOWNLOAD"))} 1");
             Phone.WaitFor("Total Projects (2)");
-            Phone.Run($"toggle {LineOf("checkbox:")}");
+            Phone.Run($"toggle {Line("checkbox:")}");
             Phone.Tap("DOWNLOAD");
             Phone.WaitFor("File is downloaded.");
             Assert.Equal(new[] { "PRJ-005", "PRJ-006" }, ProjectsIn(OpenDownloadedFile()));
-            Phone.Run($"tap {LineOf("image: asset/BlackCross.png")}");
+            Phone.Run($"tap {Line("image: asset/BlackCross.png")}");
             Phone.WaitFor("Total Projects (16)");
             Phone.WaitFor("list: (10 rows)");
 
@@ -192,13 +189,13 @@ namespace GarviRo.Tests
 
             Phone.Run($"toggle {InRow(0, "checkbox:")}");
             Phone.Run($"toggle {InRow(2, "checkbox:")}");
-            Phone.Run($"toggle {LineOf("checkbox:")}");
-            Assert.Equal("checkbox: [x]", Line(InRow(9, "checkbox:")));
+            Phone.Run($"toggle {Line("checkbox:")}");
+            Assert.Equal("checkbox: [x]", TextAt(InRow(9, "checkbox:")));
             Phone.Run($"toggle {InRow(0, "checkbox:")}");
-            Assert.Equal("checkbox: [ ]", Line(LineOf("label: Select All") + 1));
-            Phone.Run($"more {LineOf("list: (10 rows)")}");
+            Assert.Equal("checkbox: [ ]", TextAt(Line("label: Select All") + 1));
+            Phone.Run($"more {Line("list: (10 rows)")}");
             Phone.WaitFor("list: (16 rows)");
-            Assert.Equal("checkbox: [x]", Line(InRow(15, "checkbox:")));
+            Assert.Equal("checkbox: [x]", TextAt(InRow(15, "checkbox:")));
             Phone.Tap("DOWNLOAD");
             Phone.WaitFor("File is downloaded.");
             var all = ProjectsIn(OpenDownloadedFile());
@@ -227,9 +224,9 @@ namespace GarviRo.Tests
 
             // Bookmark Hans Becker, drop Elena Souza (row 0), and see the server's answer after a refresh.
             Phone.Run($"tap {InRow(4, "image: asset/bookmark2.png")}");
-            WaitUntil(() => FindInRow(4, "image: asset/bookmark3.png") > 0, "row 4 bookmarked");
+            Phone.WaitFor(_ => FindInRow(4, "image: asset/bookmark3.png") > 0, "row 4 bookmarked");
             Phone.Run($"tap {InRow(0, "image: asset/bookmark3.png")}");
-            WaitUntil(() => FindInRow(0, "image: asset/bookmark2.png") > 0, "row 0 not bookmarked");
+            Phone.WaitFor(_ => FindInRow(0, "image: asset/bookmark2.png") > 0, "row 0 not bookmarked");
 
             // A contact with a request already open (row 0) cannot be asked again.
             Phone.Run($"tap {InRow(0, "image: asset/Mail2.png")}");
@@ -240,42 +237,30 @@ namespace GarviRo.Tests
             PickFirst("[Date]");
             PickFirst("[Time]");
             PickFirst("[Venue]");
-            Phone.Run($"type {LineOf("editor")} Imaging centre partnership");
+            Phone.Run($"type {Line("editor")} Imaging centre partnership");
             Phone.Tap("SEND");
             Phone.WaitFor("Meeting request sent successfully.");
             Phone.Run("answer OK");
             Phone.WaitFor("[ProjectOpportunitiesTab/ProjectsPage]");
 
-            Phone.Run($"refresh {LineOf("list: (10 rows)")}");
-            WaitUntil(() => FindInRow(4, "label: Request sent") > 0, "row 4 reading 'Request sent'");
+            Phone.Run($"refresh {Line("list: (10 rows)")}");
+            Phone.WaitFor(_ => FindInRow(4, "label: Request sent") > 0, "row 4 reading 'Request sent'");
             Phone.WaitFor("list: (10 rows)");
-            Assert.Equal("image: asset/bookmark3.png", Line(InRow(4, "image: asset/bookmark")));
-            Assert.Equal("image: asset/bookmark2.png", Line(InRow(0, "image: asset/bookmark")));
-            Assert.Equal("label: Request sent", Line(InRow(4, "label: Request")));
-            Assert.Equal("image: asset/Mail2.png", Line(InRow(4, "image: asset/Mail")));
+            Assert.Equal("image: asset/bookmark3.png", TextAt(InRow(4, "image: asset/bookmark")));
+            Assert.Equal("image: asset/bookmark2.png", TextAt(InRow(0, "image: asset/bookmark")));
+            Assert.Equal("label: Request sent", TextAt(InRow(4, "label: Request")));
+            Assert.Equal("image: asset/Mail2.png", TextAt(InRow(4, "image: asset/Mail")));
         }
 
         private void OpenProgramme()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
+            Guest();
             Phone.WaitFor("PROGRAMME");
             Phone.Tap("PROGRAMME");
             Phone.WaitFor("label: Opening Plenary");
         }
 
-        private void SignInAsAsha()
-        {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
-            Phone.WaitFor("[Password]");
-            var email = LineOf("entry: [E-mail]");
-            var password = LineOf("entry: [Password]");
-            Phone.Run($"type {email} asha@garviro.example");
-            Phone.Run($"type {password} Asha@123");
-            Phone.Tap("LOGIN");
-            Phone.WaitFor("Welcome Asha Rao");
-        }
+        private void SignInAsAsha() => SignIn("asha@garviro.example", "Asha@123", "Welcome Asha Rao");
 
         private void OpenProjectOpportunities()
         {
@@ -310,19 +295,8 @@ namespace GarviRo.Tests
         private void PickFirst(string picker)
         {
             Match options = null;
-            WaitUntil(() => (options = Regex.Match(Line(LineOf("picker: " + picker)), @"\{([^|}]+)")).Success, picker + " choices");
-            Phone.Run($"pick {LineOf("picker: " + picker)} {options.Groups[1].Value.Trim()}");
-        }
-
-        /// <summary>Looks at the screen again until the condition holds, as a user waits.</summary>
-        private void WaitUntil(Func<bool> condition, string what, int seconds = 30)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, $"the screen never showed {what}:\n{Phone.Screen}");
-                Phone.Run("show");
-            }
+            Phone.WaitFor(_ => (options = Regex.Match(TextAt(Line("picker: " + picker)), @"\{([^|}]+)")).Success, picker + " choices");
+            Phone.Run($"pick {Line("picker: " + picker)} {options.Groups[1].Value.Trim()}");
         }
 
         private object Store => typeof(ServerHost).GetField("Store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Server);
@@ -330,27 +304,22 @@ namespace GarviRo.Tests
         /// <summary>Sets a value of the server's seed data, as the organisers change it in their back office.</summary>
         private void SetStore(string field, object value) => Store.GetType().GetField(field).SetValue(Store, value);
 
-        private (int Number, string Text)[] Lines() => Phone.Screen.Split('\n')
-            .Select(l => NumberedLine.Match(l))
-            .Where(m => m.Success)
-            .Select(m => (int.Parse(m.Groups[1].Value), m.Groups[2].Value))
-            .ToArray();
-
         /// <summary>The number of the first screen line after line <paramref name="after"/> that contains the text.</summary>
-        private int LineOf(string text, int after = 0)
+        private int LineOf(string text, int after)
         {
             var line = Lines().FirstOrDefault(l => l.Number > after && l.Text.Contains(text));
             Assert.True(line.Number > 0, $"no line after {after} reads '{text}':\n{Phone.Screen}");
             return line.Number;
         }
 
-        private string Line(int number) => Lines().Single(l => l.Number == number).Text;
+        /// <summary>The text of screen line <paramref name="number"/>.</summary>
+        private string TextAt(int number) => Lines().Single(l => l.Number == number).Text;
 
         /// <summary>The check box just before the first line after <paramref name="after"/> reading the label.</summary>
         private int BoxBefore(string label, int after)
         {
             var number = LineOf(label, after) - 1;
-            Assert.StartsWith("checkbox:", Line(number));
+            Assert.StartsWith("checkbox:", TextAt(number));
             return number;
         }
 
@@ -368,13 +337,8 @@ namespace GarviRo.Tests
             var raw = Phone.Screen.Split('\n');
             var start = Array.FindIndex(raw, l => l.Trim() == $"row {row}:");
             Assert.True(start >= 0, $"no row {row}:\n{Phone.Screen}");
-            for (var i = start + 1; i < raw.Length && !raw[i].Trim().StartsWith("row "); i++)
-            {
-                var m = NumberedLine.Match(raw[i]);
-                if (m.Success && m.Groups[2].Value.Contains(text))
-                    return int.Parse(m.Groups[1].Value);
-            }
-            return 0;
+            var rowLines = raw.Skip(start + 1).TakeWhile(l => !l.Trim().StartsWith("row "));
+            return Lines(string.Join("\n", rowLines)).FirstOrDefault(l => l.Text.Contains(text)).Number;
         }
     }
 }

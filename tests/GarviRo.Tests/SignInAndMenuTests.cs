@@ -1,47 +1,11 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace GarviRo.Tests
 {
-    /// <summary>Reading the printed screen (helpers of these tests).</summary>
-    internal static class StartUpScreen
-    {
-        /// <summary>The texts of the screen's label lines, in order.</summary>
-        public static IEnumerable<string> Labels(string screen) =>
-            Regex.Matches(screen, @"^ *\d+ +label: (.*)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value);
-
-        /// <summary>The number of the first line whose text contains <paramref name="text"/>.</summary>
-        public static int Line(string screen, string text)
-        {
-            var match = Regex.Matches(screen, @"^ *(\d+)  .*$", RegexOptions.Multiline).FirstOrDefault(m => m.Value.Contains(text));
-            Assert.True(match != null, $"no line reads '{text}':\n{screen}");
-            return int.Parse(match.Groups[1].Value);
-        }
-    }
-
     public sealed class SignInAndMenuTests : PhoneTest
     {
-        private string Type(string field, string text) => Phone.Run($"type {StartUpScreen.Line(Phone.Screen, field)} {text}");
-
-        /// <summary>Fills the LogIn page (on the screen) and taps LOGIN.</summary>
-        private string LogIn(string email, string password)
-        {
-            Type("entry: [E-mail]", email);
-            Type("entry: [Password]", password);
-            return Phone.Tap("LOGIN");
-        }
-
-        private void OpenLogIn()
-        {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("B2B LOGIN");
-            Phone.WaitFor("entry: [E-mail]");
-        }
-
         private string Menu(string item)
         {
             Phone.Run("menu");
@@ -93,12 +57,7 @@ namespace GarviRo.Tests
             LogIn("chen@garviro.example", "Chen@123");
             Phone.WaitFor("label: Welcome Chen Wei");
 
-            var clock = Stopwatch.StartNew();
-            while (!(Server.Store.DeviceTokens.ContainsValue(103) && Server.Store.Devices.ToArray().Any(d => d.Person == 103)))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 30, "the server never got the device's details and push token");
-                Thread.Sleep(200);
-            }
+            Eventually(() => Server.Store.DeviceTokens.ContainsValue(103) && Server.Store.Devices.ToArray().Any(d => d.Person == 103), "the device's details and push token");
             Assert.Contains("\"Platform\":\"Android\"", Server.Store.Devices.ToArray().First(d => d.Person == 103).Device);
         }
 
@@ -125,9 +84,7 @@ namespace GarviRo.Tests
         [Fact]
         public void ChangePasswordChecksItsFieldsAndTheNextStartSignsInWithTheNewPassword()
         {
-            OpenLogIn();
-            LogIn("ben@garviro.example", "Ben@123");
-            Phone.WaitFor("label: Welcome Ben Okafor");
+            SignIn("ben@garviro.example", "Ben@123", "label: Welcome Ben Okafor");
             Assert.Contains("[ChangePasswordpage]", Menu("Change Password"));
 
             Assert.Contains("Please enter Current password. Please new password. Please enter confirm password.", Phone.Tap("SAVE"));
@@ -153,9 +110,7 @@ namespace GarviRo.Tests
         [Fact]
         public void SignOutAsksFirstAndYesReturnsToTheSignedOutLandingPage()
         {
-            OpenLogIn();
-            LogIn("ben@garviro.example", "Ben@123");
-            var screen = Phone.WaitFor("label: Welcome Ben Okafor");
+            var screen = SignIn("ben@garviro.example", "Ben@123", "label: Welcome Ben Okafor");
 
             screen = Phone.Tap("asset/logout.png");
             Assert.Contains("== popup: DisplayAlertPopup", screen);
@@ -178,8 +133,7 @@ namespace GarviRo.Tests
         [Fact]
         public void EveryListedSectionOpensItsPageAndLoginRequiredOnesOpenAfterSignIn()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
+            Guest();
             Assert.Contains("== About the Event [AboutUs]", Phone.Tap("ABOUT THE EVENT"));
             Assert.Contains("== [LandingPage]", Phone.Run("back"));
             Assert.Contains("== Venue [VenuePage]", Menu("Venue"));
@@ -201,7 +155,7 @@ namespace GarviRo.Tests
                 ["Downloads"] = "DownloadPdfListPage", ["Venue Layout"] = "LayoutPage", ["Feedback"] = "feedback", ["Media"] = "MediaPage",
                 ["Visitor Registration"] = "VisitorRegistrationPage", ["Publications"] = "CommingSoonPage", ["My Profile"] = "ProfilePage",
             };
-            var listed = StartUpScreen.Labels(Phone.Run("menu")).Where(pages.ContainsKey).ToList();
+            var listed = Labels(Phone.Run("menu")).Where(pages.ContainsKey).ToList();
             Phone.Run("menu");
             Assert.Equal(pages.Count, listed.Count);
             foreach (var item in listed)
@@ -220,9 +174,7 @@ namespace GarviRo.Tests
         [Fact]
         public void MyProfileShowsTheSignedInPersonFromTheServer()
         {
-            OpenLogIn();
-            LogIn("asha@garviro.example", "Asha@123");
-            Phone.WaitFor("label: Welcome Asha Rao");
+            SignIn("asha@garviro.example", "Asha@123", "label: Welcome Asha Rao");
             Phone.Run("menu");
             var screen = Phone.Tap("Asha Rao");
             Assert.Contains("[ProfilePage]", screen);

@@ -14,6 +14,8 @@ namespace GarviRo.Tests
         {
             var screen = Phone.WaitFor("[UserSelectionPage]");
 
+            // The splash shows its status while the assets are checked, then the signed-out start page.
+            Assert.Matches(@"\[SplashScreenPage\][^>]*label: (Checking any changes in assets|Downloading the new assets|Extracting)[\s\S]*\[UserSelectionPage\]", Phone.Log);
             Assert.Contains("button: GUEST LOGIN", screen);
             Assert.Contains("button: B2B LOGIN", screen);
         }
@@ -86,13 +88,13 @@ namespace GarviRo.Tests
             Assert.DoesNotContain("busy", screen);
             Assert.DoesNotContain("Welcome", screen);
             // Tiles: sections bound to the home screen (BindIn 1 or 3), in the server's order, LOGIN while signed out.
-            var tiles = StartUpScreen.Labels(screen).SkipWhile(l => l != "ABOUT THE EVENT").ToList();
+            var tiles = Labels(screen).SkipWhile(l => l != "ABOUT THE EVENT").ToList();
             var home = Server.Store.Sections.Where(s => (int)s["BindIn"] != 2).Select(s => ((string)s["DisplayName"]).ToUpperInvariant()).ToList();
             Assert.Equal(home, tiles);
 
             screen = Phone.Run("menu");
             Assert.Contains("(drawer open)", screen);
-            var drawer = StartUpScreen.Labels(screen).ToList();
+            var drawer = Labels(screen).ToList();
             foreach (var section in Server.Store.Sections)
                 Assert.Equal((int)section["BindIn"] != 1, drawer.Contains((string)section["DisplayName"]));
             Assert.DoesNotContain("Change Password", screen);

@@ -302,8 +302,7 @@ namespace GarviRo.Tests
         [Fact]
         public void CastsGroupedBySectionOpenFullScreenInLandscape()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
+            Guest();
             Phone.Run("menu");
             Phone.Tap("Live Cast");
             Phone.WaitFor("list: (4 rows)");
@@ -440,14 +439,11 @@ namespace GarviRo.Tests
         /// <summary>Asha opens the Live Wall from the menu; it asks her to sign in first, then shows the feed.</summary>
         private void SignInToWall()
         {
-            Phone.WaitFor("[UserSelectionPage]");
-            Phone.Tap("GUEST LOGIN");
+            Guest();
             Phone.Run("menu");
             Phone.Tap("Live Wall");
             Phone.WaitFor("[LogIn]");
-            Phone.Run($"type {Line("entry: [E-mail]")} asha@garviro.example");
-            Phone.Run($"type {Line("entry: [Password]")} Asha@123");
-            Phone.Tap("LOGIN");
+            LogIn("asha@garviro.example", "Asha@123");
             Phone.WaitFor("[Wall]");
             Phone.WaitFor("list: (10 rows)");
         }
@@ -458,16 +454,6 @@ namespace GarviRo.Tests
             Phone.Tap("asset/docBlue.png");
             Phone.WaitFor("My posts [PostList]");
             Phone.WaitFor("row 0:");
-        }
-
-        private static readonly Regex Numbered = new Regex(@"^\s*(\d+)\s+(.*)$");
-
-        /// <summary>The number of the <paramref name="nth"/> screen line that contains <paramref name="text"/>.</summary>
-        private int Line(string text, int nth = 1)
-        {
-            var found = Phone.Screen.Split('\n').Select(l => Numbered.Match(l)).Where(m => m.Success && m.Groups[2].Value.Contains(text)).Skip(nth - 1).FirstOrDefault();
-            Assert.True(found != null, $"no line '{text}' on the screen:\n{Phone.Screen}");
-            return int.Parse(found.Groups[1].Value);
         }
 
         /// <summary>The lines of list row <paramref name="row"/> as printed.</summary>
@@ -482,12 +468,7 @@ namespace GarviRo.Tests
 
         private void WaitForRow(int row, string text)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!(Phone.Screen.Contains($"row {row}:") && RowText(row).Contains(text)))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 30, $"row {row} never showed '{text}':\n{Phone.Screen}");
-                Phone.Run("show");
-            }
+            Phone.WaitFor(screen => screen.Contains($"row {row}:") && RowText(row).Contains(text), $"row {row} showing '{text}'");
         }
 
         private int RowIndex(string text)
@@ -502,9 +483,9 @@ namespace GarviRo.Tests
         /// <summary>The number of the line in list row <paramref name="row"/> that contains <paramref name="text"/>.</summary>
         private int LineIn(int row, string text)
         {
-            var found = RowText(row).Split('\n').Select(l => Numbered.Match(l)).FirstOrDefault(m => m.Success && m.Groups[2].Value.Contains(text));
-            Assert.True(found != null, $"row {row} has no line '{text}':\n{Phone.Screen}");
-            return int.Parse(found.Groups[1].Value);
+            var found = Lines(RowText(row)).FirstOrDefault(l => l.Text.Contains(text));
+            Assert.True(found.Number > 0, $"row {row} has no line '{text}':\n{Phone.Screen}");
+            return found.Number;
         }
     }
 }
