@@ -273,6 +273,30 @@ namespace GarviRo.Tests
             Assert.Contains("label: 2 comments", Phone.Screen);
         }
 
+        [Fact]
+        public void OwnPostsDotsOnTheDetailPageOpenTheEditorAndTheEditShows()
+        {
+            SignInToWall();
+            Phone.Run("tap " + LineIn(0, "label: Comment"));
+            Phone.WaitFor("[DetailPage]");
+            Phone.WaitFor("label: Thank you, partners");
+            Assert.DoesNotContain("Edit Post", Phone.Screen);
+            Assert.Contains("label: Edit Post", Phone.Tap("asset/dotMenu.png"));
+            Assert.DoesNotContain("Edit Post", Phone.Tap("asset/dotMenu.png"));
+            Phone.Tap("asset/dotMenu.png");
+
+            Phone.Tap("Edit Post");
+            Phone.WaitFor("Edit Post [EditPostPage]");
+            Assert.Contains("editor: Thank you, partners\n", Phone.Screen);
+            Phone.Run($"type {Line("editor: Thank you, partners")} Thank you, all partners");
+            Phone.Tap("SEND");
+            Phone.Run("answer Update post");
+            Phone.WaitFor("Your post has been successfully resubmitted for approval.");
+            Phone.Run("answer OK");
+            Phone.WaitFor("[Wall]");
+            WaitForRow(0, "label: Thank you, all partners");
+        }
+
         // ------------------------------------------------------------------ 6. attachments
 
         [Fact]

@@ -38,9 +38,6 @@ namespace GarviRo.LiveWall
         /// </summary>
         public DetailPage(int WallId, int CommentId = -1)
         {
-            InitializeComponent();
-            MainListView.ItemTemplate = new DataTemplate(CreateCommentCell);
-            KeyBoardHelper.SetKeyBoardHelper(this, EditorGird);
             this.WallId = WallId;
             EditCommand = new Command(async (item) =>
             {
@@ -53,6 +50,9 @@ namespace GarviRo.LiveWall
             {
                 visualelement.IsVisible = !visualelement.IsVisible;
             });
+            InitializeComponent();
+            MainListView.ItemTemplate = new DataTemplate(CreateCommentCell);
+            KeyBoardHelper.SetKeyBoardHelper(this, EditorGird);
             MainListView.ItemSelected += (s, e) =>
             {
                 if (e.SelectedItem == null)
