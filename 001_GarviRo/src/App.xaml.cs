@@ -36,7 +36,6 @@ namespace GarviRo
             NewClient.Init();
             InternetConnectivity.Init();
             AppCenterMethods.Init();
-            NotificationHandler.Init();
             new GeneralAPIs().SetDefaultFontSize();
 
             GeneralAPIs.FuntionToCallWhenUserLoggedIn(() =>

@@ -180,6 +180,23 @@ namespace GarviRo.Tests
             Assert.DoesNotContain("[ConversationPage]", screen);
         }
 
+        [Fact]
+        public void AfterTheAppIsClosedAndStartedAgainATappedNotificationIsHandledOnce()
+        {
+            SignInAsBen();
+            CloseTheApp();
+            Api(Chen, "Chat/InsertUpdateChatDetails", new { ContactId = "102", Message = "Coffee at ten?", IsGroup = false });
+            OpenTheNotification("Chen Wei: Coffee at ten?");
+            Phone.WaitFor("label: Coffee at ten?");
+
+            Api(Asha, "Wall/InsertCommemtData", new { PostId = 1, CommentId = 0, Comment = "Which farms were these?" });
+            OpenTheNotification("New comment on your post: Which farms were these?");
+            Phone.WaitFor("label: Which farms were these?");
+            var log = File.ReadAllLines(Path.Combine(Home, ".local", "share", "appcenter.log"));
+            Assert.Single(log, line => line.Contains("Event: Notification Opened Type=wallcomment"));
+            Assert.Contains("(home screen: the app is closed)", Phone.Run("back"));
+        }
+
         // ------------------------------------------------------------------ 3. a push received while the app runs
 
         [Fact]
@@ -262,6 +279,25 @@ namespace GarviRo.Tests
             screen = Phone.Run("answer No");
             Assert.Contains("[LandingPage]", screen);
             Assert.DoesNotContain("the app is closed", screen);
+        }
+
+        [Fact]
+        public void BackWithTheDrawerOpenOnlyClosesTheDrawer()
+        {
+            Guest();
+            Phone.Run("menu");
+            Phone.Tap("Downloads");
+            Assert.Contains("(drawer open)", Phone.Run("menu"));
+            var screen = Phone.Run("back");
+            Assert.Contains("== Downloads [DownloadPdfListPage]", screen);
+            Assert.DoesNotContain("drawer", screen);
+
+            Phone.Run("back");
+            Assert.Contains("(drawer open)", Phone.Run("menu"));
+            screen = Phone.Run("back");
+            Assert.Contains("== [LandingPage]", screen);
+            Assert.DoesNotContain("drawer", screen);
+            Assert.DoesNotContain("Do you want to close the app?", screen);
         }
 
         // ------------------------------------------------------------------ 7. lists

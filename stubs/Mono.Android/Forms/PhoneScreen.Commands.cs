@@ -651,7 +651,7 @@ namespace Xamarin.Forms.Platform.Android
                 p.Raw($"tray {i + 1}: {OneLine(tray[i].Title)}: {OneLine(tray[i].Body)}");
         }
 
-        /// <summary>Forms' handling of the Back key (FormsAppCompatActivity): the top modal page, else the main page.</summary>
+        /// <summary>Forms' handling of the Back key (FormsAppCompatActivity): the top modal page, else an open drawer closes, else the main page.</summary>
         internal bool HandleBackPressed()
         {
             if (App?.MainPage == null)
@@ -661,6 +661,14 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (!modal[modal.Count - 1].SendBackButtonPressed())
                     App.MainPage.Navigation.PopModalAsync();
+                return true;
+            }
+            var chain = new List<Page>();
+            Chain(App.MainPage, chain, false);
+            var drawer = chain.OfType<FlyoutPage>().LastOrDefault(flyout => flyout.IsPresented);
+            if (drawer != null)
+            {
+                drawer.IsPresented = false;
                 return true;
             }
             return App.MainPage.SendBackButtonPressed();

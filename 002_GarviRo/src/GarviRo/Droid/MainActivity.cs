@@ -179,6 +179,7 @@ namespace GarviRo.Droid
             FirebasePushNotificationManager.NotificationActivityFlags = ActivityFlags.SingleTop;
             // The settings above must be assigned before Initialize.
             FirebasePushNotificationManager.Initialize(this, false, true);
+            NotificationHandler.Init();
         }
     }    
 }
