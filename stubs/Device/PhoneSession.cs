@@ -25,6 +25,9 @@ namespace GarviRo.StandIn
         /// <summary>The backend's address, ending with '/'.</summary>
         public string ServiceUrl { get; }
 
+        /// <summary>The screen as the phone drew it first, right after the launch.</summary>
+        public string FirstFrame { get; private set; }
+
         /// <summary>The phone's screen: its commands and text.</summary>
         public PhoneScreen Screen => PhoneScreen.Current;
 
@@ -51,7 +54,12 @@ namespace GarviRo.StandIn
             CommonData.ServiceURL = serviceUrl;
             current = new PhoneSession(server, serviceUrl);
             UiThread.Start();
-            UiThread.Invoke(() => Phone.Launch(typeof(GarviRo.Droid.MainActivity).Assembly));
+            // The first frame is drawn as the launch returns, before the UI thread runs what the start-up queued meanwhile.
+            UiThread.Invoke(() =>
+            {
+                Phone.Launch(typeof(GarviRo.Droid.MainActivity).Assembly);
+                current.FirstFrame = current.Screen.Look();
+            });
             return current;
         }
 

@@ -14,7 +14,7 @@ namespace GarviRo.StandIn
             Console.WriteLine("GarviRo on the phone stand-in (backend: " + session.ServiceUrl + ")");
             Console.WriteLine("commands: " + PhoneScreen.Help);
             // The first frame (the splash at work), then the screen once the start-up has settled.
-            Console.WriteLine(session.Screen.Look());
+            Console.WriteLine(session.FirstFrame);
             Console.WriteLine(session.Screen.Print());
             while (true)
             {
