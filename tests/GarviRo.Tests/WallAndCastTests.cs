@@ -295,6 +295,21 @@ namespace GarviRo.Tests
             Phone.Run("answer OK");
             Phone.WaitFor("[Wall]");
             WaitForRow(0, "label: Thank you, all partners");
+
+            // Opened from a comment's notification the page is the root: the saved edit comes back to it, reloaded.
+            Api(Ben, "Wall/InsertCommemtData", new { PostId = 14, CommentId = 0, Comment = "Glad to help." });
+            Phone.WaitFor("tray 1: New comment on your post: Glad to help.");
+            Phone.Run("open 1");
+            Phone.WaitFor("label: Glad to help.");
+            Phone.Tap("asset/dotMenu.png");
+            Phone.Tap("Edit Post");
+            Phone.Run($"type {Line("editor: Thank you, all partners")} Thanks to all our partners");
+            Phone.Tap("SEND");
+            Phone.Run("answer Update post");
+            Phone.WaitFor("Your post has been successfully resubmitted for approval.");
+            Phone.Run("answer OK");
+            Phone.WaitFor("label: Thanks to all our partners");
+            Assert.Contains("== Post [DetailPage]", Phone.Screen);
         }
 
         // ------------------------------------------------------------------ 6. attachments

@@ -43,7 +43,11 @@ namespace GarviRo.LiveWall
             {
                 SelctedItemView = item as StackLayout;
                 var data = SelctedItemView?.BindingContext as PostDataModel;
-                await Navigation.PushAsync(new EditPostPage(data));
+                var editor = new EditPostPage(data);
+                // Where this page is the root (opened from a notification), the saved editor returns here, so
+                // the post is loaded again as the server now holds it.
+                editor.Disappearing += async (s, e) => await LoadData();
+                await Navigation.PushAsync(editor);
             });
 
             ChangeMenuFrameVisibility = new Command<VisualElement>((visualelement) =>
