@@ -43,11 +43,16 @@ namespace GarviRo.LiveWall
             {
                 SelctedItemView = item as StackLayout;
                 var data = SelctedItemView?.BindingContext as PostDataModel;
-                var editor = new EditPostPage(data);
                 // Where this page is the root (opened from a notification), the saved editor returns here, so
-                // the post is loaded again as the server now holds it.
-                editor.Disappearing += async (s, e) => await LoadData();
-                await Navigation.PushAsync(editor);
+                // the post is loaded again, once, as the server now holds it.
+                EventHandler reload = null;
+                reload = async (s, e) =>
+                {
+                    Appearing -= reload;
+                    await LoadData();
+                };
+                Appearing += reload;
+                await Navigation.PushAsync(new EditPostPage(data));
             });
 
             ChangeMenuFrameVisibility = new Command<VisualElement>((visualelement) =>

@@ -351,12 +351,18 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>The drawer's menu button: opens or closes the drawer.</summary>
         public string Menu() => Act(() =>
         {
+            var flyout = Drawer() ?? throw new ScreenException("this page has no drawer");
+            flyout.IsPresented = !flyout.IsPresented;
+        });
+
+        /// <summary>The drawer of the page on screen (the main page or the top modal page), or null.</summary>
+        private FlyoutPage Drawer()
+        {
             var chain = new List<Page>();
             foreach (var layer in Layers().Take(1))
                 Chain(layer, chain, false);
-            var flyout = chain.OfType<FlyoutPage>().LastOrDefault() ?? throw new ScreenException("this page has no drawer");
-            flyout.IsPresented = !flyout.IsPresented;
-        });
+            return chain.OfType<FlyoutPage>().LastOrDefault();
+        }
 
         /// <summary>Answers the open alert, action sheet, prompt or picker dialog with one of its buttons (or, for a prompt, the text; for a picker, the value chosen).</summary>
         public string Answer(string text) => Act(() =>
@@ -467,12 +473,7 @@ namespace Xamarin.Forms.Platform.Android
             try
             {
                 InFlight.Settle(SyncUi, QuietTime, MinimumWait, SettleLimit);
-                Text = UiThread.TryInvoke(() =>
-                {
-                    SyncUi();
-                    return Render();
-                }, SettleLimit, out var text) ? text : "(the app is not responding: its UI thread is stuck)\n";
-                return Text;
+                return Look();
             }
             finally
             {
@@ -663,10 +664,8 @@ namespace Xamarin.Forms.Platform.Android
                     App.MainPage.Navigation.PopModalAsync();
                 return true;
             }
-            var chain = new List<Page>();
-            Chain(App.MainPage, chain, false);
-            var drawer = chain.OfType<FlyoutPage>().LastOrDefault(flyout => flyout.IsPresented);
-            if (drawer != null)
+            var drawer = Drawer();
+            if (drawer?.IsPresented == true)
             {
                 drawer.IsPresented = false;
                 return true;
