@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -412,7 +413,7 @@ namespace GarviRo.Tests
             Phone.WaitFor("[LiveCastPage]");
             Phone.Run("tap " + LineIn(RowIndex("Opening Plenary"), "asset/BlueEdit.png"));
             Phone.WaitFor("Update Live Cast [CreateLiveCast]");
-            Phone.WaitFor("label: 20-Dec-2026");
+            Phone.WaitFor("label: " + Server.Store.Casts.Single(c => c.Title == "Opening Plenary").Date.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture));
             Assert.Contains("editor: Opening Plenary", Phone.Screen);
             Assert.Contains("label: 09:30", Phone.Screen);
             Assert.Contains("label: 11:00", Phone.Screen);
