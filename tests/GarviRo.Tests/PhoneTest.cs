@@ -263,8 +263,12 @@ namespace GarviRo.Tests
             var text = string.Join("\n", lines);
             Log += text + "\n";
             if (line == null)
+            {
+                // Waits for the rest of its error output too.
+                process.WaitForExit();
                 lock (errors)
                     Assert.Fail($"the phone's program ended:\n{text}\n{errors}");
+            }
             return text;
         }
 
