@@ -17,6 +17,9 @@ namespace GarviRo.Server
         readonly object gate = new object();
         internal Store Store;
 
+        /// <summary>The tests' broken network: a request whose path (no leading '/') it holds for is dropped unanswered.</summary>
+        internal volatile Func<string, bool> Drop;
+
         /// <summary>"http://127.0.0.1:{port}/", with the real port when started on port 0.</summary>
         public string BaseUrl { get; }
 
@@ -61,6 +64,11 @@ namespace GarviRo.Server
             // A GET resource also answers HEAD (headers only), as web servers do: the app checks links with HEAD.
             app.MapMethods("/" + path, verb == "GET" ? new[] { "GET", "HEAD" } : new[] { verb }, async ctx =>
             {
+                if (Drop?.Invoke(ctx.Request.Path.Value.TrimStart('/')) == true)
+                {
+                    ctx.Abort();
+                    return;
+                }
                 var text = "";
                 if (verb == "POST")
                 {
