@@ -293,6 +293,17 @@ namespace GarviRo.Tests
             Phone.WaitFor(s => RowNames(s).SequenceEqual(found), string.Join(", ", found));
             Phone.Run("back");
 
+            // Search results past one page: scrolling to their end loads their next page.
+            for (int i = 1; i <= 25; i++)
+                Server.Store.People.Add(new GarviRo.Server.Person { Id = 900 + i, Name = $"Visitor {i:00}" });
+            Phone.Tap("Search");
+            Type("entry: [Search]", "visitor");
+            Phone.WaitFor("label: Visitor 20");
+            Phone.Run("more " + Line("list: ("));
+            Phone.WaitFor("label: Visitor 25");
+            Server.Store.People.RemoveAll(p => p.Id > 900);
+            Phone.Run("back");
+
             Phone.Tap("Sectors");
             Phone.WaitFor("label: Healthcare");
             Assert.Contains("== Healthcare [ContactListPage]", Phone.Tap("Healthcare"));

@@ -76,8 +76,10 @@ namespace GarviRo.Chat.Views
                 NavigationPage.SetHasNavigationBar(this, false);
                 IsCreateGroup = (TabbedPage = tabbedPage) != null;
                 StartUp(IsCreateGroup);
-                var bar = new CustomRenderers.SearchBar(Items, SearchResultItems, MainList, (text, zero) => LoadData(DirectionEnum.Bottom, text, zero),
+                // SearchText keeps the shown search, so scrolling its results loads their next page.
+                var bar = new CustomRenderers.SearchBar(Items, SearchResultItems, MainList, (text, zero) => LoadData(DirectionEnum.Bottom, SearchText = text, zero),
                         () => Navigation.PopAsync());
+                bar.SwitchToOriginalList += () => SearchText = null;
                 this.Appearing += (s, e) =>
                 {
                     bar.SearchEntryView.Focus();
@@ -89,8 +91,8 @@ namespace GarviRo.Chat.Views
 
             }
             // Paging continues from the page already reached by the list that opened this search
-            // page.
-            PageIndex = contactSearch.PageIndex;
+            // page, or from the start when that list has not loaded yet.
+            PageIndex = contactSearch?.PageIndex ?? 0;
             // The first load happens only when no items were handed over. Otherwise the copied
             // list is shown as it is.
             IsFirstTime = !Items.Any();
@@ -423,7 +425,7 @@ namespace GarviRo.Chat.Views
             CheckForSelctedItemForGroup(item);
             if (item.Index == count && !Busy)
             {
-                LoadData();
+                LoadData(DirectionEnum.Bottom, SearchText);
             }
         }
         private void MainList_ItemSelectedForGroup(object sender, SelectedItemChangedEventArgs e)
