@@ -275,6 +275,22 @@ namespace GarviRo.Tests
             screen = Phone.WaitFor("label: Yes, landing the evening before.");
             Assert.DoesNotContain("label: Shall we have dinner?", screen);
             Assert.Contains(Messages(Ben, "101"), m => (string)m["Message"] == "Shall we have dinner?");
+
+            // In a group: a message deleted, then a rename whose reading for the header fails leaves the header as it was.
+            Phone.Run("back");
+            Phone.Tap("Buyers Circle");
+            Phone.WaitFor("label: Thanks for adding me.");
+            Phone.Run("longpress " + Line("label: Thanks for adding me."));
+            Phone.Tap("Delete");
+            Phone.Run("answer Yes");
+            Phone.Tap("BUYERS CIRCLE");
+            Phone.WaitFor("label: 3 Participants");
+            Phone.Tap("asset/BlueEdit.png");
+            Type("entry: [subject..]", "Solar Buyers");
+            Server.Drop = path => path.StartsWith("Chat/GetGroupDeatil");
+            Phone.Tap("SAVE");
+            Server.Drop = null;
+            Assert.Contains("label: BUYERS CIRCLE", Phone.Run("back"));
         }
 
         [Fact]

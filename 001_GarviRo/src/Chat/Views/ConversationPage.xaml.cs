@@ -529,8 +529,11 @@ namespace GarviRo.Chat.Views
                 await Navigation.PushAsync(new GroupInfo(MediaIsEdit ? null : groupInfo, ChatModel.ToContactId, (IsMute) => GroupMute = IsMute, async () =>
                     {
                         // GroupInfo may hold its own copy of the group, so the renamed or
-                        // re-pictured group is read again for the title.
+                        // re-pictured group is read again for the title; a failed read leaves the
+                        // title as it was.
                         groupInfo = await ApiCalls.GetGroupDetail(ChatModel.ToContactId);
+                        if (groupInfo == null)
+                            return;
                         Info.Line1 = groupInfo.GroupName;
                         Info.ImageUrl = string.IsNullOrEmpty(groupInfo.GroupProfile) ? "GroupIcon.png" : groupInfo.GroupProfile;
                         OnPropertyChanged(nameof(Info));
