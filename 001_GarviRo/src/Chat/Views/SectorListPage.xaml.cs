@@ -104,15 +104,15 @@ namespace GarviRo.Chat.Views
 
             OrganistationItem = result;
 
-            // Rows are added from the background thread started in OnAppearing; the rebinding
-            // below makes the list pick them up on the main thread.
+            // The list is bound to BindedItems, so the rows are added on the main thread, ahead of
+            // the rebinding below.
             result.OrganisationsList.ForEach(x =>
             {
                 // BaseClass.Alternate is shared state, so shading flips per row and continues from
                 // whatever the previous list left, e.g. three rows give on, off, on after an off
                 // start.
                 x.IsAlternate = BaseClass.Alternate = !BaseClass.Alternate;
-                BindedItems.Add(x);
+                Device.BeginInvokeOnMainThread(() => BindedItems.Add(x));
             });
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -135,7 +135,7 @@ namespace GarviRo.Chat.Views
             result.Sectors.ForEach(x =>
             {
                 x.IsAlternate = BaseClass.Alternate = !BaseClass.Alternate;
-                BindedItems.Add(x);
+                Device.BeginInvokeOnMainThread(() => BindedItems.Add(x));
             });
             Device.BeginInvokeOnMainThread(() =>
             {
