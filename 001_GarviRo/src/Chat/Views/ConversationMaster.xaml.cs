@@ -34,6 +34,7 @@ namespace GarviRo.Chat.Views
             InitializeComponent();
             CurrentTask = new List<Task>();
             Items = new ObservableCollection<ConversationMasterModel>();
+            SearchResultPosts = new ObservableCollection<ConversationMasterModel>();
             MainList.RefreshCommand = new Command(() => RefreshData());
             ItemSelectedCommand = new Command(ItemSelectedAction);
             HoldSelectedCommand = new Command(HoldSelectedAction);
@@ -88,7 +89,7 @@ namespace GarviRo.Chat.Views
                 CurrentTask.Remove(task);
                 if (CurrentTask.Count > 0) return;
                 Busy = false;
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         /// <summary>
         /// The mute options are fetched once and cached in MuteForDetail.MuteForDetailList. Later
@@ -307,7 +308,7 @@ namespace GarviRo.Chat.Views
             OnPropertyChanged(nameof(ConversationMasterModel.PendingMessageVisible));
             OnPropertyChanged(nameof(ConversationMasterModel.BadgeWidth));
             Items.RemoveAt(oldItemIndex);
-            var index = 0;
+            var index = oldItem.IsPin ? 0 : Items.Count;
             if (!oldItem.IsPin)
             {
                 for (var i = 0; i < Items.Count; i++)
