@@ -117,8 +117,10 @@ namespace GarviRo.CommonUtilities
         static Config()
         {
             // Matching is case-sensitive and also accepts numeric text. If the text matches
-            // nothing, ProjectStatus is left as FromLocal.
+            // nothing, or is a number outside the values, ProjectStatus is left as FromLocal.
             Enum.TryParse<ProjectStatusValues>(SourceBranchName, out ProjectStatus);
+            if (!Enum.IsDefined(typeof(ProjectStatusValues), ProjectStatus))
+                ProjectStatus = ProjectStatusValues.FromLocal;
             SetValues();
         }
 
