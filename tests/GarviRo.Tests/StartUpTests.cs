@@ -18,6 +18,20 @@ namespace GarviRo.Tests
             Assert.Matches(@"\[SplashScreenPage\][^>]*label: (Checking any changes in assets|Downloading the new assets|Extracting)[\s\S]*\[UserSelectionPage\]", Phone.Log);
             Assert.Contains("button: GUEST LOGIN", screen);
             Assert.Contains("button: B2B LOGIN", screen);
+
+            // An asset check that fails on resume leaves the later resumes checking: a lost asset comes back.
+            var dropped = false;
+            Server.Drop = path => path.StartsWith("Common/GetImages") && (dropped = true);
+            Phone.Run("sleep");
+            Phone.Run("resume");
+            Eventually(() => dropped, "the asset check on resume");
+            Phone.Run("wait 1000");
+            Server.Drop = null;
+            var asset = Path.Combine(Home, ".local", "share", "asset", "1.png");
+            File.Delete(asset);
+            Phone.Run("sleep");
+            Phone.Run("resume");
+            Eventually(() => File.Exists(asset), "1.png fetched again");
         }
 
         [Fact]

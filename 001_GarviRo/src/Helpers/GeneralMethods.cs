@@ -114,7 +114,8 @@ namespace GarviRo.Helpers
 
         /// <summary>
         /// This runs on every resume. It unsubscribes during the download so that resumes in the
-        /// meantime start no second check, then subscribes again for the next resume.
+        /// meantime start no second check, then subscribes again for the next resume, also when
+        /// the check fails.
         /// </summary>
         private static async void SetupAssetCheck(object sender, bool IsResume)
         {
@@ -131,7 +132,7 @@ namespace GarviRo.Helpers
             }
             catch (Exception e)
             {
-
+                App.OnResumeChanged += SetupAssetCheck;
                 e.TrackError();
             }
         }
@@ -886,7 +887,7 @@ namespace GarviRo.Helpers
             {
                 // A call made while the previous check is still running gets back the same task,
                 // so the download does not start twice.
-                if (DownloadAssestMethodTask?.Status == TaskStatus.Running)
+                if (DownloadAssestMethodTask?.IsCompleted == false)
                     return DownloadAssestMethodTask;
                 var density = DeviceDisplay.MainDisplayInfo.Density;
                 // Both dates are compared in UTC, so a change of device time zone does not by
