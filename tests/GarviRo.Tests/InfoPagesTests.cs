@@ -114,8 +114,11 @@ namespace GarviRo.Tests
             Assert.Contains("entry: [Name]", screen);
             Assert.Contains("editor: [Write your review.]\n", screen + "\n");
             Type("entry: [Name]", "Nia Kim");
+            // An address whose top-level domain has four letters is valid too.
+            Type("entry: [Email]", "nia@mail.info");
             Assert.Contains("Please enter designation. Please enter company. Please enter feedback.", Phone.Tap("SUBMIT"));
             Phone.Run("answer OK");
+            Type("entry: [Email]", "nia@mail.com");
             Type("entry: [Designation]", "Buyer");
             Type("entry: [Company]", "Kim Foods");
             Assert.Contains("Please enter feedback.", Phone.Tap("SUBMIT"));

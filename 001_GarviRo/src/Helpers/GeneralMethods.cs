@@ -1115,7 +1115,7 @@ namespace GarviRo.Helpers
         /// <returns>IsValid</returns>
         public static bool EmailIsValid(string Email)
         {
-            string expression = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+            string expression = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
             Match isValid = Regex.Match(Email, expression);
             return isValid.Success;
         }
