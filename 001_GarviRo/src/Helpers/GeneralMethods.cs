@@ -621,7 +621,7 @@ namespace GarviRo.Helpers
             {
                 if (await CrossMedia.Current.Initialize())
                 {
-                    if (!CrossMedia.Current.IsCameraAvailable && !CrossMedia.Current.IsTakePhotoSupported)
+                    if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
                     {
                         AlertMessages.ShowAlert("Camera is not available");
                         return null;
