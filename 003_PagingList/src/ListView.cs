@@ -51,10 +51,10 @@ namespace PagingList
         }
 
         /// <summary>
-        /// True only while the background page load runs; a load still waiting to start reports
-        /// false, so two loads can overlap.
+        /// True from the start of a background page load until it ends, also while it still waits
+        /// to start, so two loads cannot overlap.
         /// </summary>
-        public bool IsBusy => GetItemsSourcesTask.Status == TaskStatus.Running;
+        public bool IsBusy => !GetItemsSourcesTask.IsCompleted;
 
         public event EventHandler<bool> LoadingChanged;
         public event EventHandler<IList<IIndexedItemsSource>> CollectionAdded;
@@ -112,6 +112,8 @@ namespace PagingList
         {
             if (!(bindable is IndexedListView CurrentObj) || CurrentObj?.IndexedItemsSource == null)
                 return;
+            // A collection set through a binding skips the setter, so it is shown from here.
+            CurrentObj.ItemsSource = CurrentObj.IndexedItemsSource;
 
             // Every change renumbers the whole collection from 0, so Index always matches position
             // even after removals or inserts.
@@ -176,9 +178,8 @@ namespace PagingList
             // notification is raised on the main thread.
             LoadingChanged?.Invoke(null, true);
 
-            // The false notification is skipped when the load faults or is cancelled.
-            GetItemsSourcesTask.ContinueWith(t => Device.BeginInvokeOnMainThread(() => LoadingChanged?.Invoke(null, false)),
-                TaskContinuationOptions.OnlyOnRanToCompletion);
+            // The false notification follows also when the load faults or is cancelled.
+            GetItemsSourcesTask.ContinueWith(t => Device.BeginInvokeOnMainThread(() => LoadingChanged?.Invoke(null, false)));
 
             return GetItemsSourcesTask;
         }

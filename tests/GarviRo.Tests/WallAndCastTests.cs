@@ -132,6 +132,11 @@ namespace GarviRo.Tests
             Phone.Run("answer Yes");
             Phone.WaitFor("list: (5 rows)");
             Assert.DoesNotContain("Spice processing tour", Phone.Screen);
+            // A pull while the network is broken ends: the list stops refreshing.
+            Server.Drop = path => path.StartsWith("Wall/GetPostList");
+            Phone.Run($"refresh {Line("list:")}");
+            Phone.WaitFor("list: (0 rows)");
+            Server.Drop = null;
             Phone.Run("back");
             Phone.WaitFor("[Wall]");
             Phone.WaitFor("list: (10 rows)");
