@@ -45,9 +45,9 @@ BindableProperty.Create(nameof(IndexedItemsSource), typeof(IEnumerable<IIndexedI
         {
             get
             {
-                // True only while a page fetch is running, which keeps the appearing handler from
-                // starting a second overlapping load.
-                return GetItemsSourcesTask.Status == TaskStatus.Running;
+                // True from the start of a page fetch until it ends, queued or running, which keeps
+                // the appearing handler from starting a second overlapping load.
+                return !GetItemsSourcesTask.IsCompleted;
             }
         }
 
@@ -88,6 +88,8 @@ BindableProperty.Create(nameof(IndexedItemsSource), typeof(IEnumerable<IIndexedI
                 {
                     return;
                 }
+                // A collection set through a binding skips the setter, so it is shown from here.
+                CurrentObj.ItemsSource = CurrentObj.IndexedItemsSource;
 
                 // Every change to the collection renumbers all items from 0, so Index stays equal
                 // to the item's position.
@@ -121,8 +123,9 @@ BindableProperty.Create(nameof(IndexedItemsSource), typeof(IEnumerable<IIndexedI
                 }
                 else
                 {
-                    // Each non-null assignment adds the handler again, so repeated assignments
-                    // subscribe it more than once.
+                    // Removing before adding keeps the handler subscribed once, however often the
+                    // function is assigned.
+                    CurrentObj.ItemAppearing -= CurrentObj.CurrentObj_ItemAppearing;
                     CurrentObj.ItemAppearing += CurrentObj.CurrentObj_ItemAppearing;
                 }
             }
@@ -172,12 +175,15 @@ BindableProperty.Create(nameof(IndexedItemsSource), typeof(IEnumerable<IIndexedI
 
             });
             // Loading is announced as started before the fetch finishes, and ended on the main
-            // thread once the task completes, whether or not it failed.
+            // thread once the task completes, whether or not it failed; a failure is reported
+            // through ExceptionOcured first.
             LoadingChanged?.Invoke(null, true);
             GetItemsSourcesTask.ContinueWith((t) => 
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    if (t.IsFaulted)
+                        ExceptionOcured?.Invoke(this, t.Exception.GetBaseException());
                     LoadingChanged?.Invoke(null, false);
                 });
             });
