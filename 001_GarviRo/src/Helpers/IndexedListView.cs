@@ -53,7 +53,7 @@ namespace GarviRo.Helpers
 
 		private Task GetItemsSourcesTask = Task.CompletedTask;
 		private int TotalItems;
-		public bool IsBusy => GetItemsSourcesTask.Status == TaskStatus.Running;
+		public bool IsBusy => !GetItemsSourcesTask.IsCompleted;
 		public delegate void LaoadingChangedDelegate(bool IsBusy);
 		public event LaoadingChangedDelegate LoadingChanged;
 		public event EventHandler<IList<PostListModel>> CollectionAdded;
@@ -101,6 +101,8 @@ namespace GarviRo.Helpers
 		{
 			var CurrentObj = bindable as IndexedListView;
 			if (CurrentObj?.IndexedItemsSource == null) return;
+			// A collection set through a binding skips the setter, so it is shown from here.
+			CurrentObj.ItemsSource = CurrentObj.IndexedItemsSource;
 			// Every later add, remove or clear renumbers all items from 0, so Index always matches
 			// position. The handler attached to an earlier collection stays attached.
 			CurrentObj.IndexedItemsSource.CollectionChanged += (s, e) =>
@@ -124,7 +126,9 @@ namespace GarviRo.Helpers
 				return;
 			}
 			// Paging is driven only by items appearing, so the first page must come from
-			// StartLoadingData or RelaodList.
+			// StartLoadingData or RelaodList. Removing before adding keeps the handler subscribed
+			// once, however often the function is assigned.
+			CurrentObj.ItemAppearing -= CurrentObj.CurrentObj_ItemAppearing;
 			CurrentObj.ItemAppearing += CurrentObj.CurrentObj_ItemAppearing;
 		}
 
