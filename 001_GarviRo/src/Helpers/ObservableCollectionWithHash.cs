@@ -33,6 +33,19 @@ namespace GarviRo.Helpers
             base.RemoveItem(index);
         }
 
+        protected override void SetItem(int index, T item)
+        {
+            hashset.Remove(GetID(this[index]));
+            base.SetItem(index, item);
+            hashset.Add(GetID(item));
+        }
+
+        protected override void ClearItems()
+        {
+            hashset.Clear();
+            base.ClearItems();
+        }
+
         public bool IsItemPresentInCollection(T item)
         {
             return hashset.Contains(GetID(item));
