@@ -42,6 +42,8 @@ namespace GarviRo.Helpers
                 // Unsubscribing on disappearing keeps repeated appearances from stacking handlers.
                 keyboardNotifications.KeyboardShowing -= KeyboardNotifications_KeyboardShowing;
                 keyboardNotifications.StopListening();
+                // The keyboard goes with the page, so the view is moved back down.
+                _View.TranslationY = 0;
             }
 
             // Application-wide setting: Pan is restored so other pages go back to panning.
