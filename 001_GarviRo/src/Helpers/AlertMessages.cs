@@ -47,9 +47,9 @@ namespace GarviRo.Helpers
         public static System.Threading.Tasks.Task<string> ShowNativeAlertWithOption(string title = "", params string[] buttons)
         {
 
-            // Passing an empty string as the destroy button leaves the sheet with only Cancel and
-            // the given buttons.
-            return Application.Current.MainPage.DisplayActionSheet(title, "Cancel", "", buttons);
+            // Passing null as the destroy button leaves the sheet with only Cancel and the given
+            // buttons.
+            return Application.Current.MainPage.DisplayActionSheet(title, "Cancel", null, buttons);
 
         }
     }
