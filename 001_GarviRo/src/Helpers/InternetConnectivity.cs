@@ -60,14 +60,14 @@ namespace GarviRo.Helpers
         }
         static void PopInternetPage()
         {
-            if (!IsMainPageInterntPage) return;
-            // Cleared before the pop is queued; a failed pop is ignored and the flag stays
-            // cleared.
-            IsMainPageInterntPage = false;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
+                    // Read and cleared on the main thread, after any push queued before it; a
+                    // failed pop is ignored and the flag stays cleared.
+                    if (!IsMainPageInterntPage) return;
+                    IsMainPageInterntPage = false;
                     await Application.Current.MainPage.Navigation.PopPopupAsync();
                 }
                 catch (Exception)
