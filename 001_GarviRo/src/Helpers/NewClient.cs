@@ -149,8 +149,7 @@ namespace GarviRo.Helpers
                 }
                 catch (Exception e)
                 {
-                    // The URL reported here is BaseUrl + Url, not the URL actually requested.
-                    CatchError(e, BaseUrl + Url, responseMessage);
+                    CatchError(e, BaseUrl ?? CommonData.ServiceURL + Url, responseMessage);
                 }
                 finally
                 {
