@@ -114,7 +114,8 @@ namespace GarviRo.Helpers
 
         /// <summary>
         /// This runs on every resume. It unsubscribes during the download so that resumes in the
-        /// meantime start no second check, then subscribes again for the next resume.
+        /// meantime start no second check, then subscribes again for the next resume, also when
+        /// the check fails.
         /// </summary>
         private static async void SetupAssetCheck(object sender, bool IsResume)
         {
@@ -131,7 +132,7 @@ namespace GarviRo.Helpers
             }
             catch (Exception e)
             {
-
+                App.OnResumeChanged += SetupAssetCheck;
                 e.TrackError();
             }
         }
@@ -620,7 +621,7 @@ namespace GarviRo.Helpers
             {
                 if (await CrossMedia.Current.Initialize())
                 {
-                    if (!CrossMedia.Current.IsCameraAvailable && !CrossMedia.Current.IsTakePhotoSupported)
+                    if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
                     {
                         AlertMessages.ShowAlert("Camera is not available");
                         return null;
@@ -886,7 +887,7 @@ namespace GarviRo.Helpers
             {
                 // A call made while the previous check is still running gets back the same task,
                 // so the download does not start twice.
-                if (DownloadAssestMethodTask?.Status == TaskStatus.Running)
+                if (DownloadAssestMethodTask?.IsCompleted == false)
                     return DownloadAssestMethodTask;
                 var density = DeviceDisplay.MainDisplayInfo.Density;
                 // Both dates are compared in UTC, so a change of device time zone does not by
@@ -1114,7 +1115,7 @@ namespace GarviRo.Helpers
         /// <returns>IsValid</returns>
         public static bool EmailIsValid(string Email)
         {
-            string expression = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+            string expression = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
             Match isValid = Regex.Match(Email, expression);
             return isValid.Success;
         }
