@@ -135,7 +135,11 @@ namespace GarviRo.Tests
         {
             Guest();
             Assert.Contains("== About the Event [AboutUs]", Phone.Tap("ABOUT THE EVENT"));
+            // The dashboard fails on the way back: the landing page's busy overlay still goes away.
+            Server.Drop = path => path.StartsWith("Common/GetDashBordData");
             Assert.Contains("== [LandingPage]", Phone.Run("back"));
+            Phone.WaitFor(screen => !screen.Contains("busy"), "the landing page without its busy overlay");
+            Server.Drop = null;
             Assert.Contains("== Venue [VenuePage]", Menu("Venue"));
             Assert.Contains("== [LandingPage]", Phone.Tap("Home1.png"));
 

@@ -34,8 +34,8 @@ namespace GarviRo.Views
 
             NotificationHandler.OnNotificationOpened += (Data) =>
             {
-                // Runs off the UI thread; SetCount posts the visual change back to the main
-                // thread.
+                // Runs off the UI thread; the tile lookup and its change are posted back to the
+                // main thread.
                 System.Threading.Tasks.Task.Run(() => ResetNotifcationCount(Data));
             };
             BaseContentPage.OnResumeChanged += (s, e) =>
@@ -67,7 +67,7 @@ namespace GarviRo.Views
             {
                 var sectionDetail = DrawerPage.GetSectionDetail(toReset);
                 sectionDetail.NotificationCount++;
-                SetNotificationCount(sectionDetail);
+                Device.BeginInvokeOnMainThread(() => SetNotificationCount(sectionDetail));
             }
         }
         private void ResetNotifcationCount(object page, bool e)
@@ -91,7 +91,7 @@ namespace GarviRo.Views
             }
             var sectionDetail = DrawerPage.GetSectionDetail(type);
             sectionDetail.NotificationCount = 0;
-            SetNotificationCount(sectionDetail);
+            Device.BeginInvokeOnMainThread(() => SetNotificationCount(sectionDetail));
         }
 
         /// <summary>
@@ -118,8 +118,8 @@ namespace GarviRo.Views
                 // to replace; the label beside it is left untouched.
                 if (layout.Children[i] is StorageImage || layout.Children[i] is Grid)
                 {
-                    // Count changes can arrive from a background task, so replacing a child of a
-                    // visible layout is posted to the main thread.
+                    // Replacing a child of a visible layout is posted to the main thread, so it
+                    // runs after this loop.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         layout.Children[i] = GetImage(sectionDetail.MenuItemImage, sectionDetail.NotificationCount); ;
@@ -156,9 +156,14 @@ namespace GarviRo.Views
                     BindSectionView();
                     BindTopBannerSection();
                 }
+                else
+                {
+                    Indicator.IsVisible = false;
+                }
             }
             catch (Exception ex)
             {
+                Indicator.IsVisible = false;
                 ex.TrackError();
             }
 
@@ -348,10 +353,10 @@ namespace GarviRo.Views
         /// </summary>
         public void BindSectionView()
         {
+            profilestk.IsVisible = LoginHelper.IsUserLoggedIn;
             if (LoginHelper.IsUserLoggedIn)
             {
                 var username = LoginHelper.LogInModel.UserName;
-                profilestk.IsVisible = true;
                 welcom.Text = "Welcome " + username;
                 ProfileImage.Source = LoginHelper.LogInModel.UserPhoto;
             }
