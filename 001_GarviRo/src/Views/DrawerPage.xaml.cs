@@ -65,6 +65,7 @@ namespace GarviRo.Views
             {
                 MenuPages?.Clear();
                 SectionDetails = null;
+                SectionDetailsDicitionary = null;
             };
         }
         /// <summary>
@@ -276,8 +277,8 @@ namespace GarviRo.Views
             return true;
         }
         /// <summary>
-        /// When a drawer is already the main page, only its detail is swapped and ForceReplace is
-        /// ignored. Otherwise a drawer page is built around the new page.
+        /// When a drawer is already the main page, only its detail is swapped. Otherwise a drawer
+        /// page is built around the new page, so ForceReplace is ignored either way.
         /// </summary>
         public static Task SetDetailOrMainPage(Type PushedPageType, Func<NavigationPage> GetPageFunc, bool ForceReplace = false)
         {
@@ -287,7 +288,7 @@ namespace GarviRo.Views
             }
             else
             {
-                return InitDrawerPageAsync(GetSectionDetails, PushedPageType, GetPageFunc, ForceReplace);
+                return InitDrawerPageAsync(GetSectionDetails, PushedPageType, GetPageFunc, true);
             }
 
 
@@ -440,9 +441,10 @@ namespace GarviRo.Views
             if (dicitionary == null)
             {
                 // ToDictionary throws ArgumentException if the server returns two sections with
-                // the same MenuItemType.
-                dicitionary = GetSectionDetails().ToDictionary(x => x.MenuItemType, x => x);
-                SectionDetailsDicitionary = dicitionary;
+                // the same MenuItemType. A missing or empty list is not cached, so it is refetched.
+                dicitionary = GetSectionDetails()?.ToDictionary(x => x.MenuItemType, x => x) ?? new Dictionary<MenuItemType, SectionDetail>();
+                if (dicitionary.Count > 0)
+                    SectionDetailsDicitionary = dicitionary;
             }
             return dicitionary;
         }
