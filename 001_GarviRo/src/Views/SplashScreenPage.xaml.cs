@@ -79,7 +79,10 @@ namespace GarviRo.Views
                         }
                         else
                         {
-                            DrawerPage.SetMainPageAsLandingPage(false).ConfigureAwait(false);
+                            DrawerPage.SetMainPageAsLandingPage(false).ContinueWith(l =>
+                            {
+                                ShowError(InternetConnectivity.IsNetworkConnected ? CommonData.commonData.CustomError : CommonData.commonData.NoNetworkMessage, l.Exception);
+                            }, TaskContinuationOptions.OnlyOnFaulted);
                         }
                     }
                 }
