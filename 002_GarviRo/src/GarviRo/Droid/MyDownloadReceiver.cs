@@ -25,11 +25,16 @@ namespace GarviRo.Droid
                         alert.ShowAlertWithAction("File is downloaded.", "Open", () => 
                         {
                             new FileHelper().OpenFile(context, intent, cursor);            
+                            cursor.Close();
                         });
                     }
                     else if (downloadStatus == DownloadStatus.Failed)
                     {
                         AlertMessageImplementation.ShowToastMessage("Downloading failed");
+                    }
+                    if (downloadStatus != DownloadStatus.Successful)
+                    {
+                        cursor.Close();
                     }
                 }                
             }
