@@ -110,6 +110,8 @@ namespace GarviRo.Helpers
                         CrossFirebasePushNotification.Current.RegisterForPushNotifications()
                             .ContinueWith(_ =>
                             {
+                                // A failed registration is reported.
+                                _.Exception?.TrackError();
                                 if (!string.IsNullOrEmpty(CrossFirebasePushNotification.Current.Token))
                                 {
                                     general.FireBaseTokenRegistration(CrossFirebasePushNotification.Current.Token);
