@@ -458,6 +458,14 @@ namespace GarviRo.Tests
         public void SettingsSwitchPersonalMessagingAndMediaAutoDownloadAndTheConversationsFollow()
         {
             OpenMessages();
+            // The settings fail to load: a switch still saves once the network is back.
+            Server.Drop = path => path == "Chat/GetAvailableForChat";
+            Phone.Tap("Settings");
+            Phone.WaitFor("label: Enable personal messaging");
+            Server.Drop = null;
+            Assert.Contains("Your settings has been updated successfully.", Phone.Run("toggle " + Line("switch: off")));
+            Phone.Run("answer OK");
+            Phone.Run("back");
             Phone.Tap("Settings");
             Phone.WaitFor("label: Enable personal messaging");
             var switches = Regex.Matches(Phone.Screen, @"^ *(\d+)  switch: on$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
@@ -470,6 +478,14 @@ namespace GarviRo.Tests
             Assert.Contains("Your settings has been updated successfully.", Phone.Run("toggle " + switches[1]));
             Phone.Run("answer OK");
             Assert.False(Server.Store.People.Single(p => p.Id == 101).IsMediaAutoDownload);
+            // A save that fails leaves the setting as saved when the page opens again.
+            Server.Drop = path => path == "Chat/UpdateDownloadChatMediaSetting";
+            Assert.Contains("Something went wrong", Phone.Run("toggle " + switches[1]));
+            Phone.Run("answer OK");
+            Server.Drop = null;
+            Phone.Run("back");
+            Phone.Tap("Settings");
+            Assert.DoesNotContain("switch: on", Phone.WaitFor("label: Enable personal messaging"));
             Phone.Run("back");
 
             Phone.Tap("Ben Okafor");

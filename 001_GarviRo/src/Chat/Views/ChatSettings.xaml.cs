@@ -62,7 +62,9 @@ namespace GarviRo.Chat.Views
                     var enumerable = t.Result?.FirstOrDefault();
                     if (enumerable == null)
                     {
-                        Indicator.IsVisible = false;
+                        // A failed request still attaches the handlers, so a toggle saves the
+                        // user's choice.
+                        LoadData(IsAvailabeForChat, HideMedia);
                         return;
                     }
                     IsAvailabeForChat = IsAvailabeForChat ?? enumerable.IsAvailabeForChat;
@@ -94,26 +96,28 @@ namespace GarviRo.Chat.Views
 
         private void MediaToggle_Toggled(object sender, ToggledEventArgs e)
         {
-            // The cache is updated straight away, whatever the server returns.
-            SaveSetting(() => ApiCalls.AutoDownloadMedia(e.Value ? 1 : 0).Result);
-            HideMedia = !e.Value;
+            // The cache is updated only once the server has saved the setting.
+            SaveSetting(() => ApiCalls.AutoDownloadMedia(e.Value ? 1 : 0).Result, () => HideMedia = !e.Value);
         }
 
         void OnToggledg(object sender, ToggledEventArgs e)
         {
-            SaveSetting(() => ApiCalls.ActiveForChat(e.Value ? 1 : 0).Result);
-            IsAvailabeForChat = e.Value;
+            SaveSetting(() => ApiCalls.ActiveForChat(e.Value ? 1 : 0).Result, () => IsAvailabeForChat = e.Value);
         }
 
-        void SaveSetting(Func<bool> func)
+        void SaveSetting(Func<bool> func, Action saved)
         {
             try
             {
                 Indicator.IsVisible = true;
                 // Task.Run keeps the blocking .Result off the UI thread. The continuation returns
-                // to the UI context to show the alert and hide the indicator.
+                // to the UI context to update the cache, show the alert and hide the indicator.
                 Task.Run(func).ContinueWith((serviceReponse) =>
                 {
+                    if (serviceReponse.Result)
+                    {
+                        saved();
+                    }
                     AlertMessages.ShowAlert(serviceReponse.Result ? "Your settings has been updated successfully." : CommonUtilities.CommonData.commonData.CustomError);
                     Indicator.IsVisible = false;
                 }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -121,11 +125,7 @@ namespace GarviRo.Chat.Views
             catch (Exception ex)
             {
                 AppCenterMethods.TrackError(ex);
-            }
-            finally
-            {
-                // Runs as soon as the task is queued, so the indicator may be hidden before the
-                // save finishes; the continuation hides it again.
+                // Only when the save could not be queued; otherwise the continuation hides it.
                 Indicator.IsVisible = false;
             }
         }
