@@ -398,6 +398,22 @@ namespace GarviRo.Tests
             OpenMessages();
             Phone.Tap("Buyers Circle");
             Phone.WaitFor("label: BUYERS CIRCLE");
+            // The group fails to load: the page says so and goes back.
+            Server.Drop = path => path == "Chat/GetGroupDeatil";
+            Phone.Tap("BUYERS CIRCLE");
+            Phone.WaitFor("Something went wrong");
+            Assert.Contains("[ConversationPage]", Phone.Run("answer OK"));
+            // The mute periods fail to load and the picture is a bare file name: mute still turns on.
+            Server.Drop = path => path == "Chat/GetMuteForNotification";
+            Server.Store.Groups.Single(g => g.Id == "G1").Picture = "circle.png";
+            Phone.Tap("BUYERS CIRCLE");
+            Assert.Contains("image: groupimage.png", Phone.WaitFor("label: 3 Participants"));
+            Phone.Run("toggle " + Line("switch: on"));
+            Phone.Run("toggle " + Line("switch: off"));
+            Assert.DoesNotContain("Mute notifications for...", Phone.Tap("OK"));
+            Server.Drop = null;
+            Server.Store.Groups.Single(g => g.Id == "G1").Picture = null;
+            Phone.Run("back");
             var screen = Phone.Tap("BUYERS CIRCLE");
             Assert.Contains("[GroupInfo]", screen);
             screen = Phone.WaitFor("label: 3 Participants");
@@ -416,9 +432,25 @@ namespace GarviRo.Tests
             Assert.Contains("Subject can't be empty", Phone.Tap("SAVE"));
             Phone.Run("answer ok");
             Type("entry: [subject..]", "Solar Buyers");
+            // A rename that fails is saved when tried again.
+            Server.Drop = path => path == "Chat/UpdateGroupName";
+            Assert.DoesNotContain("label: Solar Buyers", Phone.Tap("SAVE"));
+            Server.Drop = null;
+            Phone.Tap("asset/BlueEdit.png");
             Phone.Tap("SAVE");
             Phone.WaitFor("label: Solar Buyers");
             Assert.Equal("Solar Buyers", (string)Api(Ben, "Chat/GetGroupDeatil", new { GroupId = "G1" })["GroupName"]);
+
+            // A failed upload says so and shows the picture again.
+            Phone.Run("file " + PictureFile());
+            Server.Drop = path => path == "Chat/UpdateGroupImage";
+            Phone.Tap("asset/WhiteCamera.png");
+            Phone.Run("answer Gallery");
+            Phone.WaitFor("Something went wrong");
+            screen = Phone.Run("answer OK");
+            Assert.Contains("image: groupimage.png", screen);
+            Assert.DoesNotContain("busy", screen);
+            Server.Drop = null;
 
             // Picture from the gallery, then removed.
             Phone.Run("file " + PictureFile());

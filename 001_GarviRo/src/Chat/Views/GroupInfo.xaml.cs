@@ -60,6 +60,12 @@ namespace GarviRo.Chat.Views
                 // identifier for the lookup.
                 _groupInfo = await ApiCalls.GetGroupDetail(_viewFor);
                 Indicator.IsVisible = false;
+                if (_groupInfo == null)
+                {
+                    AlertMessages.ShowAlert(CommonUtilities.CommonData.commonData.CustomError);
+                    await Navigation.PopAsync();
+                    return;
+                }
             }
 
             GroupNameEntry.Text = _groupInfo.GroupName;
@@ -82,9 +88,9 @@ namespace GarviRo.Chat.Views
             }
             else
             {
-                // RelativeOrAbsolute accepts almost any non-empty string, so the empty check is
-                // what sends null or "" to the local placeholder.
-                if (Uri.TryCreate(_groupInfo.GroupProfile, UriKind.RelativeOrAbsolute, out Uri uriResult) &&
+                // Only an absolute URI can be loaded with FromUri; anything else, null or "" included,
+                // gets the local placeholder.
+                if (Uri.TryCreate(_groupInfo.GroupProfile, UriKind.Absolute, out Uri uriResult) &&
                     !string.IsNullOrEmpty(_groupInfo.GroupProfile))
                 {
                     imgnew.Source = ImageSource.FromUri(uriResult);
@@ -126,14 +132,14 @@ namespace GarviRo.Chat.Views
             }
             else
             {
-                // The name is updated locally before the request, so a failed update still leaves
-                // _groupInfo holding the new name while the header label keeps the old one.
-                _groupInfo.GroupName = GroupNameEntry.Text;
+                // The name is kept locally only once the server has saved it, so a failed update can
+                // be saved again with the same name.
                 Indicator.IsVisible = true;
-                var r = await ApiCalls.UpdateGroupName(_groupInfo.GroupName, _groupInfo.GroupId);
+                var r = await ApiCalls.UpdateGroupName(GroupNameEntry.Text, _groupInfo.GroupId);
                 Indicator.IsVisible = false;
                 if (r)
                 {
+                    _groupInfo.GroupName = GroupNameEntry.Text;
                     lblgroupName.Text = GroupNameEntry.Text;
                 }
 
@@ -226,8 +232,8 @@ namespace GarviRo.Chat.Views
             n.NEwGroupImageName = GroupImageName;
             Indicator.IsVisible = true;
             var result = await ApiCalls.UpdateGroupName(n);
-            // On an empty result the method returns with imgnew hidden and the indicator still
-            // showing.
+            // On an empty result the update failed: the indicator is hidden, the failure shown
+            // and imgnew shown again.
             if (!string.IsNullOrEmpty(result))
             {
                 if (!string.IsNullOrEmpty(GroupImageName))
@@ -241,7 +247,8 @@ namespace GarviRo.Chat.Views
             }
             else
             {
-                return;
+                Indicator.IsVisible = false;
+                AlertMessages.ShowAlert(CommonUtilities.CommonData.commonData.CustomError);
             }
 
             imgnew.IsVisible = true;
@@ -294,7 +301,7 @@ namespace GarviRo.Chat.Views
             TimeSpan a;
             // With no selected period, or before MuteFor has filled mutelist, the mute ends at the
             // current time.
-            var i = mutelist.FirstOrDefault(x => x.IsSelected);
+            var i = mutelist?.FirstOrDefault(x => x.IsSelected);
             if (i == null)
             {
                 return DateTime.Now;
@@ -337,7 +344,13 @@ namespace GarviRo.Chat.Views
             Indicator.IsVisible = true;
             var a = await ApiCalls.MuteForDetail();
             Indicator.IsVisible = false;
-            mutelist = a.MuteForDetail;
+            mutelist = a?.MuteForDetail;
+            // A failed request leaves mutelist null, so OK mutes until now (GetMuteTime).
+            if (mutelist == null)
+            {
+                return;
+            }
+
             // The first period starts selected, so OK without a choice uses it; an empty list
             // throws here.
             a.MuteForDetail[0].IsSelected = true;
