@@ -80,9 +80,8 @@ namespace GarviRo.Chat.Views
         }
         private void CheckBox_CheckedChanged_1(object sender, EventArgs<bool> e)
         {
-            // Checking all sets the count to the list size; unchecking sets it to the negative of
-            // that size, e.g. -12 for 12 sectors.
-            var val = e.Value ? 1 : -1;
+            // Checking all sets the count to the list size; unchecking sets it to zero.
+            var val = e.Value ? 1 : 0;
             this.selctedSectorCount = 0;
 
             foreach (var s in sectorList)
@@ -94,7 +93,7 @@ namespace GarviRo.Chat.Views
             if (e.Value)
                 selectedSectorList= sectorList.ToList();
             else
-                selectedSectorList.Clear();
+                selectedSectorList = new List<Sector>();
 
             ChangeLabelText();
             // Setting the source to null first makes the list rebind, so the item checkboxes show
@@ -156,6 +155,7 @@ namespace GarviRo.Chat.Views
             popuplist.ItemsSource = sectorList;
 
             SelectAllCheckBox_Sector.Checked = false;
+            this.selctedSectorCount = 0;
             sectorLabel.Text = "";
             selectedSectorList?.Clear();
             dilog_popup.IsVisible = false;
