@@ -272,6 +272,29 @@ namespace GarviRo.Tests
             Assert.Contains("editor: [Write a comment...]\n", Phone.Screen + "\n");
             Assert.Contains("Booth noted.", RowText(0));
             Assert.Contains("label: 2 comments", Phone.Screen);
+
+            // Editing a second comment while one is open, then cancelling, leaves the entry free for typing.
+            Type("editor: [Write a comment...]", "Booth noted twice.");
+            Phone.Tap("sent.png");
+            Phone.WaitFor("Booth noted twice.");
+            foreach (var row in new[] { 0, 1 })
+            {
+                Phone.Run("tap " + LineIn(row, "asset/dotsForMenu.png"));
+                Phone.Run("tap " + LineIn(row, "label: Edit"));
+            }
+            Assert.Contains("editor: [Write a comment...] Booth noted.\n", Phone.Screen + "\n");
+            Phone.Tap("Cancel");
+            Type("editor: [Write a comment...]", "Booth");
+
+            // A changed comment the server never saves is reported, and the comment stays as it was.
+            Phone.Run("tap " + LineIn(0, "asset/dotsForMenu.png"));
+            Phone.Run("tap " + LineIn(0, "label: Edit"));
+            Type("editor: [Write a comment...]", "Booth noted thrice.");
+            Server.Drop = path => path.StartsWith("Wall/InsertCommemtData");
+            Phone.Tap("Save");
+            Phone.WaitFor("Something went wrong. Please try after sometime.");
+            Phone.Run("answer OK");
+            Assert.Contains("Booth noted twice.", RowText(0));
         }
 
         [Fact]

@@ -73,6 +73,10 @@ namespace GarviRo.LiveWall
             };
             EditCommentCommand = new Command((item) =>
              {
+                 // An edit already open is cancelled first, so its row is restored and its handler
+                 // removed before this one is added.
+                 if (EditSelectedCommentView != null)
+                     CommentEditCancel(null, null);
                  EditSelectedCommentView = item as View;
                  EditSelectedCommentView.Opacity = 0.4;
                  var outerFrame = EditSelectedCommentView.FindByName<Frame>("frameMenu");
@@ -262,7 +266,14 @@ namespace GarviRo.LiveWall
                 if (string.IsNullOrEmpty(msgEntry.Text))
                     return;
                 Indicator.IsVisible = true;
-                UpdateOrInsertComment(await ApiCalls.CommentInsertOrUpdate(detailsPageModel.PostDetails.PostId, CommentId, msgEntry.Text));
+                var comment = await ApiCalls.CommentInsertOrUpdate(detailsPageModel.PostDetails.PostId, CommentId, msgEntry.Text);
+                // A failed call gives null: the user is told, and the list keeps what the server holds.
+                if (comment == null)
+                {
+                    AlertMessages.ShowAlert(CommonUtilities.CommonData.commonData.CustomError);
+                    return;
+                }
+                UpdateOrInsertComment(comment);
                 msgEntry.Text = string.Empty;
             }
             catch (Exception e)
