@@ -185,6 +185,13 @@ namespace GarviRo.Tests
             Phone.Run("tap " + LineIn(0, "label: Like"));
             WaitForRow(0, "label: 1 like");
             Assert.Contains("asset/redUnLike.png", RowText(0));
+            // A like the server never answers is undone and reported.
+            Server.Drop = path => path.StartsWith("Wall/InsertLikeData");
+            Phone.Run("tap " + LineIn(0, "label: Like"));
+            Phone.WaitFor("Something went wrong. Please try after sometime.");
+            Phone.Run("answer OK");
+            Assert.Contains("asset/redUnLike.png", RowText(0));
+            Server.Drop = null;
 
             Phone.Run("tap " + LineIn(0, "label: Comment"));
             Phone.WaitFor("[DetailPage]");

@@ -499,7 +499,14 @@ namespace GarviRo.LiveWall
                     PageSize = 10,
                     CommCount = CommentCount
                 };
-                await ApiCalls.GetWallPost(filter);
+                var result = await ApiCalls.GetWallPost(filter);
+                // The fetched posts are kept, newest first, for the banner tap to insert, and the
+                // banner shows how many are waiting.
+                if (result != null && result.Count > 0)
+                {
+                    TempPostsForNotification.InsertRange(0, result);
+                    UnReadPostCount = TempPostsForNotification.Count;
+                }
             }
             catch (Exception)
             {
@@ -527,7 +534,7 @@ namespace GarviRo.LiveWall
 
         /// <summary>
         /// The like state flips at once so the UI reacts before the server replies. The count shown
-        /// is then taken from the server's result.
+        /// is then taken from the server's result, or the flip is undone when the call fails.
         /// </summary>
         private async void LikeClicked(PostDataModel Post)
         {
@@ -537,6 +544,13 @@ namespace GarviRo.LiveWall
             // Tracking the task keeps Busy true while the like request is pending.
             TaskAdder(task);
             var result = await task;
+            // A failed call gives null: the like is undone and the user is told.
+            if (result == null)
+            {
+                Post.IsLiked = !Post.IsLiked;
+                AlertMessages.ShowAlert(CommonUtilities.CommonData.commonData.CustomError);
+                return;
+            }
 
             Post.LikeCount = result.LikeCount;
         }
