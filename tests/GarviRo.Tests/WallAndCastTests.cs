@@ -454,6 +454,11 @@ namespace GarviRo.Tests
             Phone.Run("back");
             Phone.WaitFor("list: (4 rows)");
             Assert.Equal(4, Api(null, "Cast/GetCastData", new { Status = "1" })["Table"].Count());
+
+            // A cast stored as running until midnight (24:00) has an end the time picker cannot show: the editor says so.
+            Server.Store.Casts.Single(c => c.Title == "Investor Roundtable").End = "24:00";
+            Phone.Run("tap " + LineIn(RowIndex("Investor Roundtable"), "asset/BlueEdit.png"));
+            Phone.WaitFor("Something went wrong. Please try after sometime.");
         }
 
         [Fact]

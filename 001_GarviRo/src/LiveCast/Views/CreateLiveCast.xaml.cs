@@ -199,47 +199,58 @@ namespace GarviRo.LiveCast.Views
             base.OnAppearing();
             Indicator.IsVisible = true;
 
-            if (callfor != 0)
+            try
             {
-                save.Text = "Update";
-                var masterlivedata = await ApiCalls.MasterlivecastEdit(new GarviRo.LiveCast.Model.Edit { CastId = callfor });
-                if (masterlivedata != null)
+                if (callfor != 0)
                 {
-                    // Each returned record overwrites the fields, so with several records the last
-                    // one wins.
-                    foreach (GarviRo.LiveCast.Model.Mastercast item in masterlivedata)
+                    save.Text = "Update";
+                    var masterlivedata = await ApiCalls.MasterlivecastEdit(new GarviRo.LiveCast.Model.Edit { CastId = callfor });
+                    if (masterlivedata != null)
                     {
-                        TitleMessage.Text = item.Title;
-                        linkMessage.Text = item.Link;
-                        CastDate.Date = Convert.ToDateTime(item.CastDate);
-                        CastDateMessage.Text = Convert.ToString(CastDate.Date.ToString("dd-MMM-yyyy"));
-
-                        // Hours and minutes come back as strings and must convert to valid
-                        // TimeSpan parts, otherwise Convert or the constructor throws out of this
-                        // async void method.
-                        TimeSpan settime = new TimeSpan(Convert.ToInt32(item.Hours), Convert.ToInt32(item.Minuts), 0);
-                        CastStartTime.Time = settime;
-                        CastStartTimeMessage.Text = CastStartTime.Time.ToString(@"hh\:mm");
-                        TimeSpan endtime = new TimeSpan(Convert.ToInt32(item.EndHours), Convert.ToInt32(item.EndMinuts), 0);
-                        CastEndTime.Time = endtime;
-                        CastEndTimeMessage.Text = CastEndTime.Time.ToString(@"hh\:mm");
-
-                        broadcastcheck.IsToggled = item.NotificationBroadcast;
-                        // Only the status "1" switches Status on; any other value switches it off.
-                        if (item.Status == ("1"))
+                        // Each returned record overwrites the fields, so with several records the last
+                        // one wins.
+                        foreach (GarviRo.LiveCast.Model.Mastercast item in masterlivedata)
                         {
-                            item.Status = "true";
-                            stauscheck.IsToggled = Convert.ToBoolean(item.Status);
-                        }
-                        else
-                        {
-                            item.Status = "false";
-                            stauscheck.IsToggled = Convert.ToBoolean(item.Status);
+                            TitleMessage.Text = item.Title;
+                            linkMessage.Text = item.Link;
+                            CastDate.Date = Convert.ToDateTime(item.CastDate);
+                            CastDateMessage.Text = Convert.ToString(CastDate.Date.ToString("dd-MMM-yyyy"));
+
+                            // Hours and minutes come back as strings and must convert to valid
+                            // TimeSpan parts and picker times, otherwise Convert, the constructor or
+                            // the picker throws, and the catch below reports it.
+                            TimeSpan settime = new TimeSpan(Convert.ToInt32(item.Hours), Convert.ToInt32(item.Minuts), 0);
+                            CastStartTime.Time = settime;
+                            CastStartTimeMessage.Text = CastStartTime.Time.ToString(@"hh\:mm");
+                            TimeSpan endtime = new TimeSpan(Convert.ToInt32(item.EndHours), Convert.ToInt32(item.EndMinuts), 0);
+                            CastEndTime.Time = endtime;
+                            CastEndTimeMessage.Text = CastEndTime.Time.ToString(@"hh\:mm");
+
+                            broadcastcheck.IsToggled = item.NotificationBroadcast;
+                            // Only the status "1" switches Status on; any other value switches it off.
+                            if (item.Status == ("1"))
+                            {
+                                item.Status = "true";
+                                stauscheck.IsToggled = Convert.ToBoolean(item.Status);
+                            }
+                            else
+                            {
+                                item.Status = "false";
+                                stauscheck.IsToggled = Convert.ToBoolean(item.Status);
+                            }
                         }
                     }
                 }
             }
-            Indicator.IsVisible = false;
+            catch (Exception ex)
+            {
+                AppCenterMethods.TrackError(ex);
+                AlertMessages.ShowAlert(CommonData.commonData.CustomError);
+            }
+            finally
+            {
+                Indicator.IsVisible = false;
+            }
         }
 
         public string TitleText { get; set; }
