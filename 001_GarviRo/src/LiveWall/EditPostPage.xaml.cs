@@ -147,21 +147,28 @@ namespace GarviRo.LiveWall
                 return;
             }
 
-            Busy = true;
-            CurrentTask.Add(task);
+            // Tasks are added and removed from pool threads too, so the list is used under a lock.
+            lock (CurrentTask)
+            {
+                Busy = true;
+                CurrentTask.Add(task);
+            }
             // The continuation runs on a thread-pool thread, so Busy toggles the indicator through
             // the main thread; the indicator hides only when the last tracked task finishes,
             // whatever its outcome.
             task.ContinueWith(t => {
 
-                CurrentTask.Remove(task);
-
-                if (CurrentTask.Count > 0)
+                lock (CurrentTask)
                 {
-                    return;
-                }
+                    CurrentTask.Remove(task);
 
-                Busy = false;
+                    if (CurrentTask.Count > 0)
+                    {
+                        return;
+                    }
+
+                    Busy = false;
+                }
             });
         }
 
