@@ -68,9 +68,20 @@ namespace GarviRo.Tests
             TapIn(3, "bookmark3.png");
             Assert.True(FindInRow(3, "bookmark2.png") > 0);
             Assert.False((bool)Profile(Asha, 105)["IsBookmarked"]);
+            // A bookmark the server never answers is reported and flips back, in the list and on the profile.
+            Server.Drop = path => path.StartsWith("Delegate/BookMarkDelegate");
+            TapIn(1, "bookmark2.png");
+            Phone.WaitFor("Something went wrong");
+            Phone.Run("answer OK");
+            Assert.True(FindInRow(1, "bookmark2.png") > 0);
 
             Phone.Run($"row {Line("list:")} 2");
             Phone.WaitFor("[DelegateProfilePage]");
+            Phone.Tap("asset/bookmark2.png");
+            Phone.WaitFor("Something went wrong");
+            Phone.Run("answer OK");
+            Assert.Contains("asset/bookmark2.png", Phone.Screen);
+            Server.Drop = null;
             Phone.Tap("asset/bookmark2.png");
             Phone.WaitFor("asset/bookmark3.png");
             Assert.True((bool)Profile(Asha, 104)["IsBookmarked"]);
@@ -147,6 +158,8 @@ namespace GarviRo.Tests
         [Fact]
         public void DashboardShowsMyB2BStateAndItsTilesOpenTheirPages()
         {
+            // The second coordinator has no e-mail address: the card shows without one.
+            Server.Store.Coordinators[1]["Email"] = null;
             OpenDashboard();
             AssertInOrder("Delegate Type : Buyer", "Visibility : Available", "Information from Event Coordinator", "12", "Meeting Status",
                 "2", "Awaiting your approval", "1", "Pending for approval", "1", "Scheduled meetings", "1", "Cancel meetings",

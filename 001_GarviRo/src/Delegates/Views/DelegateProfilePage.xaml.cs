@@ -67,11 +67,15 @@ namespace GarviRo.Delegates.Views
                 if (data != null)
                 {
                     // The flag flips before the server call, so if the call throws, the model
-                    // keeps the new value.
+                    // keeps the new value; a call that fails (false) flips it back.
                     data.IsBookmarked = !data.IsBookmarked;
                     // The server gets 1 for bookmarked and 0 for not; the event id is sent as a
                     // string.
-                    await ApiCalls.BookMarkDelegate(data.RegId, data.IsBookmarked == true ? 1 : 0, Convert.ToString(CommonData.EventId));
+                    if (!await ApiCalls.BookMarkDelegate(data.RegId, data.IsBookmarked == true ? 1 : 0, Convert.ToString(CommonData.EventId)))
+                    {
+                        data.IsBookmarked = !data.IsBookmarked;
+                        await DisplayAlert("", "Something went wrong", "OK");
+                    }
                     // Setting Source here replaces the BookmarkedImage binding on this image.
                     image.Source = data.IsBookmarked == true ? "bookmark3.png" : "bookmark2.png";
                 }

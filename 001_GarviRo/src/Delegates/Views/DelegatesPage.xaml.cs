@@ -280,9 +280,13 @@ namespace GarviRo.Delegates.Views
             if (data != null)
             {
                 // The bookmark is flipped locally before the server call; the icon changes only
-                // after the call returns.
+                // after the call returns, and a failed call flips the bookmark back.
                 data.IsBookmarked = !data.IsBookmarked;
-                await ApiCalls.BookMarkDelegate(data.RegId, data.IsBookmarked ? 1 : 0, Convert.ToString(CommonData.EventId));
+                if (!await ApiCalls.BookMarkDelegate(data.RegId, data.IsBookmarked ? 1 : 0, Convert.ToString(CommonData.EventId)))
+                {
+                    data.IsBookmarked = !data.IsBookmarked;
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", "Something went wrong", "OK");
+                }
                 tempImage.Source = data.IsBookmarked ? "bookmark3.png" : "bookmark2.png";
             }
             else
