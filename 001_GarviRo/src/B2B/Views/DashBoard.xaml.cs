@@ -191,7 +191,7 @@ namespace GarviRo.B2B.Views
                         {
                             HorizontalOptions = LayoutOptions.Start,
                             FontSize = 14,
-                            Text = item.Email.ToString(),
+                            Text = item.Email,
                             TextColor = (Color)Application.Current.Resources["MainColor"]
                         };
                         grid.Children.Add(image, 0, 0);
