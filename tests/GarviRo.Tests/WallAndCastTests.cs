@@ -190,6 +190,13 @@ namespace GarviRo.Tests
             Phone.Run("tap " + LineIn(0, "label: Like"));
             WaitForRow(0, "label: 1 like");
             Assert.Contains("asset/redUnLike.png", RowText(0));
+            // A like the server never answers is undone and reported.
+            Server.Drop = path => path.StartsWith("Wall/InsertLikeData");
+            Phone.Run("tap " + LineIn(0, "label: Like"));
+            Phone.WaitFor("Something went wrong. Please try after sometime.");
+            Phone.Run("answer OK");
+            Assert.Contains("asset/redUnLike.png", RowText(0));
+            Server.Drop = null;
 
             Phone.Run("tap " + LineIn(0, "label: Comment"));
             Phone.WaitFor("[DetailPage]");
@@ -277,6 +284,29 @@ namespace GarviRo.Tests
             Assert.Contains("editor: [Write a comment...]\n", Phone.Screen + "\n");
             Assert.Contains("Booth noted.", RowText(0));
             Assert.Contains("label: 2 comments", Phone.Screen);
+
+            // Editing a second comment while one is open, then cancelling, leaves the entry free for typing.
+            Type("editor: [Write a comment...]", "Booth noted twice.");
+            Phone.Tap("sent.png");
+            Phone.WaitFor("Booth noted twice.");
+            foreach (var row in new[] { 0, 1 })
+            {
+                Phone.Run("tap " + LineIn(row, "asset/dotsForMenu.png"));
+                Phone.Run("tap " + LineIn(row, "label: Edit"));
+            }
+            Assert.Contains("editor: [Write a comment...] Booth noted.\n", Phone.Screen + "\n");
+            Phone.Tap("Cancel");
+            Type("editor: [Write a comment...]", "Booth");
+
+            // A changed comment the server never saves is reported, and the comment stays as it was.
+            Phone.Run("tap " + LineIn(0, "asset/dotsForMenu.png"));
+            Phone.Run("tap " + LineIn(0, "label: Edit"));
+            Type("editor: [Write a comment...]", "Booth noted thrice.");
+            Server.Drop = path => path.StartsWith("Wall/InsertCommemtData");
+            Phone.Tap("Save");
+            Phone.WaitFor("Something went wrong. Please try after sometime.");
+            Phone.Run("answer OK");
+            Assert.Contains("Booth noted twice.", RowText(0));
         }
 
         [Fact]
@@ -429,6 +459,11 @@ namespace GarviRo.Tests
             Phone.Run("back");
             Phone.WaitFor("list: (4 rows)");
             Assert.Equal(4, Api(null, "Cast/GetCastData", new { Status = "1" })["Table"].Count());
+
+            // A cast stored as running until midnight (24:00) has an end the time picker cannot show: the editor says so.
+            Server.Store.Casts.Single(c => c.Title == "Investor Roundtable").End = "24:00";
+            Phone.Run("tap " + LineIn(RowIndex("Investor Roundtable"), "asset/BlueEdit.png"));
+            Phone.WaitFor("Something went wrong. Please try after sometime.");
         }
 
         [Fact]
