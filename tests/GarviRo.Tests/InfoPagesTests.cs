@@ -60,6 +60,14 @@ namespace GarviRo.Tests
         public void ContactUsShowsTheOrganiserAndMembersAndOpensDialerMailBrowserAndTheMemberPopup()
         {
             Guest();
+            // With the details not loaded, their places open nothing; the next visit loads them.
+            Server.Drop = path => path.StartsWith("Common/GetContactData");
+            Phone.Tap("CONTACT US");
+            Assert.DoesNotContain("phone: [", Phone.Run($"tap {Line("image: asset/Redmobile.png") + 1}"));
+            Assert.DoesNotContain("phone: [", Phone.Run($"tap {Line("image: asset/Mobile.png") + 1}"));
+            Assert.DoesNotContain("phone: [", Phone.Run($"tap {Line("image: asset/Email.png") + 1}"));
+            Server.Drop = null;
+            Phone.Tap("Home1.png");
             var screen = Tile("CONTACT US", "label: GarviRo Summit Secretariat");
             Assert.Contains("label: Garvi Convention Centre, Sector 17, Gandhinagar 382017, India", screen);
             Assert.Contains("label: Priya Shah", screen);

@@ -27,11 +27,11 @@ namespace GarviRo.Views
 
         /// <summary>
         /// Until the first load succeeds contactUsDetails is null, so taps on the detail labels
-        /// before then throw.
+        /// before then open nothing.
         /// </summary>
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            PhoneDialer.Open(contactUsDetails.Mobile);
+            GeneralMethods.DialPhoneNumber(contactUsDetails?.Mobile);
         }
 
         private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
@@ -40,32 +40,32 @@ namespace GarviRo.Views
 
         private void TapGestureRecognizer_Tapped_2(object sender, EventArgs e)
         {
-            PhoneDialer.Open(contactUsDetails.Phone);
+            GeneralMethods.DialPhoneNumber(contactUsDetails?.Phone);
         }
 
         private void TapGestureRecognizer_Tapped_3(object sender, EventArgs e)
         {
-            GeneralMethods.OpenMailToSend(contactUsDetails.Email);
+            GeneralMethods.OpenMailToSend(contactUsDetails?.Email);
         }
 
         private void TapGestureRecognizer_Tapped_4(object sender, EventArgs e)
         {
-            GeneralMethods.OpenLink(contactUsDetails.FacebookURL);
+            GeneralMethods.OpenLink(contactUsDetails?.FacebookURL);
         }
 
         private void TapGestureRecognizer_Tapped_5(object sender, EventArgs e)
         {
-            GeneralMethods.OpenLink(contactUsDetails.LinkedINURL);
+            GeneralMethods.OpenLink(contactUsDetails?.LinkedINURL);
         }
 
         private void TapGestureRecognizer_Tapped_6(object sender, EventArgs e)
         {
-            GeneralMethods.OpenLink(contactUsDetails.TwitterURL);
+            GeneralMethods.OpenLink(contactUsDetails?.TwitterURL);
         }
 
         private void TapGestureRecognizer_Tapped_7(object sender, EventArgs e)
         {
-            GeneralMethods.OpenLink(contactUsDetails.YoutubeURL);
+            GeneralMethods.OpenLink(contactUsDetails?.YoutubeURL);
         }
 
         /// <summary>
