@@ -61,6 +61,12 @@ namespace GarviRo.Tests
             Phone.WaitFor("Link is not valid.");
             Phone.Run("answer OK");
             Phone.WaitFor("Opening Plenary");
+            SetStore("FinalScheduleLink", "/files/final-schedule.pdf");
+            Phone.Run("back");
+            Phone.WaitFor("[LandingPage]");
+            Phone.Tap("PROGRAMME");
+            Phone.WaitFor("Link is not valid.");
+            Phone.Run("answer OK");
 
             SetStore("FinalScheduleLink", Server.BaseUrl + "files/final-schedule.pdf");
             Phone.Run("back");

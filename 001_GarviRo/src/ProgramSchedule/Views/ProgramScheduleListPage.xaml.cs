@@ -151,14 +151,15 @@ namespace GarviRo.ProgramSchedule.Views
             {
                 return true;
             }
-            if (!Uri.TryCreate(link, UriKind.Absolute, out _))
+            // A path alone ("/files/x.pdf") parses as a local file on the phone, so it is no link.
+            if (!Uri.TryCreate(link, UriKind.Absolute, out Uri uri) || uri.IsFile)
             {
                 AlertMessages.ShowAlertFromTask("Link is not valid.");
                 return true;
             }
             // The browser is launched on the main thread, so this works even when called from a
             // background task.
-            Device.BeginInvokeOnMainThread(async () => await Browser.OpenAsync(new Uri(link), BrowserLaunchMode.SystemPreferred));
+            Device.BeginInvokeOnMainThread(async () => await Browser.OpenAsync(uri, BrowserLaunchMode.SystemPreferred));
             return false;
         }
     }
