@@ -121,6 +121,13 @@ namespace GarviRo.Tests
             Phone.Tap("Infrastructure");
             Phone.WaitFor("Total Projects (4)");
             Assert.Equal("label: Infrastructure", TextAt(Line("label: Select country") + 2));
+
+            // When the tabs cannot be had, the page stops its spinner and says so.
+            Restart();
+            Phone.WaitFor("label: Welcome Asha Rao");
+            Server.Drop = path => path.StartsWith("ProjectOpportunity/GetProjectOpportunitieData");
+            Phone.Tap("PROJECT OPPORTUNITIES");
+            Assert.DoesNotContain("busy", Phone.WaitFor("Something went wrong."));
         }
 
         [Fact]

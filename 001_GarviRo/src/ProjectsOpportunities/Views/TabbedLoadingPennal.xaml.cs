@@ -41,12 +41,19 @@ namespace GarviRo.ProjectsOpportunities.Views
                     // result is null it is never called.
                     Device.BeginInvokeOnMainThread(() => { _TabDetail(_opportunitie); });
                 }
+                else
+                {
+                    AlertMessages.ShowAlert(CommonData.commonData.CustomError);
+                }
             }
             catch (Exception ex)
             {
-                // A failure is only tracked and the indicator stays visible, since nothing here
-                // hides it.
                 ex.TrackError();
+                AlertMessages.ShowAlert(CommonData.commonData.CustomError);
+            }
+            finally
+            {
+                Indicator.IsVisible = false;
             }
         }
     }
