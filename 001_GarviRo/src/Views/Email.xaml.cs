@@ -49,10 +49,10 @@ namespace GarviRo.Views
                 }
                 Indicator.IsVisible = true;
                 SendMailResponse response = await ApiCalls.SendFeedBackMail(txtTitle.Text, txtmessage.Text);
-                // The indicator is hidden only after the call returns; if the call throws, the
-                // catch skips this line and the indicator stays visible.
+                // The indicator is hidden once the call returns; if the call throws, the catch
+                // hides it. A failed call returns null and gets the error message.
                 Indicator.IsVisible = false;
-                if (response.Status == "Success")
+                if (response?.Status == "Success")
                 {
                     AlertMessages.ShowAlert(response.Message);
                     // A success result pushes a new Wall page onto the stack instead of popping
@@ -67,6 +67,8 @@ namespace GarviRo.Views
             catch (Exception ex)
             {
                 AppCenterMethods.TrackError(ex);
+                Indicator.IsVisible = false;
+                AlertMessages.ShowAlert(CommonData.commonData.CustomError);
             }
         }
 
