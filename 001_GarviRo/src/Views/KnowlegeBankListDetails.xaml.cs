@@ -108,9 +108,9 @@ namespace GarviRo.Views
         async void List_of_achements_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var items = e.Item as Attachments;
-            string dispName = items.DisplayAttachmentName.ToString();
-            string fileattached = items.Attachment.Trim();
-            if (items != null)
+            string dispName = items?.DisplayAttachmentName;
+            string fileattached = items?.Attachment?.Trim();
+            if (!string.IsNullOrEmpty(fileattached))
             {
                 // Kept in a field so Okbtn_Clicked can open the same link after the confirmation
                 // popup.
