@@ -239,9 +239,9 @@ namespace GarviRo.Views
 			// through BeginInvokeOnMainThread.
 			await SearchPage.Feeddata().ContinueWith(t =>
 			{
-				t.Wait();
                 try
                 {
+                    t.Wait();
                     string freeText = KnowledgeBankListSearch.knowledgeBankParamaters.Keyword;
                     string[] strSectors = SearchPage.SelectedSectorList?.Select(x => x.SectorId).ToArray();
                     // Only the first selected resource type is sent, even if several are selected.
@@ -249,7 +249,10 @@ namespace GarviRo.Views
                     Relaod(freeText, strSectors, selectedResType);
                 }
                 catch (Exception ex)
-                {}
+                {
+                    AppCenterMethods.TrackError(ex);
+                    Device.BeginInvokeOnMainThread(() => StackPgrRing.IsVisible = false);
+                }
             });
 		}
 
