@@ -376,7 +376,8 @@ namespace GarviRo.Views
             }
             else
             {
-                if (OriginalList == null)
+                // A failed master-data load leaves a list null, so it is loaded again.
+                if (OriginalList?.SectorList == null || OriginalList.ResourceTypeList == null)
                 {
                     await Feeddata();
                 }
@@ -401,10 +402,14 @@ namespace GarviRo.Views
         private void CheckBox_CheckedChanged_1(object sender, CustomRenderers.CustomRadioButtonSample.Helper.EventArgs<bool> e)
         {
 
+            // With no sector list (a failed load) there is nothing to set.
+            if (KnowledgeBankParamaters_tempList.SectorList == null)
+            {
+                return;
+            }
             // Every sector is set to the same state, so the running count ends at the list size
-            // when checking and at minus the list size when unchecking. For 5 sectors, unchecking
-            // leaves -5, not 0.
-            int count = e.Value ? 1 : -1;
+            // when checking and at 0 when unchecking.
+            int count = e.Value ? 1 : 0;
             selctedSectorCount = 0;
             foreach (var item in KnowledgeBankParamaters_tempList.SectorList)
             {
@@ -496,9 +501,10 @@ namespace GarviRo.Views
                 switch (paramater)
                 {
                     case "Sector":
-                        // Unticking "Select All" does not raise its handler, so it is called
-                        // directly with false to clear every sector.
-                        if (SelectAllCheckBox_Sector.Checked)
+                        // Close clears every sector, as the resource type close does. Unticking
+                        // "Select All" does not raise its handler, so it is called directly with
+                        // false.
+                        if (KnowledgeBankParamaters_tempList?.SectorList != null)
                         {
                             SelectAllCheckBox_Sector.Checked = false;
                             CheckBox_CheckedChanged_1(null, new CustomRenderers.CustomRadioButtonSample.Helper.EventArgs<bool>(false));
@@ -559,7 +565,7 @@ namespace GarviRo.Views
                 {
                     if (string.IsNullOrEmpty(searchtext))
                         popuplist.ItemsSource = KnowledgeBankParamaters_tempList.SectorList;
-                    popuplist.ItemsSource = KnowledgeBankParamaters_tempList.SectorList.Where(x => x.SectorName.ToLower().Contains(searchtext));
+                    popuplist.ItemsSource = KnowledgeBankParamaters_tempList.SectorList?.Where(x => x.SectorName.ToLower().Contains(searchtext));
                 }
                 );
         Action<string> TypeSearch =>
