@@ -135,7 +135,9 @@ namespace GarviRo.Views
             if (IsLastSearchSaved_ToggledOn)
             {
                 // Saves the working copy's lists, whose IsSelected flags carry the selections,
-                // together with the keyword, so the last-search page can restore them.
+                // together with the keyword, so the last-search page can restore them. Nothing is
+                // held yet when the last-search tab has not been shown in this session.
+                knowledgeBankParamaters = knowledgeBankParamaters ?? new KnowledgeBankParamaters();
                 knowledgeBankParamaters.SectorList = KnowledgeBankParamaters_tempList.SectorList;
                 knowledgeBankParamaters.ResourceTypeList = KnowledgeBankParamaters_tempList.ResourceTypeList;
                 knowledgeBankParamaters.Keyword = titleSearch.Text;
