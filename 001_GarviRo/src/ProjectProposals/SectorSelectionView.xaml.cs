@@ -53,12 +53,13 @@ namespace GarviRo.ProjectProposals
         {
             try
             {
-                // SelectedItemIndex is -1 when the selection is cleared, so indexing throws and
-                // the error is only logged.
+                // Returns on the null item raised when the selection is cleared below.
+                if (e.SelectedItem == null) return;
                 var sector = Sectors[e.SelectedItemIndex];
-                // The ListView selection is never cleared, so tapping the same row again does not
-                // fire ItemSelected and the sector does not toggle back.
+                // The ListView selection is cleared, so tapping the same row again fires
+                // ItemSelected and the sector toggles back.
                 sector.IsSelected = !sector.IsSelected;
+                ((ListView)sender).SelectedItem = null;
             }
             catch (Exception ex)
             {
