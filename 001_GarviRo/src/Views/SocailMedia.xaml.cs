@@ -21,9 +21,9 @@ namespace GarviRo.Views
             ListView.RefreshCommand = new Command(async () =>
             {
                 ListView.ResetList();
-                // Blocks the refresh command until the reload finishes, so the spinner is cleared
-                // only once the list is filled again; the async lambda never awaits.
-                ListView.StartLoadingDataAsync().GetAwaiter().GetResult();
+                // Awaits the reload without blocking the UI thread, so the spinner is cleared
+                // only once the list is filled again.
+                await ListView.StartLoadingDataAsync();
                 ListView.IsRefreshing = false;
             });
 
