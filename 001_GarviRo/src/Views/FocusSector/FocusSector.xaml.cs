@@ -30,14 +30,15 @@ namespace GarviRo.Views.FocusSector
 
                 if (getFocusSectors == null || getFocusSectors.Count <= 0)
                 {
+                    MainStack.Children.Clear();
                     var lst = new ListView { BackgroundColor = Color.WhiteSmoke };
                     MainStack.Children.Add(lst);
                     GeneralMethods.ApplyNoRecord(lst);
                 }
                 else
                 {
-                    // Cleared only when results arrive, so a reload replaces the cards rather than
-                    // appending to them.
+                    // Cleared here as in the empty case, so a reload replaces the cards rather
+                    // than appending to them.
                     MainStack.Children.Clear();
                     if (getFocusSectors != null && getFocusSectors.Count > 0)
                     {
