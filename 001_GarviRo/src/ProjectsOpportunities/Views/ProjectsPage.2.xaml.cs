@@ -77,11 +77,16 @@ namespace GarviRo.ProjectsOpportunities.Views
                 var detail = img.BindingContext as ProjectDetail;
                 if (detail != null)
                 {
-                    // The flag flips before the call. The icon changes only after the call returns
-                    // without throwing.
+                    // The flag flips before the call and back when the call fails. The icon
+                    // changes only after the call succeeds.
                     detail.IsBookmarked = !detail.IsBookmarked;
                     // The server takes 1 for bookmarked and 0 for removed.
-                    await ApiCalls.BookMarkDelegate(detail.RegId, detail.IsBookmarked ? 1 : 0, Convert.ToString(CommonData.EventId));
+                    if (!await ApiCalls.BookMarkDelegate(detail.RegId, detail.IsBookmarked ? 1 : 0, Convert.ToString(CommonData.EventId)))
+                    {
+                        detail.IsBookmarked = !detail.IsBookmarked;
+                        await DisplayAlert("", "Somthing went wrong", "ok");
+                        return;
+                    }
                     img.Source = detail.IsBookmarked ? "bookmark3.png" : "bookmark2.png";
                 }
                 else
