@@ -170,6 +170,11 @@ namespace GarviRo.Tests
             Phone.Run($"refresh {Line("list: (3 rows)")}");
             Phone.WaitFor("Total Projects (16)");
             Assert.Contains("label: Select sector", Phone.Screen);
+
+            // With the network broken, pulling it down shows no projects instead of crashing.
+            Server.Drop = path => path.StartsWith("ProjectOpportunity/GetProjectOpportunitieData");
+            Phone.Run($"refresh {Line("list: (10 rows)")}");
+            Phone.WaitFor("No Records Found");
         }
 
         [Fact]

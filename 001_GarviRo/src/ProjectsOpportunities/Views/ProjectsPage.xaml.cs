@@ -115,6 +115,11 @@ namespace GarviRo.ProjectsOpportunities.Views
                     Country = SelectedCountry,
                     Sector = Selected_SectorList
                 }).Result;
+                // A failed call brings nothing: null stops paging and adds no rows.
+                if (GetProjectOpportunities == null)
+                {
+                    return null;
+                }
 
                 // The total comes from every page's response and drives the Select-all, Download
                 // and count labels in LoadingChanged.
@@ -162,8 +167,8 @@ namespace GarviRo.ProjectsOpportunities.Views
                 CallFor = "app",
             });
             // The pick lists are replaced only when both countries and sectors come back
-            // non-empty. Otherwise the earlier lists are kept.
-            if (GetProjectOpportunities.countries != null
+            // non-empty. Otherwise (a failed call too) the earlier lists are kept.
+            if (GetProjectOpportunities?.countries != null
                 && GetProjectOpportunities.countries.Count > 0
                 && GetProjectOpportunities.Sectors != null
                 && GetProjectOpportunities.Sectors.Count > 0)
