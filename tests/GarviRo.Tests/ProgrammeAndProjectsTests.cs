@@ -61,6 +61,12 @@ namespace GarviRo.Tests
             Phone.WaitFor("Link is not valid.");
             Phone.Run("answer OK");
             Phone.WaitFor("Opening Plenary");
+            SetStore("FinalScheduleLink", "/files/final-schedule.pdf");
+            Phone.Run("back");
+            Phone.WaitFor("[LandingPage]");
+            Phone.Tap("PROGRAMME");
+            Phone.WaitFor("Link is not valid.");
+            Phone.Run("answer OK");
 
             SetStore("FinalScheduleLink", Server.BaseUrl + "files/final-schedule.pdf");
             Phone.Run("back");
@@ -115,6 +121,13 @@ namespace GarviRo.Tests
             Phone.Tap("Infrastructure");
             Phone.WaitFor("Total Projects (4)");
             Assert.Equal("label: Infrastructure", TextAt(Line("label: Select country") + 2));
+
+            // When the tabs cannot be had, the page stops its spinner and says so.
+            Restart();
+            Phone.WaitFor("label: Welcome Asha Rao");
+            Server.Drop = path => path.StartsWith("ProjectOpportunity/GetProjectOpportunitieData");
+            Phone.Tap("PROJECT OPPORTUNITIES");
+            Assert.DoesNotContain("busy", Phone.WaitFor("Something went wrong."));
         }
 
         [Fact]
@@ -157,6 +170,11 @@ namespace GarviRo.Tests
             Phone.Run($"refresh {Line("list: (3 rows)")}");
             Phone.WaitFor("Total Projects (16)");
             Assert.Contains("label: Select sector", Phone.Screen);
+
+            // With the network broken, pulling it down shows no projects instead of crashing.
+            Server.Drop = path => path.StartsWith("ProjectOpportunity/GetProjectOpportunitieData");
+            Phone.Run($"refresh {Line("list: (10 rows)")}");
+            Phone.WaitFor("No Records Found");
         }
 
         [Fact]
