@@ -1,71 +1,25 @@
-using System;
+using Newtonsoft.Json;
 
 namespace GarviRo.Models
 {
     /// <summary>
-    /// Server-driven styling and text for the login screen.
+    /// The signed-in user. Strings start empty rather than null.
     /// </summary>
-    public class LogInView
+    public class UserDetails
     {
-        public string PagebgColor { get; set; }
-        public string BannerUrl { get; set; }
-        public string BannerbgColor{ get; set; }
-        public string Titile { get; set; }
-        public string Description { get; set; }
-
-        public string UserIdPlaceholder { get; set; }
-        public string PasswordPlaceholder { get; set; }
-        public string UserIdPlaceholderColor { get; set; }
-        public string PasswordPlaceholderColor { get; set; }
-        public string UserIdPlaceHeadingUrl { get; set; }
-        public string PasswordPlaceHeadingUrl { get; set; }
-        public int LoginDetailFrameCorner { get; set; }
-        public string LoginDetailFrameBorderColor { get; set; }
-        /// <summary>
-        /// Turns the forgot-password link on or off.
-        /// </summary>
-        public bool IsForgotPassword { get; set; }
-        public string ForgotPasswordText { get; set; }
-        public string ForgotPasswordTextColor { get; set; }
-        public string LogInbtnText { get; set; }
-        public string LogInbtnTextColor { get; set; }
-        public string LogInbtnbgColor { get; set; }
-        public int LogInbtnCorner { get; set; }
+        public int UserId { get; set; }
+        public int EventId { get; set; }
+        public string UserName { get; set; } = "";
+        public string Password { get; set; } = "";
+        public string UserToken { get; set; }
+        public string UserPhoto { get; set; } = "";
+        public string Email { get; set; } = "";
+        public string Mobile { get; set; } = "";
 
         /// <summary>
-        /// These switch the sign-up button and its redirect on or off.
+        /// False for an empty or null Mobile.
         /// </summary>
-        public bool IsSignUpOption { get; set; }
-        public string SignUpbtnText { get; set; }
-        public string SignUpbtnTextColor{ get; set; }
-        public string SignUpbtnbgColor{ get; set; }
-        public int SignUpbtnCorner { get; set; }
-        public bool IsSignUpRedirect { get; set; }
-        public string SignUpRedirectUrl { get; set; }
-    }
-    /// <summary>
-    /// A notification in a paged list. New items default to bold black text.
-    /// </summary>
-    public class Notifications: PagingList.IIndexedItemsSource
-    {
-        public int  Id { get; set; }
-        public string Notification { get; set; }      
-        public string SendTime { get; set; }
-        public string FontAttribute { get; set; } = "Bold";
-        public string FontColor { get; set; } = "Black";
-
-        public int Index { get; set; }
-    }
-    /// <summary>
-    /// Paging request for notifications. A null page value is left out of the request.
-    /// </summary>
-    public class NotificationInput
-    {
-        public long EventId { get; set; }
-        public long UserId { get; set; }
-        public int SectionId { get; set; }
-        public string Title { get; set; }
-        public int? PageIndex { get; set; }
-        public int? PageSize { get; set; }
+        public bool ISMobile { get { return !string.IsNullOrEmpty(Mobile); } }
+        public bool IsRegComplete { set; get; }
     }
 }

@@ -41,7 +41,7 @@ namespace GarviRo.ProjectsOpportunities.Views
         {
             InitializeComponent();
             // The rows of the project list and of the two filter pop-ups are built in code.
-            MainList.ItemTemplate = new DataTemplate(() => new bk { root = this }.LoadDataTemplate());
+            MainList.ItemTemplate = new DataTemplate(() => new ProjectItemTemplate { root = this }.LoadDataTemplate());
             popuplist.ItemTemplate = new DataTemplate(() => new CountryItemTemplate { root = this }.LoadDataTemplate());
             popuplists.ItemTemplate = new DataTemplate(() => new SectorItemTemplate { root = this }.LoadDataTemplate());
             // Static flag that makes the next OnAppearing call ResetList once. It is static, so

@@ -5,7 +5,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
 
 
     public partial class ProjectsPage : GarviRo.Helpers.BaseContentPage {
-        private sealed partial class bk {
+        private sealed partial class ProjectItemTemplate {
             internal ProjectsPage root;
 
             /// <summary>
