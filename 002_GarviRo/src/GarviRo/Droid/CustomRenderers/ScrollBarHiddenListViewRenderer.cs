@@ -2,9 +2,9 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(ListView), typeof(TemplateApp.iOS.CustomRenderers.ScrollBarHiddenListViewRenderer))]
+[assembly: ExportRenderer(typeof(ListView), typeof(GarviRo.Droid.CustomRenderers.ScrollBarHiddenListViewRenderer))]
 
-namespace TemplateApp.iOS.CustomRenderers
+namespace GarviRo.Droid.CustomRenderers
 {
     class ScrollBarHiddenListViewRenderer : ListViewRenderer
     {
