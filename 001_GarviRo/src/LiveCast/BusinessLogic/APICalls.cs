@@ -9,13 +9,13 @@ namespace GarviRo.LiveCast.BusinessLogic
 {
     internal static class ApiCalls
     {
-        public static Task<(List<LiveCastModel>, bool)> GetLiveCastData(SearchData obj)
+        public static Task<(List<LiveCastModel>, bool)> GetLiveCastData(SearchData search)
         {
             return Task.Run(() =>
             {
                 // Blocks a pool thread on Result, so callers get a task without waiting on the UI
                 // thread.
-                var result = NewClient.PostDataWithHeaderAsync<object, LiveCastData>(obj, "Cast/GetCastData", "AllowForEdit").Result;
+                var result = NewClient.PostDataWithHeaderAsync<object, LiveCastData>(search, "Cast/GetCastData", "AllowForEdit").Result;
 
                 // A missing or unparsable header leaves the flag false, so editing stays off.
                 bool.TryParse(result.Item2?.ToString(), out bool allowfor);
@@ -25,16 +25,16 @@ namespace GarviRo.LiveCast.BusinessLogic
         }
 
 
-        public static Task<Mastercast[]> MasterlivecastEdit(Edit obj)
+        public static Task<Mastercast[]> MasterlivecastEdit(Edit edit)
         {
-            return NewClient.PostDataAsync<Edit, Mastercast[]>(obj, "Cast/EditCastData");
+            return NewClient.PostDataAsync<Edit, Mastercast[]>(edit, "Cast/EditCastData");
 
 
         }
 
-        public static Task<string> Masterlivecast(InsertLiveCast obj)
+        public static Task<string> Masterlivecast(InsertLiveCast liveCast)
         {
-            return NewClient.PostDataAsync<InsertLiveCast, string>(obj, "Cast/InsertUpdateCastData");
+            return NewClient.PostDataAsync<InsertLiveCast, string>(liveCast, "Cast/InsertUpdateCastData");
 
 
         }
