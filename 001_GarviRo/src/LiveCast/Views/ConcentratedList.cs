@@ -6,14 +6,14 @@ using GarviRo.LiveCast.Model;
 namespace GarviRo.LiveCast.Views
 {
     /// <summary>
-    /// Groups broadcasts under a key for a grouped list; the type parameter named LiveCastModel
-    /// hides the model class, so any element type is accepted.
+    /// Groups broadcasts under a key for a grouped list; the element type is the type parameter
+    /// T, so any element type is accepted.
     /// </summary>
-    public class ConcentratedList<K, LiveCastModel> : ObservableCollection<LiveCastModel>
+    public class ConcentratedList<K, T> : ObservableCollection<T>
     {
         public String ShortName { get; set; } = "";
 
-        public ConcentratedList(K key, IEnumerable<LiveCastModel> items)
+        public ConcentratedList(K key, IEnumerable<T> items)
         {
             this.Key = key;
             foreach (var item in items)
