@@ -417,8 +417,8 @@ namespace GarviRo.LiveCast.Views
         /// </summary>
         private async void txtMessage_Title(object sender, TextChangedEventArgs e)
         {
-            var viewModelText = sender as Editor;
-            lblMessage.IsVisible = viewModelText.Text.Length == 0;
+            var editor = sender as Editor;
+            lblMessage.IsVisible = editor.Text.Length == 0;
             if (e?.NewTextValue == null)
                 return;
 
@@ -438,7 +438,7 @@ namespace GarviRo.LiveCast.Views
                 OnPropertyChanged(nameof(CharactersLeftTitle));
             }
 
-            viewModelText.Text = strSubstring;
+            editor.Text = strSubstring;
 
         }
 
@@ -447,8 +447,8 @@ namespace GarviRo.LiveCast.Views
         /// </summary>
         private async void txtMessage_Link(object sender, TextChangedEventArgs e)
         {
-            var viewModelText = sender as Editor;
-            LinklblMessage.IsVisible = viewModelText.Text.Length == 0;
+            var editor = sender as Editor;
+            LinklblMessage.IsVisible = editor.Text.Length == 0;
             if (e?.NewTextValue == null)
                 return;
 
@@ -466,7 +466,7 @@ namespace GarviRo.LiveCast.Views
                 OnPropertyChanged(nameof(CharactersLeftLink));
             }
 
-            viewModelText.Text = strSubstring;
+            editor.Text = strSubstring;
         }
         private void LinkMessage_Focused(object sender, FocusEventArgs e)
         {
