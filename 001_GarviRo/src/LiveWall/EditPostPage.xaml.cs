@@ -282,7 +282,7 @@ namespace GarviRo.LiveWall
                 return;
             }
 
-            var ImageStream = ImageDetails.Item1;
+            var ImageBytes = ImageDetails.Item1;
             var Name = ImageDetails.Item2;
 
             try
@@ -292,14 +292,14 @@ namespace GarviRo.LiveWall
                     // The factory creates a new stream each time, so the image can be decoded more
                     // than once from the same bytes.
                     ImagePreview.Source = ImageSource.FromStream(
-                        () => new System.IO.MemoryStream(ImageStream));
+                        () => new System.IO.MemoryStream(ImageBytes));
                     ImagePreview.IsVisible = true;
                 });
 
                 DataModel.ImageName = Name;
                 // Base64 encoding runs off the UI thread and is tracked, so the indicator stays up
                 // until the encoded image is on the model.
-                TaskAdder(System.Threading.Tasks.Task.Run(() => DataModel.ImageSource = System.Convert.ToBase64String(ImageStream)));
+                TaskAdder(System.Threading.Tasks.Task.Run(() => DataModel.ImageSource = System.Convert.ToBase64String(ImageBytes)));
             }
             catch
             {
@@ -330,12 +330,12 @@ namespace GarviRo.LiveWall
                 DataModel.PostText = DescriptionText;
                 DataModel.PostTitle = TitleText;
 
-                var result = BusinessLogic.ApiCalls.PostWallData(DataModel);
+                var postTask = BusinessLogic.ApiCalls.PostWallData(DataModel);
 
-                TaskAdder(result);
+                TaskAdder(postTask);
 
                 // A null or empty result is treated as a failed submission.
-                var Result = await result;
+                var Result = await postTask;
 
                 //error
                 if (Result == null || Result.Count == 0)
