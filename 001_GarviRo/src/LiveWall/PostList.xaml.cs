@@ -142,8 +142,7 @@ namespace GarviRo.LiveWall
                 // Hides the popup before confirming, so the menu closes even if the user answers
                 // No.
                 v.IsVisible = false;
-                var x = v.BindingContext;
-                if (!(x is PostListModel post))
+                if (!(v.BindingContext is PostListModel post))
                     return;
                 if (await DisplayAlert("Delete Post", "Are you sure.", "Yes", "No"))
                 {
@@ -179,22 +178,21 @@ namespace GarviRo.LiveWall
             if (v == null)
                 return;
             v.IsVisible = false;
-            var binding = v.BindingContext;
-            PostListModel temp = (binding as PostListModel);
-            if (temp == null)
+            PostListModel post = v.BindingContext as PostListModel;
+            if (post == null)
                 return;
             PostDataModel dataModel = new PostDataModel
             {
-                PostId = temp.WallId,
-                Attachment = temp.Attachment,
-                AttachmentName = temp.AttachmentName,
-                ImageName = temp.ImageName,
-                ImageSource = temp.Image,
-                PostTitle = temp.Title,
-                PostedBy = temp.PostedBy,
-                PostText = temp.Post,
-                Reason = temp.Reason,
-                Status = temp.Status
+                PostId = post.WallId,
+                Attachment = post.Attachment,
+                AttachmentName = post.AttachmentName,
+                ImageName = post.ImageName,
+                ImageSource = post.Image,
+                PostTitle = post.Title,
+                PostedBy = post.PostedBy,
+                PostText = post.Post,
+                Reason = post.Reason,
+                Status = post.Status
             };
             Navigation.PushAsync(new EditPostPage(dataModel));
         }
