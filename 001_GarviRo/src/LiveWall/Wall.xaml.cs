@@ -41,8 +41,8 @@ namespace GarviRo.LiveWall
                 MainList.ItemsSource = Posts;
             LikeClickedCommand = new Command(item =>
             {
-                var i = item as PostDataModel;
-                LikeClicked(i);
+                var post = item as PostDataModel;
+                LikeClicked(post);
             });
             // When the detail page reports a change, the sender carries the new liked flag and the
             // tuple carries the like and comment counts. These are written back onto the tapped
