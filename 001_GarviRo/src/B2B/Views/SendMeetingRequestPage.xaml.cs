@@ -193,13 +193,13 @@ namespace GarviRo.B2B.Views
                                               MeetingDate.Date, editor.Text, SlotId, VenueId, DateTime.Now.Date,_MeetingId);
                 if (result == null)
                     return;
-                var jobjs = result?.Properties()?.ToList();
-                if (jobjs == null)
+                var properties = result?.Properties()?.ToList();
+                if (properties == null)
                     return;
                 // The cast of ReturnStatus throws if the key is missing. The catch below then logs
                 // the error, and the user sees no alert.
-                var ss =(bool)jobjs?.FirstOrDefault(x => x.Name.Equals("ReturnStatus"))?.Value;
-                var message = (string)jobjs?.FirstOrDefault(x => x.Name.Equals("Message"))?.Value;
+                var returnStatus =(bool)properties?.FirstOrDefault(x => x.Name.Equals("ReturnStatus"))?.Value;
+                var message = (string)properties?.FirstOrDefault(x => x.Name.Equals("Message"))?.Value;
                 await DisplayAlert("", message, "OK");
                 // After a reschedule, the B2B menu page replaces the detail page whatever the
                 // outcome, because this page was reached from an existing meeting. A new request
@@ -210,7 +210,7 @@ namespace GarviRo.B2B.Views
                     await DrawerPage.SetDetailPageAsync(DrawerPage.GetPageAsync(new HomeMenuItem() { Id = MenuItemType.B2B, Title = "B2B" }));
                     return;
                 }
-                if (ss)
+                if (returnStatus)
                     await Navigation.PopAsync();
             }
             catch (Exception ex)
