@@ -89,41 +89,41 @@ namespace GarviRo.B2B.Requests.Views
         {
             // If the sender is not a StorageImage, the cast yields null and this line throws
             // before the null check.
-            var empty = (sender as CustomRenderers.StorageImage).BindingContext as ReceivedRequest;
+            var receivedRequest = (sender as CustomRenderers.StorageImage).BindingContext as ReceivedRequest;
 
-            if (empty != null)
+            if (receivedRequest != null)
             {
-                Navigation.PushAsync(new CancelMeetingRequestPage("Confirm",empty));
+                Navigation.PushAsync(new CancelMeetingRequestPage("Confirm",receivedRequest));
             }
         }
 
         private void Rejected_Tapped(object sender, EventArgs e)
         {
-            var empty = (sender as CustomRenderers.StorageImage).BindingContext as ReceivedRequest;
+            var receivedRequest = (sender as CustomRenderers.StorageImage).BindingContext as ReceivedRequest;
 
-            if (empty != null)
+            if (receivedRequest != null)
             {
-                Navigation.PushAsync(new CancelMeetingRequestPage("Cancel", empty));
+                Navigation.PushAsync(new CancelMeetingRequestPage("Cancel", receivedRequest));
             }
         }
 
         private void Pending_Tapped(object sender, EventArgs e)
         {
-            var empty = (sender as CustomRenderers.StorageImage).BindingContext as ReceivedRequest;
+            var receivedRequest = (sender as CustomRenderers.StorageImage).BindingContext as ReceivedRequest;
 
-            if (empty != null)
+            if (receivedRequest != null)
             {
                 // Convert.ToInt32 throws if Id is not a whole number within Int32 range.
-                Navigation.PushAsync(new SendMeetingRequestPage(new DelegatesModel() { FullName = empty.FullName, RegId=Convert.ToInt32(empty.Id) }, true, empty.Meeting_req_id));
+                Navigation.PushAsync(new SendMeetingRequestPage(new DelegatesModel() { FullName = receivedRequest.FullName, RegId=Convert.ToInt32(receivedRequest.Id) }, true, receivedRequest.Meeting_req_id));
             }
         }
 
         private async void MainList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            if (!(e.SelectedItem is ReceivedRequest empty))
+            if (!(e.SelectedItem is ReceivedRequest receivedRequest))
                 return;
 
-            await Navigation.PushAsync(new ReceivedRequestDetailPage(empty));
+            await Navigation.PushAsync(new ReceivedRequestDetailPage(receivedRequest));
 
             // Clearing the selection lets the same row be tapped again after returning from the
             // detail page.
