@@ -10,15 +10,13 @@ namespace GarviRo.B2B.Delegates
         {
             var Url = string.Format("Delegate/GetDelegateTabDetail?EventId={0}", EventId);
             // Blocking call; the result may be null if NewClient returns nothing.
-            var Data = NewClient.GetData<TabModel>(Url, null);
-            return Data;
+            return NewClient.GetData<TabModel>(Url, null);
         }
 
         public static DelegatesListModel GetDelegatesListModel(ApiParamaterModel apiParamater)
         {
             // Posts the whole parameter object, including the fixed PageSize of 10.
-            var Data = NewClient.PostData<ApiParamaterModel, DelegatesListModel>(apiParamater, "B2BDelegate/GetB2BDelegateList", null);
-            return Data;
+            return NewClient.PostData<ApiParamaterModel, DelegatesListModel>(apiParamater, "B2BDelegate/GetB2BDelegateList", null);
         }
     }
 }

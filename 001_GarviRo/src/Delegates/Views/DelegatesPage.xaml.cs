@@ -111,7 +111,7 @@ namespace GarviRo.Delegates.Views
             {
                 // One search term is sent as name, country and sector alike, so a match on any of
                 // the three fields returns the attendee.
-                var TempText = ApiParamater.Name = ApiParamater.Country = ApiParamater.Sector = searchFor = value;
+                ApiParamater.Name = ApiParamater.Country = ApiParamater.Sector = searchFor = value;
             }
         }
         int TotleCount;
