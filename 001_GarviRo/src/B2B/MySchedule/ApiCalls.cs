@@ -12,7 +12,7 @@ namespace GarviRo.B2B.MySchedule
         /// </summary>
         internal static Task<ScheduleModel> GetModelData(long EventId)
         {
-            return NewClient.GetDataAsync<ScheduleModel>($"MySchedule/GetProgramSchedule?EventId={EventId}", (string)null);
+            return NewClient.GetDataAsync<ScheduleModel>($"MySchedule/GetProgramSchedule?EventId={EventId}", null);
         }
         /// <summary>
         /// Unlike the schedule fetch this call is synchronous and returns the download link as a

@@ -35,7 +35,7 @@ namespace GarviRo.B2B.Views
                 {
                     // Runs only when loading ends, so the empty-list notice is decided on the
                     // finished result.
-                    GeneralMethods.ApplyNoRecord<PagingList.IIndexedItemsSource>((IList<PagingList.IIndexedItemsSource>)MainList.IndexedItemsSource, MainList, "NoRecord.png", "No Records Found");
+                    GeneralMethods.ApplyNoRecord<PagingList.IIndexedItemsSource>(MainList.IndexedItemsSource, MainList, "NoRecord.png", "No Records Found");
                 }
 
                 // Marshalled to the main thread because this handler may be raised off it.
