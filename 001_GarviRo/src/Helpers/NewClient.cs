@@ -56,19 +56,18 @@ namespace GarviRo.Helpers
                 {
                     return;
                 }
-                var e = ee;
-                var i = new Dictionary<string, string>
+                var properties = new Dictionary<string, string>
                 {
                     { "URL", Url }
                 };
                 // Blocks on reading the request body; a disposed or already-consumed content
                 // throws here and falls to the outer catch.
-                i.Add("Content", response.RequestMessage?.Content?.ReadAsStringAsync().Result);
+                properties.Add("Content", response.RequestMessage?.Content?.ReadAsStringAsync().Result);
                 var token = response.RequestMessage?.Headers?.FirstOrDefault(x => x.Key == "Token").Value?.FirstOrDefault();
                 // Only the presence of a token is recorded, never its value: "***" when set, null
                 // when missing or empty.
-                i.Add("Token", string.IsNullOrEmpty(token) ? null : "***");
-                AppCenterMethods.TrackError(e, i);
+                properties.Add("Token", string.IsNullOrEmpty(token) ? null : "***");
+                AppCenterMethods.TrackError(ee, properties);
             }
             catch (Exception ex)
             {
