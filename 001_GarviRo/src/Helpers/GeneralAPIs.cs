@@ -132,18 +132,18 @@ namespace GarviRo.Helpers
         {
             // The archive is downloaded and extracted into the asset folder on a background
             // thread, replacing its earlier contents.
-            var T1Task = FileZipper.UnZipFileAsync(() => NewClient.GetStreamAsync(link).Result, CommonData.AssestFolderFullName, progressReport);
+            var unzipTask = FileZipper.UnZipFileAsync(() => NewClient.GetStreamAsync(link).Result, CommonData.AssestFolderFullName, progressReport);
 
             if (OnCompetionAction != null)
             {
                 // The callback fires only on success and always receives true; faults and
                 // cancellation skip it.
-                T1Task.ContinueWith(_ =>
+                unzipTask.ContinueWith(_ =>
                {
                    OnCompetionAction(true);
                }, TaskContinuationOptions.OnlyOnRanToCompletion);
             }
-            return T1Task;
+            return unzipTask;
         }
     }
 }
