@@ -21,17 +21,17 @@ namespace GarviRo.Helpers
         /// </summary>
         public static void UnZipFile(Func<Stream> GetStream, string SaveLocation,IProgress<string> progress)
         {
-            Stream s=null;
+            Stream stream=null;
             try
             {
-                s = GetStream.Invoke();
+                stream = GetStream.Invoke();
                 if (progress != null)
                 {
                     progress.Report($"Extracting the assets...");
                 }
                 // leaveOpen is false, so disposing the archive also closes the stream; the later
                 // dispose in finally is then a second, harmless call.
-                using (ZipArchive archive = new ZipArchive(s, ZipArchiveMode.Read, false))
+                using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Read, false))
                 {
                     // The old folder is deleted only after the archive has been opened, so an
                     // unreadable download leaves the existing assets in place. A failed delete is
@@ -47,7 +47,7 @@ namespace GarviRo.Helpers
             }
             finally
             {
-                s?.Dispose();  // To ensure that stream is disposed no matter what happens during UnZip Process
+                stream?.Dispose();  // To ensure that stream is disposed no matter what happens during UnZip Process
             }
         }
 
@@ -71,8 +71,7 @@ namespace GarviRo.Helpers
         {
             try
             {
-                var t = new DirectoryInfo(dirPath);
-                t.Delete(true);
+                new DirectoryInfo(dirPath).Delete(true);
             }
             catch(Exception ex)
             {
@@ -108,8 +107,7 @@ namespace GarviRo.Helpers
 
         public static FileInfo[] ReadFiles(string path)
         {
-            var f = new DirectoryInfo(path);
-            return f.GetFiles();
+            return new DirectoryInfo(path).GetFiles();
         }
     }
 }
