@@ -108,10 +108,10 @@ namespace GarviRo.Helpers
                     else
                     {
                         CrossFirebasePushNotification.Current.RegisterForPushNotifications()
-                            .ContinueWith(_ =>
+                            .ContinueWith(t =>
                             {
                                 // A failed registration is reported.
-                                _.Exception?.TrackError();
+                                t.Exception?.TrackError();
                                 if (!string.IsNullOrEmpty(CrossFirebasePushNotification.Current.Token))
                                 {
                                     general.FireBaseTokenRegistration(CrossFirebasePushNotification.Current.Token);
