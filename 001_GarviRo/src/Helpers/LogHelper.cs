@@ -22,12 +22,12 @@ namespace GarviRo.Helpers
                 // Blocks this worker thread for 10 seconds before reading the log.
                 Task.Delay(10000).Wait();
                 var page = new ContentPage();
-                var paths = CommonData.Logger.GetLogFilePath();
-                if (string.IsNullOrEmpty(paths)) return;
+                var logFilePath = CommonData.Logger.GetLogFilePath();
+                if (string.IsNullOrEmpty(logFilePath)) return;
                 var tempFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Path.GetRandomFileName() + ".txt");
                 // The log is read from a copy, and the copy is deleted in the finally block even
                 // if reading fails.
-                File.Copy(paths, tempFile);
+                File.Copy(logFilePath, tempFile);
                 
                 string logtext = null;
                 try
