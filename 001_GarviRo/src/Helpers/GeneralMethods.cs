@@ -923,7 +923,7 @@ namespace GarviRo.Helpers
                                  // forward, without clearing the image cache.
                                  Task.Run(() =>
                                                       {
-                                                          DownloadFileAsync();
+                                                          SaveAssetCheckDate();
                                                       });
                                  return;
                              }
@@ -934,14 +934,14 @@ namespace GarviRo.Helpers
                          // only after the assets are in place. The callback clears cached image
                          // sources only when files were actually downloaded, so images reload from
                          // the new files.
-                         GeneralAPIs.DownloadFileAsync(t.Result.Link, progress, (IsDowloaded) => DownloadFileAsync(IsDowloaded)).GetAwaiter().GetResult();
+                         GeneralAPIs.DownloadFileAsync(t.Result.Link, progress, (IsDowloaded) => SaveAssetCheckDate(IsDowloaded)).GetAwaiter().GetResult();
                      }
                      catch (Exception e)
                      {
                          e.TrackError();
                          throw;
                      }
-                     void DownloadFileAsync(bool IsDowloaded = false)
+                     void SaveAssetCheckDate(bool IsDowloaded = false)
                      {
                          // The date is stored whether or not anything was downloaded, so the next
                          // check compares against this run.
