@@ -17,7 +17,7 @@ namespace GarviRo.Views
     public partial class LandingPage : BaseContentPage
     {
         DashBordData dashBordData;
-        int i = 0;
+        int finishedImageCount = 0;
         public LandingPage()
         {
             InitializeComponent();
@@ -149,7 +149,7 @@ namespace GarviRo.Views
                 {
                     // The Finish counter restarts before new images are built, so the indicator
                     // hides only after this load's images finish.
-                    i = 0;
+                    finishedImageCount = 0;
                     MainFrame.BindingContext = dashBordData;
                     // Sections are bound before the banner, whose images raise the Finish events
                     // counted by Image_Finish.
@@ -335,11 +335,11 @@ namespace GarviRo.Views
 
         private void Image_Finish(object sender, FFImageLoading.Forms.CachedImageEvents.FinishEventArgs e)
         {
-            i++;
+            finishedImageCount++;
             // The indicator hides only after every band image plus the event logo has finished
             // loading; with three band images it hides on the fourth Finish event, and with no
             // bands on the first.
-            if (i == ((dashBordData.BandDetail?.Count ?? 0) + 1))
+            if (finishedImageCount == ((dashBordData.BandDetail?.Count ?? 0) + 1))
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -548,11 +548,11 @@ namespace GarviRo.Views
                 {
                     // Tiles are StackLayouts carrying a SectionDetail; any other context is
                     // ignored.
-                    var homeMenuGrid = ((StackLayout)s).BindingContext as SectionDetail;
-                    if (homeMenuGrid != null)
+                    var sectionDetail = ((StackLayout)s).BindingContext as SectionDetail;
+                    if (sectionDetail != null)
                     {
                         Indicator.IsVisible = true;
-                        await DrawerPage.SetDetailPageAsync(DrawerPage.GetPageAsync(new HomeMenuItem { Id = homeMenuGrid.MenuItemType, Title = homeMenuGrid.DisplayName, LoginRequired = homeMenuGrid.IsLoginRequired }));
+                        await DrawerPage.SetDetailPageAsync(DrawerPage.GetPageAsync(new HomeMenuItem { Id = sectionDetail.MenuItemType, Title = sectionDetail.DisplayName, LoginRequired = sectionDetail.IsLoginRequired }));
                         Indicator.IsVisible = false;
                     }
 
