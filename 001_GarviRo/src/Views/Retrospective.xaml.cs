@@ -26,12 +26,12 @@ namespace GarviRo.Views
             try
             {
                 Indicator.IsVisible = true;
-                List<RetrospectiveModel> obj = await ApiCalls.GetRetrospective();
+                List<RetrospectiveModel> retrospectives = await ApiCalls.GetRetrospective();
                 // A null or empty result leaves the current ItemsSource untouched, so items from
                 // an earlier load stay listed.
-                if (obj != null && obj.Count > 0)
+                if (retrospectives != null && retrospectives.Count > 0)
                 {
-                    MainList.ItemsSource = obj;
+                    MainList.ItemsSource = retrospectives;
                 }
             }
             catch (Exception ex)
@@ -49,10 +49,10 @@ namespace GarviRo.Views
 
         async void MainList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            RetrospectiveModel obj = e.Item as RetrospectiveModel;
-            if (obj != null)
+            RetrospectiveModel retrospective = e.Item as RetrospectiveModel;
+            if (retrospective != null)
             {
-                await GeneralMethods.DownloadFileUsingNatve(obj.FilePath);
+                await GeneralMethods.DownloadFileUsingNatve(retrospective.FilePath);
             }
         }
 
