@@ -11,24 +11,24 @@ namespace GarviRo.Views
     {
         private HtmlWebViewSource html;
 
-        public SpeakerProfilePopUp(Speaker obj)
+        public SpeakerProfilePopUp(Speaker speaker)
         {
             InitializeComponent();
 
             // Binding only MainGrid lets the XAML bindings resolve against the speaker.
-            MainGrid.BindingContext = obj;
+            MainGrid.BindingContext = speaker;
 
-            if(Device.RuntimePlatform == "iOS" && obj.Description != null)
+            if(Device.RuntimePlatform == "iOS" && speaker.Description != null)
             {
                 // Mutates the bound Speaker itself, so the enlarged size persists on the model;
                 // only the exact text "font-size:14px" is matched, other spacings or sizes stay
                 // unchanged.
-                obj.Description = obj.Description.ToString().Replace("font-size:14px", "font-size:45px");
+                speaker.Description = speaker.Description.ToString().Replace("font-size:14px", "font-size:45px");
             }
 
             html = new HtmlWebViewSource
             {
-                Html = obj.Description
+                Html = speaker.Description
             };
             // The WebView takes HTML as a source, not a binding, so it is set in code.
             Description.Source = html;
