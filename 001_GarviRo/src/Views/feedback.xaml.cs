@@ -87,23 +87,23 @@ namespace GarviRo.Views
         public bool ValidateData()
         {
             bool Status = false;
-            string Essay = string.Empty;
+            string message = string.Empty;
 
             if (!AlreadyUser)
             {
                 if (string.IsNullOrWhiteSpace(Name.Text))
                 {
-                    Essay += "Please enter name.\n";
+                    message += "Please enter name.\n";
                 }
 
                 if (string.IsNullOrWhiteSpace(Designation.Text))
                 {
-                    Essay += "Please enter designation.\n";
+                    message += "Please enter designation.\n";
                 }
 
                 if (string.IsNullOrWhiteSpace(_Email.Text))
                 {
-                    Essay += "Please enter email.\n";
+                    message += "Please enter email.\n";
                 }
 
                 // The format is checked only for non-empty text, so a blank email yields a single
@@ -112,26 +112,26 @@ namespace GarviRo.Views
                 {
                     if (!GeneralMethods.EmailIsValid(_Email.Text))
                     {
-                        Essay += "Please enter valid email.\n";
+                        message += "Please enter valid email.\n";
                     }
                 }
 
                 if (string.IsNullOrWhiteSpace(Company.Text))
                 {
-                    Essay += "Please enter company.\n";
+                    message += "Please enter company.\n";
                 }
             }
 
             if (string.IsNullOrWhiteSpace(edtFeedback.Text))
             {
-                Essay += "Please enter feedback.\n";
+                message += "Please enter feedback.\n";
             }
 
             // All messages go into one alert, so an empty name and empty feedback show two lines.
             // The alert is not awaited, so false is returned while it is still open.
-            if (Essay.Length > 0)
+            if (message.Length > 0)
             {
-                DisplayAlert("", Essay, "OK");
+                DisplayAlert("", message, "OK");
             }
             else
             {
