@@ -55,32 +55,32 @@ namespace GarviRo.Views
                     // Headings show only when SessionName is non-null, so only the first speaker
                     // of each run keeps it. To continue across pages, start from the last heading
                     // already shown.
-                    string ch = null;
+                    string heading = null;
                     if (IndianList.IndexedItemsSource?.Any() == true)
-                        ch = IndianList.IndexedItemsSource?.Cast<Speaker>().LastOrDefault(x => x.SessionName != null).SessionName;
-                    int i = 0;
+                        heading = IndianList.IndexedItemsSource?.Cast<Speaker>().LastOrDefault(x => x.SessionName != null).SessionName;
+                    int skipCount = 0;
                     // On the first page there is no prior heading: the first speaker keeps its
                     // SessionName as the heading and is skipped below.
-                    if (ch == null)
+                    if (heading == null)
                     {
-                        ch = speekers.FirstOrDefault()?.SessionName;
-                        i++;
-                        if (ch == null)
+                        heading = speekers.FirstOrDefault()?.SessionName;
+                        skipCount++;
+                        if (heading == null)
                             return null;
                     }
                     // Assumes speakers arrive ordered by session; a null SessionName on a fresh
                     // item would throw here and be tracked as an error.
-                    foreach (var item in speekers.Skip(i))
+                    foreach (var item in speekers.Skip(skipCount))
                     {
                         // Same session as the current heading: clear it so the header label stays
                         // hidden for this row.
-                        if (item.SessionName.Equals(ch))
+                        if (item.SessionName.Equals(heading))
                         {
                             item.SessionName = null;
                         }
                         else
                         {
-                            ch = item.SessionName;
+                            heading = item.SessionName;
                         }
                     }
                     return speekers;
