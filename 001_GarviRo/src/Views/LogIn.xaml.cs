@@ -59,7 +59,7 @@ namespace GarviRo.Views
         }
    
 
-        async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        async void LogIn_Clicked(object sender, EventArgs e)
         {
             try
             {

@@ -64,7 +64,7 @@ namespace GarviRo.Views
                 // The overlay spans both grid rows, so it covers the search bar and list until OK
                 // hides it.
                 popup.IsVisible = true;
-                RegLbl.Text = item.Notification;
+                MessageLabel.Text = item.Notification;
             }
         }
 
@@ -108,7 +108,7 @@ namespace GarviRo.Views
             }
         }
 
-        private void Button_Clicked(object sender, EventArgs e)
+        private void Ok_Tapped(object sender, EventArgs e)
         {
             popup.IsVisible = false;
         }

@@ -35,7 +35,7 @@ namespace GarviRo.Views
         }
 
 
-        async void Button_Clicked(System.Object sender, System.EventArgs e)
+        async void Close_Tapped(System.Object sender, System.EventArgs e)
         {
             await Navigation.PopPopupAsync();
         }
