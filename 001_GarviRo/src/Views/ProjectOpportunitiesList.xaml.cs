@@ -79,10 +79,10 @@ namespace GarviRo.Views
         {
             try
             {
-                var objstorage = paramater as View;
-                var openclose = objstorage.FindByName<CustomRenderers.StorageImage>("OpenClose");
-                var objparentview = objstorage.Parent;
-                var popup = objstorage.FindByName<View>("popup");
+                var rowLayout = paramater as View;
+                var openclose = rowLayout.FindByName<CustomRenderers.StorageImage>("OpenClose");
+                var objparentview = rowLayout.Parent;
+                var popup = rowLayout.FindByName<View>("popup");
                 popup.IsVisible = !popup.IsVisible;
                 ProjectSummaryList.InvokeForceUpdateReSeizeEvent();
 
@@ -100,14 +100,14 @@ namespace GarviRo.Views
         {
             try
             {
-            var label = sender as View;
-                ProjectSummaryDetail obj = label.BindingContext as ProjectSummaryDetail;
-                if (obj != null)
+            var tappedView = sender as View;
+                ProjectSummaryDetail projectSummary = tappedView.BindingContext as ProjectSummaryDetail;
+                if (projectSummary != null)
                 {
                     // The sector is set on ProjectsPage before the tab changes, so that page finds
                     // the filter already in place.
-                    ProjectsOpportunities.Views.ProjectsPage.Selected_SectorList = new string[] { obj.ProjectSector };
-                    ProjectsOpportunities.Views.ProjectsPage.sectorId = obj.SectorId;
+                    ProjectsOpportunities.Views.ProjectsPage.Selected_SectorList = new string[] { projectSummary.ProjectSector };
+                    ProjectsOpportunities.Views.ProjectsPage.sectorId = projectSummary.SectorId;
 
                     ProjectOpportunitiesTab.ChangeTapForSectorClick();
                 }
