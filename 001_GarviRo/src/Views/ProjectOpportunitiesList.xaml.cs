@@ -81,7 +81,6 @@ namespace GarviRo.Views
             {
                 var rowLayout = paramater as View;
                 var openclose = rowLayout.FindByName<CustomRenderers.StorageImage>("OpenClose");
-                var objparentview = rowLayout.Parent;
                 var popup = rowLayout.FindByName<View>("popup");
                 popup.IsVisible = !popup.IsVisible;
                 ProjectSummaryList.InvokeForceUpdateReSeizeEvent();
