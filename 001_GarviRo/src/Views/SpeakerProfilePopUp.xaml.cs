@@ -23,7 +23,7 @@ namespace GarviRo.Views
                 // Mutates the bound Speaker itself, so the enlarged size persists on the model;
                 // only the exact text "font-size:14px" is matched, other spacings or sizes stay
                 // unchanged.
-                speaker.Description = speaker.Description.ToString().Replace("font-size:14px", "font-size:45px");
+                speaker.Description = speaker.Description.Replace("font-size:14px", "font-size:45px");
             }
 
             html = new HtmlWebViewSource
