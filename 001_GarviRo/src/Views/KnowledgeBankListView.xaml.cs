@@ -112,76 +112,72 @@ namespace GarviRo.Views
 					{
 						foreach (ResourceKnw cur in knowledgebankmdl.Resources)
 						{
-							ResourceKnw item = cur;
-							KnowledgeBankListView knowledgeBankListView = this;
 							// i keeps counting across pages, so Index is a 1-based position in the
 							// whole list. The paging check and the row shading both depend on it.
 							// Relaod resets i to 0.
-							int num = knowledgeBankListView.i + 1;
-							knowledgeBankListView.i = num;
-							item.Index = num;
-							string text = string.Empty;
+							cur.Index = ++i;
+							string localIcon = string.Empty;
 							switch (cur.KmResourceTypeImage)
 							{
 								case "http://media.example/Image/ResourseTypeImage/Articles.png":
-									text = "Articles.png";
+									localIcon = "Articles.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/Audio.png":
-									text = "Audio.png";
+									localIcon = "Audio.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/BackgroundPapers.png":
-									text = "backgroundpaper.png";
+									localIcon = "backgroundpaper.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/CaseStudies.png":
-									text = "CaseStudies.png";
+									localIcon = "CaseStudies.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/ExhibitorCatalogue.png":
-									text = "ExhibitorCatalogue.png";
+									localIcon = "ExhibitorCatalogue.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/Journals.png":
-									text = "Journals.png";
+									localIcon = "Journals.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/MasterClasses.png":
-									text = "MasterClasses.png";
+									localIcon = "MasterClasses.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/OnlineVideos.png":
-									text = "OnlineVideos.png";
+									localIcon = "OnlineVideos.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/PPT.png":
-									text = "PPT.png";
+									localIcon = "PPT.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/PressClippings.png":
-									text = "PressClippings.png";
+									localIcon = "PressClippings.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/PressReleases.png":
-									text = "PressReleases.png";
+									localIcon = "PressReleases.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/Proceedings.png":
-									text = "Proceedings.png";
+									localIcon = "Proceedings.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/Publications.png":
-									text = "Publications.png";
+									localIcon = "Publications.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/Webinars.png":
-									text = "Webinars.png";
+									localIcon = "Webinars.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/AwardsRecognitions.png":
-									text = "award.png";
+									localIcon = "award.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/WhitePapers.png":
-									text = "WhitePapers.png";
+									localIcon = "WhitePapers.png";
 									break;
 								case "http://media.example/Image/ResourseTypeImage/TrainingDocx.png":
-									text = "TrainingDocx.png";
+									localIcon = "TrainingDocx.png";
 									break;
 								default:
-									text = "";
+									localIcon = "";
 									break;
 							}
 							// Replaces the remote type image URL with the name of a bundled local
 							// icon. Any URL not listed becomes an empty string, so that row shows
 							// no icon.
-							cur.KmResourceTypeImage = text;
+							cur.KmResourceTypeImage = localIcon;
 							myList.Add(cur);
 						}
 						list_length = myList.Count;
