@@ -168,10 +168,8 @@ namespace GarviRo.Views
                 {
                     await Device.InvokeOnMainThreadAsync((delegate
                     {
-                        NavigationPage navigationPage = newPage;
-                        NavigationPage page = navigationPage;
-                        Detail = ((Page)navigationPage);
-                        return (Page)navigationPage;
+                        Detail = newPage;
+                        return (Page)newPage;
                     }));
 
                     // On Android the method waits a further 100 ms before returning, so the drawer
