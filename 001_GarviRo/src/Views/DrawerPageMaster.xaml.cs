@@ -61,12 +61,11 @@ namespace GarviRo.Views
                     System.Threading.Tasks.Task.Run(() =>
                     {
                         System.Threading.Tasks.Task.Delay(2000).Wait();
-                        var item = BindingContext;
-                        if (item is DrawerPageMasterViewModel page)
+                        if (BindingContext is DrawerPageMasterViewModel viewModel)
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                page.SetColletion();
+                                viewModel.SetColletion();
                             });
                         }
                     });
@@ -133,13 +132,13 @@ namespace GarviRo.Views
                     {
                         throw new Exception("Section Details is null on SetCollection Method");
                     }
-                    var _c = sectionDetails.Select(x => new HomeMenuItem { Id = x.MenuItemType, Title = x.DisplayName, LoginRequired = x.IsLoginRequired });
+                    var drawerItems = sectionDetails.Select(x => new HomeMenuItem { Id = x.MenuItemType, Title = x.DisplayName, LoginRequired = x.IsLoginRequired });
                     // The existing collection is refilled in place because the ListView is bound
                     // to this instance and would not see a replaced one.
                     if (MenuItems != null)
                     {
                         MenuItems?.Clear();
-                        foreach (var item in _c)
+                        foreach (var item in drawerItems)
                         {
                             MenuItems.Add(item);
                         }
@@ -147,7 +146,7 @@ namespace GarviRo.Views
                     }
                     // Reached only on first build from the constructor, before the page binds to
                     // MenuItems, so no change notification is needed.
-                    MenuItems = new ObservableCollection<HomeMenuItem>(_c);
+                    MenuItems = new ObservableCollection<HomeMenuItem>(drawerItems);
                 }
                 catch (Exception ex)
                 {
