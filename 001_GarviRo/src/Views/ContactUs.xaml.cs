@@ -75,23 +75,23 @@ namespace GarviRo.Views
         public void BindGrid()
         {
             // Throws if MemberDetails is null; LoadDataAsync catches it and hides the indicator.
-            int c = contactUsDetails.MemberDetails.Count();
-            int h;
+            int memberCount = contactUsDetails.MemberDetails.Count();
+            int rowHeight;
             if (DevicePlatform == "iOS")
             {
-                  h = 28;
+                  rowHeight = 28;
             }
-            else { h = 25;}
+            else { rowHeight = 25;}
             
 
             // Background height is per-row height times member count: with 4 members, 4*28 = 112
             // on iOS, 4*25 = 100 elsewhere. With no members it is 0.
-            BackImg.HeightRequest = h*c;
+            BackImg.HeightRequest = rowHeight*memberCount;
 
             // Clearing first keeps rows from doubling, since OnAppearing reloads and rebinds on
             // every visit.
             MainStack.Children.Clear();
-            for (int i = 0; i < c; i++)
+            for (int i = 0; i < memberCount; i++)
             {
                 var dynamicGrid = new Grid() { Padding = 10, BackgroundColor = Color.White };
 
