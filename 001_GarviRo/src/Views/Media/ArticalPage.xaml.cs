@@ -54,7 +54,7 @@ namespace GarviRo.Views.Media
             await Task.CompletedTask;
         }
 
-        private void IndianList_ItemTapped(object sender, System.EventArgs e)
+        private void List_ItemTapped(object sender, System.EventArgs e)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace GarviRo.Views.Media
             }
             catch (Exception ex)
             {
-                AppCenterMethods.TrackError(ex, "IndianList_ItemTapped");
+                AppCenterMethods.TrackError(ex, "List_ItemTapped");
             }
             finally
             {
