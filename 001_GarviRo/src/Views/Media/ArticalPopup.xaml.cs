@@ -9,7 +9,7 @@ namespace GarviRo.Views.Media
     public partial class ArticalPopup : Rg.Plugins.Popup.Pages.PopupPage
     {
         HtmlWebViewSource html;
-        public ArticalPopup(Models.Media obj)
+        public ArticalPopup(Models.Media media)
         {
             InitializeComponent();
 
@@ -18,18 +18,18 @@ namespace GarviRo.Views.Media
                 // Only the exact text "font-size:14px" is enlarged; sizes written any other way
                 // stay unchanged. This writes back into the caller's Media object, so showing the
                 // same object again on iOS finds nothing to replace.
-                obj.HtmlDescription = obj.HtmlDescription.ToString().Replace("font-size:14px", "font-size:45px");
+                media.HtmlDescription = media.HtmlDescription.ToString().Replace("font-size:14px", "font-size:45px");
             }
 
 
             html = new HtmlWebViewSource();
 
-            html.Html = obj.HtmlDescription;
+            html.Html = media.HtmlDescription;
 
             Description.Source = html;
             // Bindings resolve against the article only inside MainGrid, which supplies Name, Date
             // and HtmlDescription.
-            MainGrid.BindingContext = obj;
+            MainGrid.BindingContext = media;
         }
         private async void Button_Clicked(object sender, EventArgs e)
         {
