@@ -43,7 +43,7 @@ namespace GarviRo.Views
                     {
                         lbltitle.Text = results.Title;
                         lbltitle.FontSize = 16;
-                        tradeDescription.Children.Add(atd(results.BriefDescription));
+                        tradeDescription.Children.Add(CreateDescriptionLabel(results.BriefDescription));
                         if (!string.IsNullOrEmpty(results.VideoURL))
                         {
                             WebViewFor_YoutubeUrl.IsVisible = true;
@@ -160,7 +160,7 @@ namespace GarviRo.Views
         /// Strips empty paragraphs and fixed 14px/12px font sizes so the wrapper font size applies
         /// to the description.
         /// </summary>
-        internal static HTMLFormatLabel atd(string text)
+        internal static HTMLFormatLabel CreateDescriptionLabel(string text)
         {
             return new HTMLFormatLabel
             {
