@@ -113,7 +113,7 @@ namespace GarviRo.Views
             ChangeLabelText(false, changeWhich);
         }
 
-        void state_evnt(object sender, EventArgs e)
+        void ResourceType_event(object sender, EventArgs e)
         {
             ResourceTypeLabel.IsVisible = true;
             ResourceTypeText.IsVisible = false;
@@ -125,7 +125,7 @@ namespace GarviRo.Views
             noRecordPopup.IsVisible = (popuplistKMResourceType.ItemsSource == null || !popuplistKMResourceType.ItemsSource.GetEnumerator().MoveNext());
         }
 
-        private void TapGestureRecognizer_Tapped_DisableDate(object sender, EventArgs e)
+        private void titlebt_Clicked(object sender, EventArgs e)
         {
             titleSearch.ClearValue(Entry.TextProperty);
         }
