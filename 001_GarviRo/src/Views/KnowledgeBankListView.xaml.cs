@@ -208,14 +208,14 @@ namespace GarviRo.Views
 
 		private void ViewCell_Appearing(object sender, EventArgs e)
 		{
-			int Data = (((ViewCell)sender).BindingContext as ResourceKnw).Index;
+			int index = (((ViewCell)sender).BindingContext as ResourceKnw).Index;
 
 			ViewCell viewCell = (ViewCell)sender;
 			if (viewCell.View != null)
 			{
 				// Even indexes get white and odd indexes get light grey, so the first row (Index
 				// 1) is shaded.
-				if (Data % 2 == 0)
+				if (index % 2 == 0)
 				{
 					viewCell.View.BackgroundColor = Color.White;
 				}
