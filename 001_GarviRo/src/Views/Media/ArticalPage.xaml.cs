@@ -41,7 +41,7 @@ namespace GarviRo.Views.Media
             List.ItemSourceFunc +=
                 (Pageindex, token) => ApiCalls.GetMedia(Pageindex, 10).Result;
 
-            var t = List.StartLoadingDataAsync();
+            List.StartLoadingDataAsync();
 
         }
 
