@@ -10,8 +10,6 @@ namespace GarviRo.ProjectsOpportunities.Views
         /// </summary>
         private sealed class CountryItemTemplate
         {
-            internal object[] parentValues;
-
             internal ProjectsPage root;
 
             /// <summary>
@@ -38,8 +36,6 @@ namespace GarviRo.ProjectsOpportunities.Views
         /// </summary>
         private sealed class SectorItemTemplate
         {
-            internal object[] parentValues;
-
             internal ProjectsPage root;
 
             /// <summary>
