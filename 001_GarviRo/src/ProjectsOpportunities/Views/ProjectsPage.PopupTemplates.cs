@@ -10,7 +10,7 @@ namespace GarviRo.ProjectsOpportunities.Views
         /// </summary>
         private sealed class CountryItemTemplate
         {
-            internal ProjectsPage root;
+            internal ProjectsPage page;
 
             /// <summary>
             /// Returns a fresh ViewCell on every call; the row's BindingContext must expose
@@ -36,10 +36,10 @@ namespace GarviRo.ProjectsOpportunities.Views
         /// </summary>
         private sealed class SectorItemTemplate
         {
-            internal ProjectsPage root;
+            internal ProjectsPage page;
 
             /// <summary>
-            /// Each call builds a new Grid and subscribes root's handler again, so root must be set
+            /// Each call builds a new Grid and subscribes page's handler again, so page must be set
             /// before the template is first used.
             /// </summary>
             internal object LoadDataTemplate()
@@ -58,11 +58,11 @@ namespace GarviRo.ProjectsOpportunities.Views
                 sectorCheckBox.VerticalOptions = LayoutOptions.CenterAndExpand;
                 // The handler is attached before the IsSelected binding, so it may also fire when
                 // a bound row first loads checked, not only on a user tap.
-                sectorCheckBox.CheckedChanged += root.CheckBox_CheckedChanged;
+                sectorCheckBox.CheckedChanged += page.CheckBox_CheckedChanged;
                 sectorCheckBox.HorizontalOptions = LayoutOptions.CenterAndExpand;
                 sectorCheckBox.SetBinding(CheckBox.IsCheckedProperty, "IsSelected");
                 // Binding the context to "." keeps the checkbox's context equal to the row's
-                // Sector, so root.CheckBox_CheckedChanged can read the ticked item from the
+                // Sector, so page.CheckBox_CheckedChanged can read the ticked item from the
                 // sender.
                 sectorCheckBox.SetBinding(BindableObject.BindingContextProperty, ".");
                 sectorCheckBox.HeightRequest = 24;

@@ -6,7 +6,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
 
     public partial class ProjectsPage : GarviRo.Helpers.BaseContentPage {
         private sealed partial class ProjectItemTemplate {
-            internal ProjectsPage root;
+            internal ProjectsPage page;
 
             /// <summary>
             /// Builds one list cell as a seven-row, three-column grid. Column 0 holds header labels
@@ -102,7 +102,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
                 // The handler fires on every CheckedChanged, including changes pushed in by the
                 // IsSelected binding when a cell is bound or recycled. It cannot assume
                 // each call comes from a user tap.
-                selectCheckBox.CheckedChanged += root.SingleCheckChanged;
+                selectCheckBox.CheckedChanged += page.SingleCheckChanged;
                 // Two-way, so a tap writes IsSelected back to the item before SingleCheckChanged
                 // runs, and GetSelectedIds sees the tick.
                 selectCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("IsSelected", BindingMode.TwoWay));
@@ -269,7 +269,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
                 readMoreLabel.FontAttributes = FontAttributes.Bold;
                 readMoreLabel.HorizontalOptions = LayoutOptions.End;
                 TapGestureRecognizer readMoreTap = new TapGestureRecognizer();
-                readMoreTap.Tapped += root.TapGestureRecognizer_Tapped_8;
+                readMoreTap.Tapped += page.TapGestureRecognizer_Tapped_8;
                 // Binding "." gives the recognizer the row's item as its own context. The tap
                 // handler can then read the tapped item from the sender instead of the page's
                 // context.
@@ -291,7 +291,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
                 bookmarkImage.VerticalOptions = LayoutOptions.Center;
                 bookmarkImage.SetBinding(StorageImage.SourceProperty, new Binding("BookmarkedImage"));
                 TapGestureRecognizer bookmarkTap = new TapGestureRecognizer();
-                bookmarkTap.Tapped += root.TapGestureRecognizer_Tapped_11;
+                bookmarkTap.Tapped += page.TapGestureRecognizer_Tapped_11;
                 // Same "." binding as the Read More tap, so the bookmark handler receives this
                 // row's item.
                 bookmarkTap.SetBinding(BindableObject.BindingContextProperty, new Binding("."));
@@ -307,7 +307,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
                 requestImage.VerticalOptions = LayoutOptions.Center;
                 requestImage.SetBinding(StorageImage.SourceProperty, new Binding("SendImage"));
                 TapGestureRecognizer requestTap = new TapGestureRecognizer();
-                requestTap.Tapped += root.TapGestureRecognizer_Tapped_12;
+                requestTap.Tapped += page.TapGestureRecognizer_Tapped_12;
                 // Same "." binding, so the meeting-request handler receives this row's item.
                 requestTap.SetBinding(BindableObject.BindingContextProperty, new Binding("."));
                 requestImage.GestureRecognizers.Add(requestTap);
@@ -348,7 +348,7 @@ namespace GarviRo.ProjectsOpportunities.Views {
             /// </summary>
             private object FindResource(string key) {
                 object value;
-                if (root.Resources != null && root.Resources.TryGetValue(key, out value)) {
+                if (page.Resources != null && page.Resources.TryGetValue(key, out value)) {
                     return value;
                 }
                 return Application.Current.Resources[key];

@@ -41,9 +41,9 @@ namespace GarviRo.ProjectsOpportunities.Views
         {
             InitializeComponent();
             // The rows of the project list and of the two filter pop-ups are built in code.
-            MainList.ItemTemplate = new DataTemplate(() => new ProjectItemTemplate { root = this }.LoadDataTemplate());
-            popuplist.ItemTemplate = new DataTemplate(() => new CountryItemTemplate { root = this }.LoadDataTemplate());
-            popuplists.ItemTemplate = new DataTemplate(() => new SectorItemTemplate { root = this }.LoadDataTemplate());
+            MainList.ItemTemplate = new DataTemplate(() => new ProjectItemTemplate { page = this }.LoadDataTemplate());
+            popuplist.ItemTemplate = new DataTemplate(() => new CountryItemTemplate { page = this }.LoadDataTemplate());
+            popuplists.ItemTemplate = new DataTemplate(() => new SectorItemTemplate { page = this }.LoadDataTemplate());
             // Static flag that makes the next OnAppearing call ResetList once. It is static, so
             // any code can set it to force a reload when the page is shown again.
             CallFirstTime = true;
