@@ -49,16 +49,14 @@ namespace GarviRo.ProgramSchedule.Views
                 // again if the load throws.
                 MainList.IsRefreshing = false;
                 MainList.ItemsSource = null;
-                ViewCellReSizeListView listView = MainList;
                 // Loads on a worker thread so the UI stays responsive; the true argument goes to
                 // the loader with this view's page index. The result replaces the list, so
                 // _scheduleListModels keeps the entries from construction.
-                List<ProgramScheduleListModel> list = await Task.Run(() => _getDateAsync(CurrentIndex, true));
-                listView.ItemsSource = list;
+                MainList.ItemsSource = await Task.Run(() => _getDateAsync(CurrentIndex, true));
             }
-            catch (Exception e3)
+            catch (Exception ex)
             {
-                AppCenterMethods.TrackError(e3);
+                AppCenterMethods.TrackError(ex);
             }
             finally
             {
