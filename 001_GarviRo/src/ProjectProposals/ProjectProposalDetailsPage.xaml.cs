@@ -46,10 +46,9 @@ namespace GarviRo.ProjectProposals
             {
                 if (sender is View view)
                 {
-                    var t = view.BindingContext;
                     // Only taps on an attachment row trigger a download. Anything else bound to
                     // this handler is ignored.
-                    if (t is Attachment attachment)
+                    if (view.BindingContext is Attachment attachment)
                     {
                         string url = attachment.AttachmentLink;
                         // ConfigureAwait(false) means any code added after this await may run off

@@ -41,10 +41,9 @@ namespace GarviRo.ProjectProposals
             {
                 // Returns on the null item raised when the selection is cleared below.
                 if (e.SelectedItem == null) return;
-                if (e.SelectedItem is ProjectProposalModel obj)
+                if (e.SelectedItem is ProjectProposalModel proposal)
                 {
-                    var id = obj.Id;
-                    await Navigation.PushAsync(new ProjectProposalDetailsPage(id));
+                    await Navigation.PushAsync(new ProjectProposalDetailsPage(proposal.Id));
                 }
 
                 // Clearing the selection lets the same row be picked again, and raises this
