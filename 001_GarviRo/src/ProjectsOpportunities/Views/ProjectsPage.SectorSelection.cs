@@ -52,9 +52,9 @@ namespace GarviRo.ProjectsOpportunities.Views
                 bool isSelected = true;
                 // The scan stops at the first unselected row. This method only ever sets the box
                 // to true; it never clears it.
-                foreach (ProjectDetail obj in MainList.IndexedItemsSource.Cast<ProjectDetail>())
+                foreach (ProjectDetail project in MainList.IndexedItemsSource.Cast<ProjectDetail>())
                 {
-                    if (!obj.IsSelected)
+                    if (!project.IsSelected)
                     {
                         isSelected = false;
                         break;

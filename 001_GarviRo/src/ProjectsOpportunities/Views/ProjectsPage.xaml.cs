@@ -124,17 +124,17 @@ namespace GarviRo.ProjectsOpportunities.Views
                 // The total comes from every page's response and drives the Select-all, Download
                 // and count labels in LoadingChanged.
                 TotleCount = GetProjectOpportunities.count.DetailCount;
-                foreach (var val in GetProjectOpportunities.ProjectDetail)
+                foreach (var project in GetProjectOpportunities.ProjectDetail)
                 {
                     // Rows take turns between two colours each time the country name changes from
                     // the row before. IsAlternative and LastCountry are fields, so the banding
                     // carries on across pages and is not restarted by ResetList.
-                    if (LastCountry != val.CountryName)
+                    if (LastCountry != project.CountryName)
                     {
                         IsAlternative = !IsAlternative;
-                        LastCountry = val.CountryName;
+                        LastCountry = project.CountryName;
                     }
-                    val.CountryColors = GetColor(IsAlternative);
+                    project.CountryColors = GetColor(IsAlternative);
                 }
 
                 // Pages loaded after select-all was ticked arrive unticked from the server. They
@@ -424,9 +424,9 @@ namespace GarviRo.ProjectsOpportunities.Views
                 // Comparing each item against IsSelectedForAll keeps the loaded items whose state
                 // differs from the select-all mode. This one filter covers both the exclusion list
                 // and the inclusion list.
-                foreach (var val in listIds.Where(x => !x.IsSelected.Equals(IsSelectedForAll)))
+                foreach (var project in listIds.Where(x => !x.IsSelected.Equals(IsSelectedForAll)))
                 {
-                    ids.Add(val.ProjectId);
+                    ids.Add(project.ProjectId);
                 }
                 return ids.ToArray();
             });
@@ -481,9 +481,9 @@ namespace GarviRo.ProjectsOpportunities.Views
         {
             if (sectors != null)
             {
-                foreach (var val in sectors)
+                foreach (var sector in sectors)
                 {
-                    val.IsSelected = IsChecked;
+                    sector.IsSelected = IsChecked;
                 }
                 popuplists.ItemsSource = null;
                 popuplists.ItemsSource = sectors;
