@@ -549,7 +549,7 @@ namespace GarviRo.ProjectsOpportunities.Views
 
         private async void SelectAllCheckBox_Sector_CheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            await ApplyCheckSector(Convert.ToBoolean(e.Value));
+            await ApplyCheckSector(e.Value);
         }
     }
 }
