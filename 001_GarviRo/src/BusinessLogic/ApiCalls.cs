@@ -225,9 +225,9 @@ namespace GarviRo.BusinessLogic
 
         /// <param name="flag">always true</param>
         /// <param name="search">lower-cased search text, or null for all</param>
-        public static Task<List<Speaker>> GetSpekers(int pageIndex, int pageSize, bool flag, string search)
+        public static Task<List<Speaker>> GetSpekers(int pageIndex, int pageSize, bool isIndian, string search)
         {
-            return NewClient.GetDataAsync<List<Speaker>>($"Speaker/GetSpekers?EventId={CommonData.EventId}&PageIndex={pageIndex}&PageSize={pageSize}&IsIndian={(flag ? "true" : "false")}&Search={Uri.EscapeDataString(search ?? "")}");
+            return NewClient.GetDataAsync<List<Speaker>>($"Speaker/GetSpekers?EventId={CommonData.EventId}&PageIndex={pageIndex}&PageSize={pageSize}&IsIndian={(isIndian ? "true" : "false")}&Search={Uri.EscapeDataString(search ?? "")}");
         }
 
         public static Task<List<SocailMediaModel>> GetSocailMedia(int pageIndex, int pageSize)
