@@ -19,12 +19,11 @@ namespace GarviRo.Chat
             {
                 // This blocks a pool thread on .Result. A failed request faults the returned task
                 // with an AggregateException that wraps the underlying error.
-                var (firstResponse, secondResponse) = NewClient.PostDataWithHeaderAsync<GetChatModel, ChatDetails>(model, "Chat/GetChatDetailData", "IsAllowed").Result;
-                var data = firstResponse;
+                var (details, secondResponse) = NewClient.PostDataWithHeaderAsync<GetChatModel, ChatDetails>(model, "Chat/GetChatDetailData", "IsAllowed").Result;
                 // A missing second value, or text other than true/false, leaves isAllowed false.
                 // Case and surrounding whitespace are ignored.
                 bool.TryParse(secondResponse, out bool isAllowed);
-                return (data, isAllowed);
+                return (details, isAllowed);
             });
 
         }
@@ -36,8 +35,7 @@ namespace GarviRo.Chat
         /// <returns>return message details with message id if message send else if message failed while Sending</returns>
         public static async Task<ChatDetail> SendMessage(SendMessageModel messageModel)
         {
-            var data = await NewClient.PostDataAsync<SendMessageModel, ChatDetail>(messageModel, "Chat/InsertUpdateChatDetails");
-            return data;
+            return await NewClient.PostDataAsync<SendMessageModel, ChatDetail>(messageModel, "Chat/InsertUpdateChatDetails");
         }
         /// <summary>
         /// Get Conversation Master details

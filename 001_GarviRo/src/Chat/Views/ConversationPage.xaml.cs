@@ -299,15 +299,14 @@ namespace GarviRo.Chat.Views
                 task.ContinueWith(_ => MainList.IsRefreshing = false, TaskScheduler.FromCurrentSynchronizationContext());
             }
             (ChatDetails details, bool isAvailableForChat) = await task;
-            ChatDetails data = details;
             // A null page from the API leaves the list as it was and never re-attaches
             // MainList_ItemAppearing, so scrolling to the top stops paging until RefreshData runs
             // again from OnAppearing.
-            if (data == null)
+            if (details == null)
                 return;
-            List<ChatDetail> messageList = data.ChatDetail;
-            Info.ImageUrl = data.UserProfile;
-            EditorEnable(data.IsAvailable, isAvailableForChat);
+            List<ChatDetail> messageList = details.ChatDetail;
+            Info.ImageUrl = details.UserProfile;
+            EditorEnable(details.IsAvailable, isAvailableForChat);
             if (Direction == DirectionEnum.Top)
             {
                 AddOrInsertInCollection(Items, messageList, true);

@@ -160,8 +160,7 @@ namespace GarviRo.Chat.Views
 
         private void TapGestureRecognizer_Tapped_2(object sender, EventArgs e)
         {
-            GroupMedia media = new GroupMedia();
-            media = (sender as Image).BindingContext as GroupMedia;
+            GroupMedia media = (sender as Image).BindingContext as GroupMedia;
             Navigation.PushAsync(new GroupMediasPage(media.Image));
         }
 
@@ -213,8 +212,7 @@ namespace GarviRo.Chat.Views
                 }
 
                 var MediaContentTask = callfor ? GeneralMethods.OpenCamera() : GeneralMethods.OpenGallery();
-                var s = await MediaContentTask;
-                var media = s;
+                var media = await MediaContentTask;
                 // The camera or gallery helper returns null when nothing was picked; that exits
                 // before any upload.
                 if (MediaContentTask.Result == null) return;
