@@ -179,9 +179,9 @@ namespace GarviRo.Chat
         /// <summary>
         /// Save favourite member
         /// </summary>
-        public static Task FavoriteForMember(FavouriteMember obj)
+        public static Task FavoriteForMember(FavouriteMember favourite)
         {
-            return NewClient.PostDataAsync<FavouriteMember, bool>(obj, "Chat/FavouriteForChat");
+            return NewClient.PostDataAsync<FavouriteMember, bool>(favourite, "Chat/FavouriteForChat");
         }
 
         /// <summary>
@@ -224,9 +224,9 @@ namespace GarviRo.Chat
         /// update group image
         /// </summary>
         /// <returns>image url</returns>
-        public static Task<string> UpdateGroupName(UpdateGroupImageIP obj)
+        public static Task<string> UpdateGroupImage(UpdateGroupImageIP groupImage)
         {
-            return NewClient.PostDataAsync<UpdateGroupImageIP, string>(obj, "Chat/UpdateGroupImage");
+            return NewClient.PostDataAsync<UpdateGroupImageIP, string>(groupImage, "Chat/UpdateGroupImage");
         }
         /// <summary>
         /// Message mutation for all contacts

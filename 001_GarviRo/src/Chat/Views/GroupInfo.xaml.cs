@@ -22,14 +22,14 @@ namespace GarviRo.Chat.Views
             _groupInfo;
 
         private readonly Action anyAction;
-        private string data;
+        private string iconChoice;
         private bool callfor;
         private string GroupImageName;
         private string GroupImageContant;
-        private string _viewFor;
+        private string _groupId;
         private List<MuteForDetail> mutelist;
         public readonly Action<bool> OnMuteChange;
-        public GroupInfo(GroupInfoModel groupInfo, string viewfor, Action<bool> OnMuteChange, Action AnyAction = null
+        public GroupInfo(GroupInfoModel groupInfo, string groupId, Action<bool> OnMuteChange, Action AnyAction = null
         ,bool Mute= false)
         {
             InitializeComponent();
@@ -37,7 +37,7 @@ namespace GarviRo.Chat.Views
             // open the mute popup or send a mute request.
             SwhIsmute.IsToggled = Mute;
             SwhIsmute.Toggled += Switch_Toggled;
-            _viewFor = viewfor;
+            _groupId = groupId;
             this.OnMuteChange = OnMuteChange;
             if (groupInfo != null)
             {
@@ -56,9 +56,9 @@ namespace GarviRo.Chat.Views
             if (_groupInfo==null)
             {
                 Indicator.IsVisible = true;
-                // Only reached when no model was passed in; _viewFor is used as the group
+                // Only reached when no model was passed in; _groupId is used as the group
                 // identifier for the lookup.
-                _groupInfo = await ApiCalls.GetGroupDetail(_viewFor);
+                _groupInfo = await ApiCalls.GetGroupDetail(_groupId);
                 Indicator.IsVisible = false;
                 if (_groupInfo == null)
                 {
@@ -135,9 +135,9 @@ namespace GarviRo.Chat.Views
                 // The name is kept locally only once the server has saved it, so a failed update can
                 // be saved again with the same name.
                 Indicator.IsVisible = true;
-                var r = await ApiCalls.UpdateGroupName(GroupNameEntry.Text, _groupInfo.GroupId);
+                var saved = await ApiCalls.UpdateGroupName(GroupNameEntry.Text, _groupInfo.GroupId);
                 Indicator.IsVisible = false;
-                if (r)
+                if (saved)
                 {
                     _groupInfo.GroupName = GroupNameEntry.Text;
                     lblgroupName.Text = GroupNameEntry.Text;
@@ -171,25 +171,25 @@ namespace GarviRo.Chat.Views
             // is shown.
             if (imgnew.Source.ToString() != "File: groupimage.png")
             {
-                data = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery", "Remove");
+                iconChoice = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery", "Remove");
             }
             else
             {
-                data = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery");
+                iconChoice = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery");
             }
 
             // A null result comes from dismissing the sheet without choosing a button.
-            if (data == null)
+            if (iconChoice == null)
             {
                 return;
             }
 
-            if (data == "Cancel")
+            if (iconChoice == "Cancel")
             {
                 return;
             }
 
-            if (data == "Remove")
+            if (iconChoice == "Remove")
             {
                 // After Remove, name and content are empty, so the request below clears the
                 // picture and the returned value is not applied to imgnew.
@@ -200,9 +200,9 @@ namespace GarviRo.Chat.Views
                 GroupImageContant = "";
             }
 
-            if (data == "Gallery" || data == "Camera")
+            if (iconChoice == "Gallery" || iconChoice == "Camera")
             {
-                if (data == "Gallery")
+                if (iconChoice == "Gallery")
                 {
                     callfor = false;
                 }
@@ -224,12 +224,12 @@ namespace GarviRo.Chat.Views
             // Both Remove and a picked image fall through to this shared upload; the image is
             // hidden while it runs.
             imgnew.IsVisible = false;
-            var n = new UpdateGroupImageIP();
-            n.GroupId = _groupInfo.GroupId;
-            n.NEWGroupImageContent = GroupImageContant;
-            n.NEwGroupImageName = GroupImageName;
+            var groupImage = new UpdateGroupImageIP();
+            groupImage.GroupId = _groupInfo.GroupId;
+            groupImage.NEWGroupImageContent = GroupImageContant;
+            groupImage.NEwGroupImageName = GroupImageName;
             Indicator.IsVisible = true;
-            var result = await ApiCalls.UpdateGroupName(n);
+            var result = await ApiCalls.UpdateGroupImage(groupImage);
             // On an empty result the update failed: the indicator is hidden, the failure shown
             // and imgnew shown again.
             if (!string.IsNullOrEmpty(result))
@@ -281,68 +281,68 @@ namespace GarviRo.Chat.Views
 
         private void GroupMute()
         {
-            var numbers = new List<String>();
-            numbers.Add(_groupInfo.GroupId);
-            var a = new ChatMuteSend
+            var muteTo = new List<String>();
+            muteTo.Add(_groupInfo.GroupId);
+            var chatMute = new ChatMuteSend
             {
                 MuteFor = SwhIsmute.IsToggled ? GetMuteTime() : DateTime.Now,
                 IsMuted = SwhIsmute.IsToggled,
-                MuteTo = numbers
+                MuteTo = muteTo
             };
-            ApiCalls.MuteOrUnmuteChat(a);
+            ApiCalls.MuteOrUnmuteChat(chatMute);
             MutePopup.IsVisible = false;
             OnMuteChange?.Invoke(SwhIsmute.IsToggled);
         }
 
         private DateTime GetMuteTime()
         {
-            TimeSpan a;
+            TimeSpan span;
             // With no selected period, or before MuteFor has filled mutelist, the mute ends at the
             // current time.
-            var i = mutelist?.FirstOrDefault(x => x.IsSelected);
-            if (i == null)
+            var selected = mutelist?.FirstOrDefault(x => x.IsSelected);
+            if (selected == null)
             {
                 return DateTime.Now;
             }
 
             // Ids map to periods, e.g. Id 2 gives now + 8 hours; Id 7 mutes indefinitely via
             // DateTime.MaxValue, and unknown ids fall back to one hour.
-            switch (i.Id)
+            switch (selected.Id)
             {
                 case 1:
-                    a = TimeSpan.FromHours(1);
+                    span = TimeSpan.FromHours(1);
                     break;
                 case 2:
-                    a = TimeSpan.FromHours(8);
+                    span = TimeSpan.FromHours(8);
                     break;
                 case 3:
-                    a = TimeSpan.FromDays(1);
+                    span = TimeSpan.FromDays(1);
                     break;
                 case 4:
-                    a = TimeSpan.FromDays(7);
+                    span = TimeSpan.FromDays(7);
                     break;
                 case 5:
-                    a = TimeSpan.FromDays(30);
+                    span = TimeSpan.FromDays(30);
                     break;
                 case 6:
-                    a = TimeSpan.FromDays(365);
+                    span = TimeSpan.FromDays(365);
                     break;
                 case 7:
                     return DateTime.MaxValue;
                 default:
-                    a = TimeSpan.FromHours(1);
+                    span = TimeSpan.FromHours(1);
                     break;
             }
 
-            return DateTime.Now.Add(a);
+            return DateTime.Now.Add(span);
         }
 
         public async void MuteFor()
         {
             Indicator.IsVisible = true;
-            var a = await ApiCalls.MuteForDetail();
+            var muteDetails = await ApiCalls.MuteForDetail();
             Indicator.IsVisible = false;
-            mutelist = a?.MuteForDetail;
+            mutelist = muteDetails?.MuteForDetail;
             // A failed request leaves mutelist null, so OK mutes until now (GetMuteTime).
             if (mutelist == null)
             {
@@ -351,19 +351,19 @@ namespace GarviRo.Chat.Views
 
             // The first period starts selected, so OK without a choice uses it; an empty list
             // throws here.
-            a.MuteForDetail[0].IsSelected = true;
-            MuteList.ItemsSource = a.MuteForDetail;
+            muteDetails.MuteForDetail[0].IsSelected = true;
+            MuteList.ItemsSource = muteDetails.MuteForDetail;
         }
 
         private void CustomRadio_CheckedChanged(object sender, bool e)
         {
             try
             {
-                var r = (sender as CustomRadio).BindingContext as MuteForDetail;
+                var tapped = (sender as CustomRadio).BindingContext as MuteForDetail;
                 foreach (var item in mutelist)
                 {
                     // Keeps exactly one period selected, emulating a radio group across list rows.
-                    item.IsSelected = r.Id == item.Id;
+                    item.IsSelected = tapped.Id == item.Id;
                 }
 
                 // Resetting ItemsSource to null forces the rows to rebind so the other radios show
