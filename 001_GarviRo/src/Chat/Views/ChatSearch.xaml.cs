@@ -81,13 +81,13 @@ namespace GarviRo.Chat.Views
         private void CheckBox_CheckedChanged_1(object sender, EventArgs<bool> e)
         {
             // Checking all sets the count to the list size; unchecking sets it to zero.
-            var val = e.Value ? 1 : 0;
+            var step = e.Value ? 1 : 0;
             this.selctedSectorCount = 0;
 
             foreach (var s in sectorList)
             {
                 s.IsSelected = e.Value;
-                this.selctedSectorCount += val;
+                this.selctedSectorCount += step;
 
             }
             if (e.Value)

@@ -59,17 +59,17 @@ namespace GarviRo.Chat.Views
                 // this try block.
                 ApiCalls.GetAvailableforChat().ContinueWith((t) =>
                 {
-                    var enumerable = t.Result?.FirstOrDefault();
-                    if (enumerable == null)
+                    var availability = t.Result?.FirstOrDefault();
+                    if (availability == null)
                     {
                         // A failed request still attaches the handlers, so a toggle saves the
                         // user's choice.
                         LoadData(IsAvailabeForChat, HideMedia);
                         return;
                     }
-                    IsAvailabeForChat = IsAvailabeForChat ?? enumerable.IsAvailabeForChat;
+                    IsAvailabeForChat = IsAvailabeForChat ?? availability.IsAvailabeForChat;
                     // The server stores auto-download, while the page keeps the inverse.
-                    HideMedia = (HideMedia ?? !enumerable.IsMediaAutoDownload);
+                    HideMedia = (HideMedia ?? !availability.IsMediaAutoDownload);
                     LoadData(IsAvailabeForChat, HideMedia);
                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }

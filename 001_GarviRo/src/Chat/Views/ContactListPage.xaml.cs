@@ -77,7 +77,7 @@ namespace GarviRo.Chat.Views
                 IsCreateGroup = (TabbedPage = tabbedPage) != null;
                 StartUp(IsCreateGroup);
                 // SearchText keeps the shown search, so scrolling its results loads their next page.
-                var bar = new CustomRenderers.SearchBar(Items, SearchResultItems, MainList, (text, zero) => LoadData(DirectionEnum.Bottom, SearchText = text, zero),
+                var bar = new CustomRenderers.SearchBar(Items, SearchResultItems, MainList, (text, resetPage) => LoadData(DirectionEnum.Bottom, SearchText = text, resetPage),
                         () => Navigation.PopAsync());
                 bar.SwitchToOriginalList += () => SearchText = null;
                 this.Appearing += (s, e) =>

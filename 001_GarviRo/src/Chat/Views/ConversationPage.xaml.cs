@@ -131,7 +131,7 @@ namespace GarviRo.Chat.Views
         /// thread first so it appears before the upload ends; on failure it keeps its error image
         /// and its link is not replaced.
         /// </summary>
-        private Action<ChatDetail, byte[]> SendMediaAction1
+        private Action<ChatDetail, byte[]> SendMediaAction
         {
             get => (messageModel, ImgeInBytes) =>
             {
@@ -398,8 +398,8 @@ namespace GarviRo.Chat.Views
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // The image is sent only when confirmed on the detail page, which invokes
-                    // SendMediaAction1 with the picked bytes.
-                    await Navigation.PushAsync(new MediaDetailPage(messageModel, () => SendMediaAction1.Invoke(messageModel, t.Result.Item1), true));
+                    // SendMediaAction with the picked bytes.
+                    await Navigation.PushAsync(new MediaDetailPage(messageModel, () => SendMediaAction.Invoke(messageModel, t.Result.Item1), true));
                     DoNotReferesh = true;
                 });
             });

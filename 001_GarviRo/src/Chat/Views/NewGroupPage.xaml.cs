@@ -27,7 +27,7 @@ namespace GarviRo.Chat.Views
         /// </summary>
         private bool callfor;
         private ImageSource img;
-        private string data;
+        private string iconChoice;
         private readonly Action removePageFunc;
         public NewGroupPage(List<ContactDetailModel> contacts, Action RemovePageFunc)
         {
@@ -336,14 +336,14 @@ namespace GarviRo.Chat.Views
         public async void ChangeGroupIcon()
         {
             if (!imgcirclecamera.IsVisible)
-                data = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery", "Remove");
+                iconChoice = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery", "Remove");
             else
-                data = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery");
+                iconChoice = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery");
             // Cancel or dismissing the sheet keeps the current picture; a dismissed sheet falls
             // through to the else branch below and reassigns the same source.
-            if (data == "Cancel")
+            if (iconChoice == "Cancel")
                 return;
-            else if (data == "Remove")
+            else if (iconChoice == "Remove")
             {
                 grpimage.IsVisible = false;
                 imgcirclecamera.IsVisible = true;
@@ -352,9 +352,9 @@ namespace GarviRo.Chat.Views
                 GroupImageName = string.Empty;
             }
 
-            if (data == "Gallery" || data == "Camera")
+            if (iconChoice == "Gallery" || iconChoice == "Camera")
             {
-                if (data == "Gallery")
+                if (iconChoice == "Gallery")
                 {
                     callfor = false;
                 }
