@@ -385,7 +385,7 @@ namespace GarviRo.Chat.Views
             }
         }
 
-        private void ClickGestureRecognizer_Clicked(object sender, EventArgs e)
+        private void GroupIconTapped(object sender, EventArgs e)
         {
             ChangeGroupIcon();
         }
