@@ -418,12 +418,12 @@ namespace GarviRo.Chat.Views
         {
             // The last position is taken from whichever collection matches the current search
             // text, either Items or SearchResultItems.
-            int count = (string.IsNullOrEmpty(SearchText) ? Items.Count : SearchResultItems.Count) - 1;
+            int lastIndex = (string.IsNullOrEmpty(SearchText) ? Items.Count : SearchResultItems.Count) - 1;
             var item = e.Item as ContactDetailModel;
             // Rows can appear again after scrolling, so the checkmark is refreshed from the shared
             // selection every time a row comes into view.
             CheckForSelctedItemForGroup(item);
-            if (item.Index == count && !Busy)
+            if (item.Index == lastIndex && !Busy)
             {
                 LoadData(DirectionEnum.Bottom, SearchText);
             }

@@ -53,14 +53,14 @@ namespace GarviRo.Chat.Views
         {
             List<string> urllist = new List<string>();
             List<string> namelist = new List<string>();
-            var totalgroups = 0;
+            var totalParticipants = 0;
             foreach (var item in contacts)
             {
                 urllist.Add(item.ImageUrl);
                 namelist.Add(item.ContactName);
-                totalgroups++;
+                totalParticipants++;
             }
-            toalparticipants.Text = $"Participants: {totalgroups}";
+            toalparticipants.Text = $"Participants: {totalParticipants}";
             var itemcount = urllist.Count;
             imgStack.Children.Clear();
             // Contacts are laid out in rows of three; the leftover one or two go into one final
