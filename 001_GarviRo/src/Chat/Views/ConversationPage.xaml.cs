@@ -131,7 +131,7 @@ namespace GarviRo.Chat.Views
         /// thread first so it appears before the upload ends; on failure it keeps its error image
         /// and its link is not replaced.
         /// </summary>
-        private Action<ChatDetail, byte[]> SendMediaAction1
+        private Action<ChatDetail, byte[]> SendMediaAction
         {
             get => (messageModel, ImgeInBytes) =>
             {
@@ -299,15 +299,14 @@ namespace GarviRo.Chat.Views
                 task.ContinueWith(_ => MainList.IsRefreshing = false, TaskScheduler.FromCurrentSynchronizationContext());
             }
             (ChatDetails details, bool isAvailableForChat) = await task;
-            ChatDetails data = details;
             // A null page from the API leaves the list as it was and never re-attaches
             // MainList_ItemAppearing, so scrolling to the top stops paging until RefreshData runs
             // again from OnAppearing.
-            if (data == null)
+            if (details == null)
                 return;
-            List<ChatDetail> messageList = data.ChatDetail;
-            Info.ImageUrl = data.UserProfile;
-            EditorEnable(data.IsAvailable, isAvailableForChat);
+            List<ChatDetail> messageList = details.ChatDetail;
+            Info.ImageUrl = details.UserProfile;
+            EditorEnable(details.IsAvailable, isAvailableForChat);
             if (Direction == DirectionEnum.Top)
             {
                 AddOrInsertInCollection(Items, messageList, true);
@@ -399,8 +398,8 @@ namespace GarviRo.Chat.Views
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // The image is sent only when confirmed on the detail page, which invokes
-                    // SendMediaAction1 with the picked bytes.
-                    await Navigation.PushAsync(new MediaDetailPage(messageModel, () => SendMediaAction1.Invoke(messageModel, t.Result.Item1), true));
+                    // SendMediaAction with the picked bytes.
+                    await Navigation.PushAsync(new MediaDetailPage(messageModel, () => SendMediaAction.Invoke(messageModel, t.Result.Item1), true));
                     DoNotReferesh = true;
                 });
             });

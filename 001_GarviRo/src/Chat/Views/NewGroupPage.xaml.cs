@@ -27,7 +27,7 @@ namespace GarviRo.Chat.Views
         /// </summary>
         private bool callfor;
         private ImageSource img;
-        private string data;
+        private string iconChoice;
         private readonly Action removePageFunc;
         public NewGroupPage(List<ContactDetailModel> contacts, Action RemovePageFunc)
         {
@@ -53,14 +53,14 @@ namespace GarviRo.Chat.Views
         {
             List<string> urllist = new List<string>();
             List<string> namelist = new List<string>();
-            var totalgroups = 0;
+            var totalParticipants = 0;
             foreach (var item in contacts)
             {
                 urllist.Add(item.ImageUrl);
                 namelist.Add(item.ContactName);
-                totalgroups++;
+                totalParticipants++;
             }
-            toalparticipants.Text = $"Participants: {totalgroups}";
+            toalparticipants.Text = $"Participants: {totalParticipants}";
             var itemcount = urllist.Count;
             imgStack.Children.Clear();
             // Contacts are laid out in rows of three; the leftover one or two go into one final
@@ -336,14 +336,14 @@ namespace GarviRo.Chat.Views
         public async void ChangeGroupIcon()
         {
             if (!imgcirclecamera.IsVisible)
-                data = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery", "Remove");
+                iconChoice = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery", "Remove");
             else
-                data = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery");
+                iconChoice = await DisplayActionSheet("Group Icon", "Cancel", null, "Camera", "Gallery");
             // Cancel or dismissing the sheet keeps the current picture; a dismissed sheet falls
             // through to the else branch below and reassigns the same source.
-            if (data == "Cancel")
+            if (iconChoice == "Cancel")
                 return;
-            else if (data == "Remove")
+            else if (iconChoice == "Remove")
             {
                 grpimage.IsVisible = false;
                 imgcirclecamera.IsVisible = true;
@@ -352,9 +352,9 @@ namespace GarviRo.Chat.Views
                 GroupImageName = string.Empty;
             }
 
-            if (data == "Gallery" || data == "Camera")
+            if (iconChoice == "Gallery" || iconChoice == "Camera")
             {
-                if (data == "Gallery")
+                if (iconChoice == "Gallery")
                 {
                     callfor = false;
                 }
@@ -385,7 +385,7 @@ namespace GarviRo.Chat.Views
             }
         }
 
-        private void ClickGestureRecognizer_Clicked(object sender, EventArgs e)
+        private void GroupIconTapped(object sender, EventArgs e)
         {
             ChangeGroupIcon();
         }
