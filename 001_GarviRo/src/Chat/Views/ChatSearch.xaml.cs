@@ -121,7 +121,7 @@ namespace GarviRo.Chat.Views
             sectorText.IsVisible = false;
             dilog_popup.IsVisible = true;
         }
-        private void TapGestureRecognizer_Tapped_DisableDate(object sender, EventArgs e)
+        private void titlebt_Clicked(object sender, EventArgs e)
         {
             this.titleSearch.ClearValue(Entry.TextProperty);
         }
