@@ -269,7 +269,7 @@ namespace GarviRo.Views
                 BackgroundColor = GeneralMethods.TryConvertFromHex(dashBordData.dashBoardBandDetails.VenuebgColor, Color.White),
                 HasShadow = false,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                CornerRadius = (float)dashBordData.dashBoardBandDetails.VenueCorner,
+                CornerRadius = dashBordData.dashBoardBandDetails.VenueCorner,
                 Padding = 0
             };
 

@@ -44,7 +44,7 @@ namespace GarviRo.Views
                 {
                     Children.Add(tab.TabId == SectorSummaryTabId
                         ? new ProjectOpportunitiesList(tab)
-                        : (Page)new ProjectsPage(tab, tab.ShowContactDetail));
+                        : new ProjectsPage(tab, tab.ShowContactDetail));
                 }
                 if (Children.Count > 1)
                 {
