@@ -113,7 +113,7 @@ namespace GarviRo.Views
             ChangeLabelText(false, changeWhich);
         }
 
-        void ResourceType_event(object sender, EventArgs e)
+        void ResourceType_Tapped(object sender, EventArgs e)
         {
             ResourceTypeLabel.IsVisible = true;
             ResourceTypeText.IsVisible = false;

@@ -107,7 +107,7 @@ namespace GarviRo.Chat.Views
             Navigation.PopAsync();
         }
 
-        private void EditNameTapped(object sender, EventArgs e)
+        private void EditName_Tapped(object sender, EventArgs e)
         {
             GeneralMethods.HideOrShowTheView(PopUp);
         }
@@ -164,7 +164,7 @@ namespace GarviRo.Chat.Views
             Navigation.PushAsync(new GroupMediasPage(media.Image));
         }
 
-        private async void GroupIconTapped(object sender, EventArgs e)
+        private async void GroupIcon_Tapped(object sender, EventArgs e)
         {
             // The placeholder is detected through ImageSource.ToString(), which yields "File:
             // groupimage.png" for a file source; Remove is offered only when a different picture

@@ -385,7 +385,7 @@ namespace GarviRo.Chat.Views
             }
         }
 
-        private void GroupIconTapped(object sender, EventArgs e)
+        private void GroupIcon_Tapped(object sender, EventArgs e)
         {
             ChangeGroupIcon();
         }
